@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base type shared by the scene debug menus.
+/// </summary>
+public class GUIDebugMenu : MonoBehaviour
+{  
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Location awareness modes for ads.
+/// </summary>
+public enum MoPubLocationAwareness
+{
+		TRUNCATED,
+		DISABLED,
+		NORMAL
+}

@@ -1,0 +1,7 @@
+namespace Scroller.Rotation
+{
+	[System.Serializable]
+	public class ScrollableList : LoopedList<ScrollableObject>
+	{
+	}
+}

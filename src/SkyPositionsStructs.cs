@@ -1,0 +1,27 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SkyPositionsDataPair : Utilities.SerializableKeyValuePair<DayCycleController.eTimeOfDay, FineWeatherEffect.sSkyItemPositions> {}
+
+[System.Serializable]
+public class SkyPositionsDictionary : Utilities.EditableSerializableDictionary<DayCycleController.eTimeOfDay, FineWeatherEffect.sSkyItemPositions, SkyPositionsDataPair>
+{
+	public override void OnAfterDeserialize()
+	{
+		// The dictionary is rebuilt wholly from m_KeyValuePairList on every deserialize, and list
+		// order decides which duplicate keeps its key.
+		Clear();
+
+		for (int i = 0; i < m_KeyValuePairList.Count; ++i) 
+		{
+			if (!ContainsKey (m_KeyValuePairList [i].Key))
+			{
+				Add (m_KeyValuePairList [i].Key, m_KeyValuePairList [i].Value);
+			}
+			else
+			{
+				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + i), m_KeyValuePairList [i].Value);
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// - StableDebug -
+public class StableDebug : MonoBehaviour
+{
+	
+}
