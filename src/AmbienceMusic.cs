@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using CustomSerializableDictionary;
+using static CustomSerializableDictionary;
 
 /// <summary>
 /// Plays day or night ambience loops for each biome, keyed by biome id, with a tag that also

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CustomSerializableDictionary;
+using static CustomSerializableDictionary;
 
 /// <summary>Manages SFX relating to the Player.</summary>
 public class PlayerSFXController : MonoBehaviour

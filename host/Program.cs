@@ -1,0 +1,80 @@
+// The host plays the Unity player: it creates the first scene's object, runs frames, reads typed
+// commands that stand for the player's touches, and prints what the screen would show.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static class Program
+{
+    public const float FRAME = 1f / 30f;
+
+    public static int Main(string[] args)
+    {
+        Player.DataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
+        Directory.CreateDirectory(Player.DataPath);
+        Application.logMessageReceived += (text, stack, type) => Console.WriteLine(type == LogType.Log ? "log: " + text : type.ToString().ToLowerInvariant() + ": " + text);
+        Start();
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            if (!Command(line.Trim(), Console.Out))
+            {
+                break;
+            }
+        }
+
+        Player.Quit();
+        return 0;
+    }
+
+    /// <summary>
+    /// Loads the first scene: the object that starts the game.
+    /// </summary>
+    public static AppStart Start()
+    {
+        Player.Reset();
+        return new GameObject("AppStart").AddComponent<AppStart>();
+    }
+
+    /// <summary>
+    /// Runs one typed command; false on quit.
+    /// </summary>
+    public static bool Command(string line, TextWriter output)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (words.Length > 0 ? words[0] : string.Empty)
+        {
+            case "":
+                return true;
+            case "quit":
+                return false;
+            case "wait":
+                Player.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture), FRAME);
+                return true;
+            case "show":
+                Show(output);
+                return true;
+            default:
+                output.WriteLine("unknown command: " + line + " (show, wait SECONDS, quit)");
+                return true;
+        }
+    }
+
+    /// <summary>
+    /// The open views, top first, then the texts of active text components.
+    /// </summary>
+    public static void Show(TextWriter output)
+    {
+        View current = FlowManager.IsInstanceNull ? null : FlowManager.Instance.CurrentView;
+        var views = UnityEngine.Object.FindObjectsOfType<View>().OrderByDescending(view => view == current);
+        output.WriteLine("views: " + string.Join(", ", views.Select(view => view.Key + " (" + view.GetType().Name + ")")));
+
+        foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(text => !string.IsNullOrEmpty(text.text)))
+        {
+            output.WriteLine("  " + text.name + ": " + text.text);
+        }
+    }
+}

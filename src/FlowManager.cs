@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Opens and closes the views. The flow definition (Resources/Flow/FlowDefinition) names, for each
+/// view key, the components of the view's scene and the view that each of its actions opens;
+/// actions under "*" hold for every view. Popups open above the current view, which loses focus;
+/// any other view replaces all open views. CLOSE closes the top view and hands its parameters to
+/// the view beneath, which gains focus.
+/// </summary>
+public class FlowManager : MonoBehaviour
+{
+    public delegate void OnViewDisplayed(View view);
+
+    public const string CLOSE_ACTION = "CLOSE";
+    private const string FLOW_DEFINITION_PATH = "Flow/FlowDefinition";
+    private const string ANY_VIEW = "*";
+    private const string VIEW_PREFAB_PATH = "Views/{0}/{1}";
+
+    private class ViewDefinition
+    {
+        public string[] Components { get; set; }
+        public bool Popup { get; set; }
+        public Dictionary<string, string> Actions { get; set; } = new Dictionary<string, string>();
+    }
+
+    private static FlowManager s_Instance;
+
+    private Dictionary<string, ViewDefinition> m_Definitions;
+    private readonly List<View> m_Views = new List<View>();
+    private OnViewDisplayed m_OnDisplayed;
+    private Dictionary<string, object> m_CloseParameters;
+
+    /// <summary>
+    /// Called when the back button is pressed; views assign their own handler.
+    /// </summary>
+    public Action OnBackButtonPressed;
+
+    public static FlowManager Instance
+    {
+        get { return s_Instance; }
+    }
+
+    public static bool IsInstanceNull
+    {
+        get { return s_Instance == null; }
+    }
+
+    public View CurrentView
+    {
+        get { return m_Views.Count > 0 ? m_Views[m_Views.Count - 1] : null; }
+    }
+
+    /// <summary>
+    /// Key of the view that was on top before the last action.
+    /// </summary>
+    public string LastActiveViewKey { get; private set; } = string.Empty;
+
+    public string LastUsedActionKey { get; private set; } = string.Empty;
+
+    /// <summary>
+    /// True while a view is opening or closing.
+    /// </summary>
+    public bool IsBusy { get; private set; }
+
+    private void Awake()
+    {
+        s_Instance = this;
+        TextAsset definition = Resources.Load<TextAsset>(FLOW_DEFINITION_PATH);
+        m_Definitions = JsonSerializer.Deserialize<Dictionary<string, ViewDefinition>>(definition.text);
+    }
+
+    private void OnDestroy()
+    {
+        if (s_Instance == this)
+        {
+            s_Instance = null;
+        }
+    }
+
+    public void TriggerAction(string actionKey, Dictionary<string, object> parameters = null, OnViewDisplayed onDisplayed = null, LoadSceneMode mode = LoadSceneMode.Additive)
+    {
+        parameters = parameters ?? new Dictionary<string, object>();
+        View current = CurrentView;
+        string currentKey = current != null ? current.Key : ANY_VIEW;
+
+        if (actionKey == CLOSE_ACTION)
+        {
+            if (current != null)
+            {
+                Debug.Log(string.Format("Flow: {0} --{1}-->", currentKey, actionKey));
+                LastActiveViewKey = currentKey;
+                LastUsedActionKey = actionKey;
+                m_CloseParameters = parameters;
+                IsBusy = true;
+                current.Close();
+            }
+
+            return;
+        }
+
+        string targetKey = FindTarget(currentKey, actionKey);
+        ViewDefinition target = null;
+        List<Type> components = targetKey != null && m_Definitions.TryGetValue(targetKey, out target) ? FindTypes(target.Components) : null;
+
+        if (components == null)
+        {
+            Debug.LogWarning(string.Format("Flow: {0} --{1}--> {2}: that view is not in the build", currentKey, actionKey, targetKey ?? "no view"));
+            return;
+        }
+
+        Debug.Log(string.Format("Flow: {0} --{1}--> {2}", currentKey, actionKey, targetKey));
+        LastActiveViewKey = currentKey;
+        LastUsedActionKey = actionKey;
+        IsBusy = true;
+        m_OnDisplayed = onDisplayed;
+
+        if (target.Popup && current != null)
+        {
+            current.LoseFocus(parameters);
+        }
+        else
+        {
+            foreach (View view in m_Views)
+            {
+                Destroy(view.gameObject);
+            }
+
+            m_Views.Clear();
+        }
+
+        View opened = LoadView(targetKey, components);
+        opened.Key = targetKey;
+        m_Views.Add(opened);
+        opened.OnViewLoaded(parameters);
+    }
+
+    /// <summary>
+    /// Called by a view once its opening sequence is done.
+    /// </summary>
+    public void OnViewOpened(View view)
+    {
+        if (view != CurrentView)
+        {
+            return;
+        }
+
+        IsBusy = false;
+        OnViewDisplayed onDisplayed = m_OnDisplayed;
+        m_OnDisplayed = null;
+
+        if (onDisplayed != null)
+        {
+            onDisplayed(view);
+        }
+    }
+
+    /// <summary>
+    /// Called by a view once its closing sequence is done: the view beneath gains focus.
+    /// </summary>
+    public void OnViewClosed(View view)
+    {
+        if (!m_Views.Remove(view))
+        {
+            return;
+        }
+
+        Destroy(view.gameObject);
+        IsBusy = false;
+
+        if (CurrentView != null)
+        {
+            CurrentView.GainFocus(m_CloseParameters ?? new Dictionary<string, object>());
+        }
+
+        m_CloseParameters = null;
+    }
+
+    private string FindTarget(string viewKey, string actionKey)
+    {
+        string target;
+        ViewDefinition definition;
+
+        if (m_Definitions.TryGetValue(viewKey, out definition) && definition.Actions.TryGetValue(actionKey, out target))
+        {
+            return target;
+        }
+
+        return m_Definitions[ANY_VIEW].Actions.TryGetValue(actionKey, out target) ? target : null;
+    }
+
+    private static List<Type> FindTypes(string[] names)
+    {
+        List<Type> types = new List<Type>();
+
+        foreach (string name in names)
+        {
+            Type type = typeof(FlowManager).Assembly.GetType(name);
+
+            if (type == null)
+            {
+                return null;
+            }
+
+            types.Add(type);
+        }
+
+        return types;
+    }
+
+    /// <summary>
+    /// Loads the view's scene: its first component holds the view, the others sit beside it.
+    /// </summary>
+    private View LoadView(string key, List<Type> components)
+    {
+        View view = (View)Instantiate(Resources.Load(string.Format(VIEW_PREFAB_PATH, key, components[0].Name), components[0]));
+        view.name = key;
+
+        for (int i = 1; i < components.Count; i++)
+        {
+            Component part = (Component)Instantiate(Resources.Load(string.Format(VIEW_PREFAB_PATH, key, components[i].Name), components[i]));
+            part.transform.SetParent(view.transform, false);
+        }
+
+        return view;
+    }
+}

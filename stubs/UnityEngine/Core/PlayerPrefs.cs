@@ -1,0 +1,129 @@
+// Stand-in for Unity's PlayerPrefs (the engine is not rebuilt): typed key/value store written through to a file under Player.DataPath.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public static class PlayerPrefs
+    {
+        // Each value is stored as "i:", "f:" or "s:" followed by its text.
+        private static Dictionary<string, string> s_Values;
+
+        internal static string FilePath
+        {
+            get { return Path.Combine(Player.DataPath, "PlayerPrefs.json"); }
+        }
+
+        internal static void Load()
+        {
+            s_Values = new Dictionary<string, string>();
+
+            if (File.Exists(FilePath))
+            {
+                try
+                {
+                    s_Values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? s_Values;
+                }
+                catch (JsonException e)
+                {
+                    Debug.LogWarning("PlayerPrefs file " + FilePath + " is unreadable and was ignored: " + e.Message);
+                }
+            }
+        }
+
+        internal static void Unload()
+        {
+            s_Values = null;
+        }
+
+        private static Dictionary<string, string> Values
+        {
+            get
+            {
+                if (s_Values == null)
+                {
+                    Load();
+                }
+
+                return s_Values;
+            }
+        }
+
+        private static void Write()
+        {
+            Directory.CreateDirectory(Player.DataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+        }
+
+        private static void Set(string key, string value)
+        {
+            Values[key] = value;
+            Write();
+        }
+
+        private static string Get(string key, string prefix)
+        {
+            string value;
+            return Values.TryGetValue(key, out value) && value.StartsWith(prefix) ? value.Substring(2) : null;
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public static void SetFloat(string key, float value)
+        {
+            Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Set(key, "s:" + (value ?? ""));
+        }
+
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            string text = Get(key, "i:");
+            return text == null ? defaultValue : int.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        public static float GetFloat(string key, float defaultValue = 0f)
+        {
+            string text = Get(key, "f:");
+            return text == null ? defaultValue : float.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        public static string GetString(string key, string defaultValue = "")
+        {
+            return Get(key, "s:") ?? defaultValue;
+        }
+
+        public static bool HasKey(string key)
+        {
+            return Values.ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key)
+        {
+            if (Values.Remove(key))
+            {
+                Write();
+            }
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Write();
+        }
+
+        public static void Save()
+        {
+            Write();
+        }
+    }
+}

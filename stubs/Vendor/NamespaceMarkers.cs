@@ -1,0 +1,10 @@
+// Stand-in for vendor namespaces the game imports but never uses: each needs one type to exist.
+namespace TouchScript { internal static class VendorNamespaceMarker { } }
+namespace TouchScript.Hit { internal static class VendorNamespaceMarker { } }
+namespace Spine.Unity { internal static class VendorNamespaceMarker { } }
+namespace FairyGUI { internal static class VendorNamespaceMarker { } }
+namespace PaperPlaneTools { internal static class VendorNamespaceMarker { } }
+namespace Speedy.Atlas { internal static class VendorNamespaceMarker { } }
+namespace UnityEngine.Events { internal static class VendorNamespaceMarker { } }
+namespace UnityEngine.Rendering { internal static class VendorNamespaceMarker { } }
+namespace UnityEngine.Purchasing { internal static class VendorNamespaceMarker { } }

@@ -1,0 +1,71 @@
+using System.Linq;
+using TelraTia.Settings.Configurations;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void J01_BenchmarkSavesTheTierAndGoesToTheSplash()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.IsType<Benchmark>(game.Flow.CurrentView);
+
+            game.Wait(0.1f);
+
+            Assert.Equal((int)Benchmark.BenchmarkQuality.HIGH, UserPreferences.Load("ANDROID_QUALITY", -1));
+            Assert.Equal("SPLASH", game.CurrentViewKey);
+            Assert.Equal("GO_TO_SPLASH", game.Flow.LastUsedActionKey);
+        }
+    }
+
+    [Fact]
+    public void J01_StoredTierSkipsTheBenchmarkOnTheNextSession()
+    {
+        string dataPath;
+        using (GameSession first = new GameSession())
+        {
+            first.Wait(0.1f);
+            dataPath = first.DataPath;
+        }
+
+        using (GameSession second = new GameSession(dataPath))
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            second.Wait(0.1f);
+
+            Assert.Equal("SPLASH", second.CurrentViewKey);
+            Assert.True(clock.ElapsedMilliseconds < 900, "the one-second benchmark ran again");
+        }
+    }
+
+    [Fact]
+    public void J02_FirstRunIntroLeadsToTheFirstRide()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Wait(1.5f);
+            Assert.IsType<IntroVideoView>(game.Flow.CurrentView);
+
+            game.Wait(2f);
+
+            Assert.Contains(game.Log, line => line.Contains("--GO_TO_GAME_SCENE-->"));
+            Assert.Equal(Application.version, SaveManager.Instance.UserType);
+        }
+    }
+
+    [Fact]
+    public void J02_ReturningPlayerIntroLeadsToTheTreetop()
+    {
+        using (GameSession game = new GameSession())
+        {
+            SaveManager.Instance.HasCompletedNewFtux = true;
+            game.Wait(3.5f);
+
+            Assert.Contains(game.Log, line => line.Contains("--GO_TO_TREETOP-->"));
+            Assert.DoesNotContain(game.Log, line => line.Contains("GO_TO_GAME_SCENE"));
+            Assert.Equal(string.Empty, SaveManager.Instance.UserType);
+        }
+    }
+}
