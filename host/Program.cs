@@ -9,12 +9,13 @@ using UnityEngine.StandIn;
 public static class Program
 {
     public const float FRAME = 1f / 30f;
+    public const string BUNDLE_VERSION = "2.0";
 
     public static int Main(string[] args)
     {
         Player.DataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
         Directory.CreateDirectory(Player.DataPath);
-        Application.logMessageReceived += (text, stack, type) => Console.WriteLine(type == LogType.Log ? "log: " + text : type.ToString().ToLowerInvariant() + ": " + text);
+        Application.logMessageReceived += (text, stack, type) => Console.WriteLine(type == LogType.Log ? "log: " + text : type.ToString().ToLowerInvariant() + ": " + text + (type == LogType.Exception ? " " + stack.Split('\n')[0].Trim() : string.Empty));
         Start();
 
         string line;
@@ -36,6 +37,7 @@ public static class Program
     public static AppStart Start()
     {
         Player.Reset();
+        Player.BundleVersion = BUNDLE_VERSION;
         return new GameObject("AppStart").AddComponent<AppStart>();
     }
 
@@ -57,8 +59,17 @@ public static class Program
             case "show":
                 Show(output);
                 return true;
+            case "tap":
+                output.WriteLine(Touches.Tap(words[1]));
+                return true;
+            case "swipe":
+                output.WriteLine(Touches.Swipe(words[1]));
+                return true;
+            case "drag":
+                output.WriteLine(Touches.Drag(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[3], System.Globalization.CultureInfo.InvariantCulture)));
+                return true;
             default:
-                output.WriteLine("unknown command: " + line + " (show, wait SECONDS, quit)");
+                output.WriteLine("unknown command: " + line + " (show, tap NAME, swipe up|down|left|right, drag NAME X Y, wait SECONDS, quit)");
                 return true;
         }
     }
@@ -73,6 +84,11 @@ public static class Program
         output.WriteLine("views: " + string.Join(", ", views.Select(view => view.Key + " (" + view.GetType().Name + ")")));
 
         foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(text => !string.IsNullOrEmpty(text.text)))
+        {
+            output.WriteLine("  " + text.name + ": " + text.text);
+        }
+
+        foreach (TMPro.TMP_Text text in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Where(text => !string.IsNullOrEmpty(text.text)))
         {
             output.WriteLine("  " + text.name + ": " + text.text);
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using JalriZa.Extensions;
 
 /// <summary>
 /// The first scene's object: creates the managers and has FlowManager open the first view.
@@ -9,6 +10,16 @@ public class AppStart : MonoBehaviour
 
     private void Awake()
     {
+        StableDataManager.Instance.Initialize();
+        AchievementManager.Instance.Initialize();
+        EmberManager.PrewarmInstance();
+        // Segments are built with the obstacles, so those come first.
+        ObstacleManager.Instance.Initialize();
+        SegmentManager.Instance.Initialize();
+        BiomeManager.Instance.Initialize();
+        SegmentSequencerManager.Instance.Initialize();
+        StoreExtensions.InitializeCharacterEmberPacks();
+
         gameObject.AddComponent<FlowManager>();
         FlowManager.Instance.TriggerAction(START_ACTION);
     }

@@ -183,9 +183,9 @@ public class DailyBonusPopupView : View
 
     private void OnAdRewardGiven(AdRewardInfo.eRewardResult status, AdRewardInfo rewardInfo)
     {
-        // Only Success grants embers; other results do nothing here, and failures come through
-        // OnAdFailure.
-        if (status == AdRewardInfo.eRewardResult.Success)
+        // Only a finished ad grants embers; other results do nothing here, and failures come
+        // through OnAdFailure.
+        if (status == AdRewardInfo.eRewardResult.FINISHED)
             HandleAdRewardSuccess((int)rewardInfo.Amount);
     }
 

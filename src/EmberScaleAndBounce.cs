@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using JalriZa.Extensions;
 using TMPro;
 using UnityEngine;
 

@@ -302,7 +302,7 @@ public class EmberStorePopupView : View
 
     private void OnAdRewardGiven(Advertisement.AdRewards.AdRewardInfo.eRewardResult status, Advertisement.AdRewards.AdRewardInfo rewardInfo)
     {
-        if (status == Advertisement.AdRewards.AdRewardInfo.eRewardResult.SUCCESS)
+        if (status == Advertisement.AdRewards.AdRewardInfo.eRewardResult.FINISHED)
         {
             HandleRewardSuccess((int)rewardInfo.Amount);
         }

@@ -37,7 +37,7 @@ public class ExtraGuardianController : MonoBehaviour
 
     private InGameCharacterBehaviour m_Behaviour;
     private Transform m_RootTransform;
-    private MinMaxFloat m_ShadowAlpha;
+    private MinMaxFloat m_ShadowAlpha = new MinMaxFloat(1f, 1f);
 
     private float m_DepthChange;
     private float m_MaxDepthChange;
@@ -102,7 +102,7 @@ public class ExtraGuardianController : MonoBehaviour
         ToggleGuardian(false);
 
         // If the current biome has no entry, m_ShadowAlpha keeps whatever it held before, which is
-        // the default on the first call.
+        // the opaque default on the first call.
         if (m_ShadowAlphaDict.ContainsKey(FrameUpdateVariables.CurrentBiomeId))
         {
             m_ShadowAlpha = m_ShadowAlphaDict[FrameUpdateVariables.CurrentBiomeId];

@@ -69,7 +69,7 @@ public class FailedRunEmberBonus : MonoBehaviour
         StartCoroutine(m_NumberText.FadeTextMesh(0f, 0f, 0f));
     }
 
-    public void IntroSequence(Action<int> onEmbersRewarded, Action onComplete)
+    public void IntroSequence(Action<int> onEmbersRewarded, Action onComplete = null)
     {
         m_OnEmbersRewarded = onEmbersRewarded;
         m_OnComplete = onComplete;

@@ -108,7 +108,7 @@ public class FlowManager : MonoBehaviour
 
         if (components == null)
         {
-            Debug.LogWarning(string.Format("Flow: {0} --{1}--> {2}: that view is not in the build", currentKey, actionKey, targetKey ?? "no view"));
+            Debug.LogWarning(string.Format("Flow: {0} --{1}--> {2}: that view is not in the flow definition", currentKey, actionKey, targetKey ?? "no view"));
             return;
         }
 

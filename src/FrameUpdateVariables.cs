@@ -43,6 +43,9 @@ public static class FrameUpdateVariables {
     public static int m_ForwardUnitMovement = 0;
 
 	public static System.Action<Vector3>	m_OnMovementUpdated = null;
+
+	// Distance between the centres of two lanes (the 2.6 of the projectiles and the camera).
+	public const float LaneWidth = 2.6f;
 	
 	private static float		m_MaxSpeed					= 0f;
 	private static float		m_StartSpeed				= 0f;

@@ -194,7 +194,7 @@ public class GameSceneView : View, ITieredOptimization
       m_CurrentRide = GetFtuxRideDefinition( );
     }
     else {
-      m_CurrentRide = RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null, canSpawnMinigames: true, canHaveTips: true,canTriggerMaskedLady: true);
+      m_CurrentRide = RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null);
     }
 
     // Both must be set before Initialize, which builds path and scenery that repool against this
@@ -350,7 +350,7 @@ public class GameSceneView : View, ITieredOptimization
   /// First time initializations... Most stuff that only happens inside the app
   /// </summary>
   protected void OnFirstTimeInitialization() {
-    m_Weather.StartWeather(isInitialStart: true);
+    m_Weather.StartWeather(immediate: true);
 
     // Initialize Transitionner
     m_Transitionner.Initialize(m_Weather);
@@ -469,7 +469,7 @@ public class GameSceneView : View, ITieredOptimization
     // is absent.
     if(m_DistanceToCoverByBiome == null) {
       m_DistanceToCoverByBiome = new Dictionary<string, float>();
-      foreach(eBiomeId biome in eBiomeId.Values) {
+      foreach(eBiomeId biome in eBiomeId.ALL) {
         if(!m_DistanceToCoverByBiome.ContainsKey(biome.ToString())) {
           float value = ConfigurationManager.Instance.GetFloatValue(string.Format(CONFIG_KEY_MAX_DISTANCE_TO_COVER_FORMAT, biome.ToString()), DEFAULT_MAX_DISTANCE_TO_COVER);
           m_DistanceToCoverByBiome.Add(biome.ToString(), value);
@@ -671,7 +671,7 @@ public class GameSceneView : View, ITieredOptimization
         }
       }
 
-      ftuxRide = RideDefinition.CreateRide(ftuxCharacterId, new CharacterData(ftuxCharacterId), null, canSpawnMinigames: true, canHaveTips: true, canTriggerMaskedLady: false);
+      ftuxRide = RideDefinition.CreateRide(ftuxCharacterId, new CharacterData(ftuxCharacterId), null);
     } else {
       // New saves take the first unlocked character and remember it as the FTUX character; Lily
       // stays if every one is locked.
@@ -684,7 +684,7 @@ public class GameSceneView : View, ITieredOptimization
         }
       }
 
-      ftuxRide = RideDefinition.CreateRide(ftuxCharacterId, new CharacterData(ftuxCharacterId), null, canSpawnMinigames: true, canHaveTips: true, canTriggerMaskedLady: true);
+      ftuxRide = RideDefinition.CreateRide(ftuxCharacterId, new CharacterData(ftuxCharacterId), null);
     }
 
     return ftuxRide;

@@ -104,7 +104,7 @@ public class HealthUIController : MonoBehaviour {
         m_PlayerHealthDisplay.EndRideIntro();
     }
 
-    public void ReplenishHearts(List<AlriLix> hearts) {
+    public void ReplenishHearts(List<LandanoSprite> hearts) {
         // Base health is set straight from the count, with no clamp to m_MaxHealth.
         m_PlayerHealth = hearts.Count;
         m_PlayerHealthDisplay.ReplenishHearts(hearts);

@@ -377,7 +377,7 @@ public class InsertCoinsPopupView : View
     private void OnAdRewardGiven(Advertisement.AdRewards.AdRewardInfo.eRewardResult status, Advertisement.AdRewards.AdRewardInfo rewardInfo)
     {
         // Only a finished ad continues the run. Skipped or failed results leave the popup waiting.
-        if (status == Advertisement.AdRewards.AdRewardInfo.eRewardResult.Finished)
+        if (status == Advertisement.AdRewards.AdRewardInfo.eRewardResult.FINISHED)
         {
             Telemetry.IncentivizedAdFunnel(TELEMETRY_KEEP_GOING);
             PulseHearts();            

@@ -121,14 +121,14 @@ public class MainMenuFairyGuideBehaviour : FairyGuideBehaviour
                 {
                     OnScrollerStart();
                 }
-                else if( (CarouselItemManager.eScrollerNotification)aArgs == CarouselItemManager.eScrollerNotification.SCROLLER_SHIFTED )
+                else if( (CarouselItemManager.eScrollerNotification)aArgs == CarouselItemManager.eScrollerNotification.SCROLL_TOUCH_MOVE )
                 {
                     OnScrollerMove();
                 }
                 else if( (CarouselItemManager.eScrollerNotification)aArgs == CarouselItemManager.eScrollerNotification.SCROLL_TOUCH_END )
                 {
                     // Dropping the container stops ScrollUpdate from following; the next
-                    // SCROLLER_SHIFTED will pick the selected item again through OnScrollerMove.
+                    // SCROLL_TOUCH_MOVE will pick the selected item again through OnScrollerMove.
                     m_SelectedItemContainer = null;
                 }
                 else if( (CarouselItemManager.eScrollerNotification)aArgs == CarouselItemManager.eScrollerNotification.SNAPPED )

@@ -239,8 +239,8 @@ public class MainMenuView : MainMenuTransitionView
 		// The first call dezooms the stable zoom, and the second zooms back in. If the trophy
 		// first-time flow is pending, the second call chains into the fairy guide instead of just
 		// dropping the touch blocker.
-		m_StableZoomController.Zoom(OnSnapZoomDone, dezoom: true);
-		m_StableZoomController.Zoom(m_TrophyFtux ? new Action(FairyTrophyFtux) : new Action(OnSnapZoomDone), dezoom: false);
+		m_StableZoomController.Zoom(OnSnapZoomDone, snap: true);
+		m_StableZoomController.Zoom(m_TrophyFtux ? new Action(FairyTrophyFtux) : new Action(OnSnapZoomDone), snap: false);
 	}
 
 	protected override void OnViewOpened()
@@ -328,7 +328,7 @@ public class MainMenuView : MainMenuTransitionView
 			m_EmberUI.gameObject.SetActive(false);
 		}
 		HideUiImmediate();
-		m_MainMenuMarketing.OnMainMenuFocusChanged(isFocused: false);
+		m_MainMenuMarketing.OnMainMenuFocusChanged(hasFocus: false);
 		base.OnFocusLost();
 	}
 
@@ -347,7 +347,7 @@ public class MainMenuView : MainMenuTransitionView
 		// these popups.
 		if (GAINFOCUS_VALID_VIEWS.Contains(FlowManager.Instance.LastActiveViewKey))
 		{
-			m_MainMenuMarketing.OnMainMenuFocusChanged(isFocused: true);
+			m_MainMenuMarketing.OnMainMenuFocusChanged(hasFocus: true);
 			if (FlowManager.Instance.LastActiveViewKey == "STORE_POPUP")
 			{
 				m_WaitingForZoom = true;
@@ -431,7 +431,7 @@ public class MainMenuView : MainMenuTransitionView
 			((MainMenuFairyGuideBehaviour)m_FairyGuide).AdjustForStorePopup(m_TrophyFtux);
 			// The store is opened only after the zoom animation finishes. Voiceovers are stopped
 			// first so they do not play during the zoom.
-			StoreZoomController.Zoom(GoToStorePage, dezoom: false);
+			StoreZoomController.Zoom(GoToStorePage, snap: false);
 		}
 		else
 		{
@@ -481,7 +481,7 @@ public class MainMenuView : MainMenuTransitionView
 		{
 			yield return null;
 			NotifyObservers("EVENT_ENABLE_VOS");
-			StoreZoomController.Zoom(OnStorePopupClosed, dezoom: false);
+			StoreZoomController.Zoom(OnStorePopupClosed, snap: false);
 		}
 		else
 		{
@@ -622,7 +622,7 @@ public class MainMenuView : MainMenuTransitionView
 			}
 			else
 			{
-				m_ScrollItemController.ScrollTo(characterId, useBackground: true, isAnimated: false, isPopped: true, OnStoreScrollComplete);
+				m_ScrollItemController.ScrollTo(characterId, scrollToClosest: true, ignoreCurrentIndex: false, disableTouches: true, OnStoreScrollComplete);
 			}
 		}
 	}
@@ -671,10 +671,10 @@ public class MainMenuView : MainMenuTransitionView
 			{
 				if (isPlaying && component == m_ScrollItemController.GetSelectedComponent())
 				{
-					component.PauseTimer(paused: false);
+					component.PauseTimer(isPaused: false);
 					continue;
 				}
-				component.PauseTimer(paused: true);
+				component.PauseTimer(isPaused: true);
 				VoiceoverManager.Instance.Stop();
 			}
 		}

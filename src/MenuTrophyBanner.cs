@@ -79,7 +79,7 @@ public class MenuTrophyBanner : PayoffTrophyBanner
 		// Only earned, uncollected trophies get a button; every other banner hides it.
 		if (m_Trophy.IsEarned && !m_Trophy.IsCollected)
 		{
-			m_BounceOut.Initialize(playEffect: false);
+			m_BounceOut.Initialize(initializeScale: false);
 			// Scale is captured after the bounce-out is initialized so a cancelled press can put
 			// the button back to it.
 			m_InitialScale = m_BounceOut.ItemToScale.transform.localScale;
@@ -92,7 +92,7 @@ public class MenuTrophyBanner : PayoffTrophyBanner
 				{
 					componentsInChildren[i].RefreshText();
 				}
-				m_BounceIn.Initialize(playEffect: true);
+				m_BounceIn.Initialize(initializeScale: true);
 			}
 			m_ParticleTarget = particleTarget;
 			m_CollectButton.gameObject.SetActive(value: true);

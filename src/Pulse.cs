@@ -88,7 +88,7 @@ public class Pulse : MonoBehaviour {
     /// cycles may be fractional. One cycle is 2π of timer, so at Speed 1, 2 cycles take about 12.6
     /// timer units.
     /// </summary>
-    public void CountedPulse(float cycles, Action onComplete ) {
+    public void CountedPulse(float cycles, Action onComplete = null ) {
         m_NumCycles = cycles;
         m_CyclesStartTime = m_Timer;
         m_OnCyclesComplete = onComplete;

@@ -85,7 +85,7 @@ public class RideIntroUI : MonoBehaviour
 		}
 	}
 
-	public void RideIntro(System.Action<float> onIntroUpdate)
+	public void RideIntro(System.Action<float> onIntroUpdate = null)
 	{
 		m_OnIntroUpdate = onIntroUpdate;
 		// Replaces any previous completion handler. Show uses the same slot.

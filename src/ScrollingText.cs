@@ -152,7 +152,7 @@ public class ScrollingText : MonoBehaviour
 	/// The material is built once and handed back by ref so banners can share it; the clip bounds
 	/// come from the first caller's limits.
 	/// </summary>
-	public void SetTextMaterial(ref Material sharedMaterial, bool clipHeight)
+	public void SetTextMaterial(ref Material sharedMaterial, bool clipHeight = false)
 	{
 		if (TextAsset != null)
 		{

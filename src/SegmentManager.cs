@@ -165,7 +165,7 @@ public class SegmentManager : ScriptableObject {
         List<SegmentLane> lanes = new List<SegmentLane>();
 
         for (int idx = 0; idx < numLanes; ++idx) {
-            SegmentLane emptyLane = new SegmentLane(null);
+            SegmentLane emptyLane = new SegmentLane();
             emptyLane.AddEmptyCells(nbRows);
             lanes.Add(emptyLane);
         }
@@ -181,7 +181,7 @@ public class SegmentManager : ScriptableObject {
         List<SegmentLane> lanes = new List<SegmentLane>();
 
         for (int idx = 0; idx < numLanes; ++idx) {
-            SegmentLane emptyLane = new SegmentLane(null);
+            SegmentLane emptyLane = new SegmentLane();
             emptyLane.AddEmptyCells(emptyCellsBefore);
             // The portal sits at index emptyCellsBefore, right after the leading empty cells; for
             // example 2 before and 3 after gives six cells with the portal third.

@@ -397,6 +397,7 @@ public class StableDataManager
     public void UseFoodItem(string id, int quantity = 1)
     {
         m_FoodData.UseFoodItem(id, quantity);
+        SaveFood();
     }
 
     public int FoodItemQuantityOwned(string id)
@@ -421,6 +422,8 @@ public class StableDataManager
                 m_DecorData.Purchase(itemId, quantity);
                 break;
         }
+
+        Save();
     }
 
     public void LockItem(string itemId, ActivityScrollableObject.eActivity activity)
@@ -657,6 +660,8 @@ public class StableDataManager
                 break;
         }
 
+        Save();
+
         if (m_OnDataUpdate != null)
         {
             m_OnDataUpdate(activity, characterId);
@@ -681,6 +686,8 @@ public class StableDataManager
                 m_DecorData.Deselect(itemId, characterId);
                 break;
         }
+
+        Save();
 
 		if (m_OnDataUpdate != null)
 		{

@@ -69,7 +69,7 @@ public class StoreEmberButton : Subject
 			{
 				((eCharacterId)m_PackName).PurchaseCharacterWithEmbers();
 
-				EmberManager.Instance.SpendEmbers(m_PackName, m_EmberAmount);
+				EmberManager.Instance.SpendEmbers(m_PackName, m_EmberAmount, 1);
 
 				NotifyObservers(m_PackName);
 			}

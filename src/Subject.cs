@@ -1,5 +1,6 @@
-using System.Collections.Generic;
+using System.Collections;
 using UnityEngine;
+using TelraTia.Extensions;
 
 /// <summary>
 /// Component that keeps observers and forwards an args object to each of them in NotifyObservers.
@@ -32,6 +33,11 @@ public class Subject : MonoBehaviour, ISubject
     protected virtual void OnDestroy()
     {
         m_BaseSubject = null;
+    }
+
+    protected StoppableCoroutine StartStoppableCoroutine(IEnumerator routine, bool stopWhenDisabled = false)
+    {
+        return MonoBehaviourExtensions.StartStoppableCoroutine(this, routine, stopWhenDisabled);
     }
 
     public void RegisterObserver(IObserver aObserver)

@@ -1,10 +1,13 @@
+using System.Collections;
 using System.Collections.Generic;
+using TelraTia.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Base of every screen and popup that FlowManager opens. FlowManager calls OnViewLoaded; the
-/// opening sequence ends in OnViewOpened. Closing starts with StartClosingSequence and ends in
-/// OnViewClosed, after which FlowManager removes the view. Observers are told of each state.
+/// opening sequence starts on the next frame and ends in OnViewOpened. Closing starts with StartClosingSequence and ends in
+/// OnViewClosed, after which FlowManager removes the view. Observers are told of each state, and
+/// the view's ViewComponents hear its loading and focus gain.
 /// </summary>
 public class View : SubjectObserver
 {
@@ -25,6 +28,18 @@ public class View : SubjectObserver
     public virtual void OnViewLoaded(Dictionary<string, object> parameters)
     {
         SetState(eStateId.LOADED);
+
+        foreach (ViewComponent component in GetComponentsInChildren<ViewComponent>(true))
+        {
+            component.OnViewLoaded(parameters);
+        }
+
+        StartCoroutine(OpenOnNextFrame());
+    }
+
+    private IEnumerator OpenOnNextFrame()
+    {
+        yield return null;
         StartOpeningSequence();
     }
 
@@ -63,6 +78,11 @@ public class View : SubjectObserver
     {
         SetState(eStateId.OPENED);
         OnFocusGain();
+
+        foreach (ViewComponent component in GetComponentsInChildren<ViewComponent>(true))
+        {
+            component.OnFocusGain();
+        }
     }
 
     protected virtual void OnFocusGain()

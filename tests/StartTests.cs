@@ -1,4 +1,5 @@
 using System.Linq;
+using JalriZa.Extensions;
 using TelraTia.Settings.Configurations;
 using UnityEngine;
 using Xunit;
@@ -66,6 +67,24 @@ public class StartTests
             Assert.Contains(game.Log, line => line.Contains("--GO_TO_TREETOP-->"));
             Assert.DoesNotContain(game.Log, line => line.Contains("GO_TO_GAME_SCENE"));
             Assert.Equal(string.Empty, SaveManager.Instance.UserType);
+        }
+    }
+
+    [Fact]
+    public void J02_LegacyPlayerWithAnAchievementGetsArmourAndTheCharacter()
+    {
+        using (GameSession game = new GameSession())
+        {
+            AchievementManager.Instance.GetAchievements("Rose")["Rose_04"].IsCompleted = true;
+            game.Wait(3.5f);
+
+            Assert.Equal("1.0", SaveManager.Instance.UserType);
+            Assert.True(StableDataManager.Instance.IsPurchased("ROSE_POWERUP_HEAD", ActivityScrollableObject.eActivity.ARMOR));
+            Assert.False(StableDataManager.Instance.IsPurchased("ROSE_POWERUP_BODY", ActivityScrollableObject.eActivity.ARMOR));
+            StoreExtensions.UpdateLockedItemCache();
+            Assert.False(eCharacterId.ROSE.IsItemLocked());
+            Assert.True(eCharacterId.MINT.IsItemLocked());
+            Assert.Contains(game.Log, line => line.Contains("--GO_TO_GAME_SCENE-->"));
         }
     }
 }

@@ -9,9 +9,9 @@ namespace JalriZa.Extensions
 {
     /// <summary>
     /// Coroutine helpers that fade or recolour renderers, sprites and texts. The caller must start
-    /// them with StartCoroutine.
+    /// them with StartCoroutine. Most are also called as extension methods of what they fade.
     /// </summary>
-    public class FadeExtensions
+    public static class FadeExtensions
     {
         private const string SHADER_PROPERTY_UNDERLAY_COLOR = "_UnderlayColor";
 
@@ -91,7 +91,7 @@ namespace JalriZa.Extensions
         }
 
 
-        public static IEnumerator FadeRenderer(Renderer renderer, float targetAlpha, float timeForFade, Action onFadeComplete = null)
+        public static IEnumerator FadeRenderer(this Renderer renderer, float targetAlpha, float timeForFade, Action onFadeComplete = null)
         {
             if (renderer != null && renderer.material.HasProperty("_Color"))
             {
@@ -117,7 +117,7 @@ namespace JalriZa.Extensions
         }
 
 
-        public static IEnumerator FadeRenderer(List<Renderer> renderers, float targetAlpha, float timeForFade, Action onFadeComplete = null)
+        public static IEnumerator FadeRenderer(this List<Renderer> renderers, float targetAlpha, float timeForFade, Action onFadeComplete = null)
         {
             if (renderers.Count > 0)
             {
@@ -244,7 +244,7 @@ namespace JalriZa.Extensions
         /// <param name="renderers">List of renderers for the shared materials to be adjusted.</param>
         /// <param name="targetAlpha">The target alpha.</param>
         /// <param name="useSharedMaterial">If true the shared material is adjusted.</param>
-        public static void SetRendererAlpha(List<Renderer> renderers, float targetAlpha, bool useSharedMaterial = false)
+        public static void SetRendererAlpha(this List<Renderer> renderers, float targetAlpha, bool useSharedMaterial = false)
         {
             for (int i = 0; i < renderers.Count; i++)
             {
@@ -258,7 +258,7 @@ namespace JalriZa.Extensions
         /// <param name="renderer">Renderer for the shared material to be adjusted.</param>
         /// <param name="targetAlpha">The target alpha.</param>
         /// <param name="useSharedMaterial">If true the shared material is adjusted.</param>
-        public static void SetRendererAlpha(Renderer renderer, float targetAlpha, bool useSharedMaterial = false)
+        public static void SetRendererAlpha(this Renderer renderer, float targetAlpha, bool useSharedMaterial = false)
         {
             if (renderer != null)
             {
@@ -284,7 +284,7 @@ namespace JalriZa.Extensions
         /// <summary>
         /// Runs the callback even when landanoSprite is null.
         /// </summary>
-        public static IEnumerator FadeLandanoSprite(LandanoSprite landanoSprite, float time, float targetAlpha, Action onFadeComplete = null)
+        public static IEnumerator FadeLandanoSprite(this LandanoSprite landanoSprite, float time, float targetAlpha, Action onFadeComplete = null)
         {
             if (landanoSprite != null)
             {
@@ -305,7 +305,7 @@ namespace JalriZa.Extensions
                 onFadeComplete();
         }
 
-        public static IEnumerator FadeLandanoSprites(List<LandanoSprite> landanoSprites, float time, float targetAlpha, Action onFadeComplete = null)
+        public static IEnumerator FadeLandanoSprites(this List<LandanoSprite> landanoSprites, float time, float targetAlpha, Action onFadeComplete = null)
         {
             if (landanoSprites != null && landanoSprites.Count > 0)
             {
@@ -345,7 +345,7 @@ namespace JalriZa.Extensions
             if (null != onFadeComplete)
                 onFadeComplete();
         }
-        public static IEnumerator FadeTextMeshPro(TextMeshPro tmp, float time, float alpha, Action onDone = null)
+        public static IEnumerator FadeTextMeshPro(this TextMeshPro tmp, float time, float alpha, Action onDone = null)
         {
             if(tmp != null)
             {
@@ -435,7 +435,7 @@ namespace JalriZa.Extensions
             }
         }
 
-        public static IEnumerator FadeTextMesh(TextMesh textMesh, float delay, float alpha, float time)
+        public static IEnumerator FadeTextMesh(this TextMesh textMesh, float delay, float alpha, float time)
         {
             if (textMesh != null)
             {

@@ -41,7 +41,7 @@ namespace JalriZa.Extensions
         /// changes status. You must call UpdateLockedItemCache to
         /// ensure the cache is updated.
         /// </summary>
-        public static bool IsItemLocked(eCharacterId characterId)
+        public static bool IsItemLocked(this eCharacterId characterId)
         {
             bool result = false;
             if (m_IsItemLockedCache.ContainsKey(characterId))
@@ -125,7 +125,7 @@ namespace JalriZa.Extensions
         /// <summary>
         /// Checks if the character can be purchased with embers.
         /// </summary>
-        public static bool IsPurchasedWithEmbers(eCharacterId characterId)
+        public static bool IsPurchasedWithEmbers(this eCharacterId characterId)
         {
             return ConfigurationManager.Instance.GetBoolValue(string.Format(PURCHAE_WITH_EMBER, characterId), false);
         }
@@ -133,13 +133,13 @@ namespace JalriZa.Extensions
         /// <summary>
         /// Gets the ember cost of a character.
         /// </summary>
-        public static int GetEmberCost(eCharacterId characterId)
+        public static int GetEmberCost(this eCharacterId characterId)
         {
             // Falls back to 3000 embers when the configuration has no value.
             return ConfigurationManager.Instance.GetIntValue(string.Format(EMBER_PRICE, characterId), 3000);
         }
 
-        public static float GetMoneyCost(eCharacterId characterId)
+        public static float GetMoneyCost(this eCharacterId characterId)
         {
 			var product = Store.Instance.GetProduct((string)characterId);
 			// Returns 0 when the store has no product for this character, so a 0 can mean either
@@ -150,7 +150,7 @@ namespace JalriZa.Extensions
         /// <summary>
         /// Purchases the character with embers.
         /// </summary>
-        public static void PurchaseCharacterWithEmbers(eCharacterId characterId)
+        public static void PurchaseCharacterWithEmbers(this eCharacterId characterId)
         {
             SaveManager.Instance.Save(string.Format(EMBER_CHARACTER_KEY, characterId), true);
         }
@@ -158,7 +158,7 @@ namespace JalriZa.Extensions
         /// <summary>
         /// Resets the character ember purchase.
         /// </summary>
-        public static void ResetCharacterEmberPurchase(eCharacterId characterId)
+        public static void ResetCharacterEmberPurchase(this eCharacterId characterId)
         {
             SaveManager.Instance.Save(string.Format(EMBER_CHARACTER_KEY, characterId), false);
         }

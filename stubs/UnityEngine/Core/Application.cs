@@ -84,7 +84,7 @@ namespace UnityEngine
 
         public static string version
         {
-            get { return "1.0"; }
+            get { return StandIn.Player.BundleVersion; }
         }
 
         public static string identifier

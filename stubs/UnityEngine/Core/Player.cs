@@ -71,6 +71,11 @@ namespace UnityEngine.StandIn
             }
         }
 
+        /// <summary>
+        /// The build's bundle version, a player setting: what Application.version answers.
+        /// </summary>
+        public static string BundleVersion { get; set; } = "1.0";
+
         public static string ResourcesPath
         {
             get { return s_ResourcesPath ?? (s_ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources")); }

@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Creates and holds the payoff that follows a run (its context lives across views until the
+/// payoff ends) and answers for it to the views that take part in it.
+/// </summary>
+public static class PayoffController
+{
+    public enum ePayoffType
+    {
+        COMPLETE_COLLECTIBLE,
+        FAILED_RUN
+    }
+
+    private const string SUCCESS_PAYOFF_PATH = "Prefabs/Payoff/StoryModeSuccessPayoffContext";
+    private const string FAIL_PAYOFF_PATH = "Prefabs/Payoff/StoryModeFailPayoffContext";
+
+    /// <summary>
+    /// The first ride tops the embers collected up to this total, so a new player can buy something.
+    /// </summary>
+    private const string CONFIG_KEY_FTUX_RUN_EMBER_TARGET = "FtuxRunEmberTarget";
+    private const int DEFAULT_FTUX_RUN_EMBER_TARGET = 100;
+
+    private static PayoffContext s_Payoff;
+    private static ePayoffType s_PayoffType = ePayoffType.COMPLETE_COLLECTIBLE;
+    private static bool s_IsRewardRevealed;
+
+    /// <summary>
+    /// Raised when the payoff ends, before it is destroyed.
+    /// </summary>
+    public static event Action OnPayoffComplete;
+
+    public static bool IsInPayoff
+    {
+        get { return s_Payoff != null; }
+    }
+
+    public static ePayoffType CurrentPayoffType
+    {
+        get { return s_PayoffType; }
+    }
+
+    /// <summary>
+    /// Set once the ride end screen has shown the rewards.
+    /// </summary>
+    public static bool IsRewardRevealed
+    {
+        get { return s_IsRewardRevealed; }
+        set { s_IsRewardRevealed = value; }
+    }
+
+    public static eCharacterId PayoffCharacter
+    {
+        get { return IsInPayoff ? s_Payoff.CharacterId : null; }
+    }
+
+    public static CharacterData PayoffCharacterData
+    {
+        get { return IsInPayoff ? s_Payoff.CharacterData : null; }
+    }
+
+    public static Achievement PayoffAchievement
+    {
+        get { return IsInPayoff ? s_Payoff.Achievement : null; }
+    }
+
+    public static bool IsEndless
+    {
+        get { return IsInPayoff && s_Payoff.IsEndless; }
+    }
+
+    public static bool IsFtuxPayoff
+    {
+        get { return IsInPayoff && s_Payoff.IsFtuxPayoff; }
+    }
+
+    public static int PreviousHighScore
+    {
+        get { return IsInPayoff ? s_Payoff.PreviousHighScore : 0; }
+    }
+
+    public static int RetryCounter
+    {
+        get { return IsInPayoff ? s_Payoff.CurrentRide.RetryCounter : 0; }
+    }
+
+    public static int StartEmberAmount
+    {
+        get { return IsInPayoff ? s_Payoff.StartEmberAmount : 0; }
+    }
+
+    public static int EmbersCollected
+    {
+        get { return IsInPayoff ? s_Payoff.EmbersCollected : 0; }
+    }
+
+    public static List<TrophySystem.Trophy> NewTrophies
+    {
+        get { return IsInPayoff ? s_Payoff.NewTrophies : new List<TrophySystem.Trophy>(); }
+    }
+
+    public static Dictionary<string, float> InitialTrophyCompletion
+    {
+        get { return IsInPayoff ? s_Payoff.InitialTrophyCompletion : new Dictionary<string, float>(); }
+    }
+
+    /// <summary>
+    /// The first-ride bonus for the embers of this payoff, as FtuxRunCompleteBonusAmount gives it.
+    /// </summary>
+    public static int FtuxRunBonusAmount
+    {
+        get { return FtuxRunCompleteBonusAmount(EmbersCollected); }
+    }
+
+    /// <summary>
+    /// The bonus that brings the embers collected on the first ride up to the configured target.
+    /// </summary>
+    public static int FtuxRunCompleteBonusAmount(int embersCollected)
+    {
+        int target = ConfigurationManager.Instance.GetIntValue(CONFIG_KEY_FTUX_RUN_EMBER_TARGET, DEFAULT_FTUX_RUN_EMBER_TARGET);
+        return Mathf.Max(0, target - embersCollected);
+    }
+
+    /// <summary>
+    /// Creates the payoff of the given type for the run that just ended and starts it. A payoff
+    /// still running is destroyed first.
+    /// </summary>
+    public static void StartPayoff(ePayoffType payoffType, RideDefinition rideDefinition, eBiomeId lastBiomeEncountered, int startEmberAmount,
+                                   int embersCollected, EmberUIController emberUI, List<TrophySystem.Trophy> newTrophies,
+                                   Dictionary<string, float> initialTrophyCompletion)
+    {
+        DestroyPayoff();
+
+        PayoffContext prefab = payoffType == ePayoffType.FAILED_RUN
+            ? (PayoffContext)Resources.Load<StoryModeFailPayoffContext>(FAIL_PAYOFF_PATH)
+            : Resources.Load<StoryModeSuccessPayoffContext>(SUCCESS_PAYOFF_PATH);
+
+        if (prefab == null)
+        {
+            Debug.LogError("PayoffController: no payoff prefab for " + payoffType);
+            return;
+        }
+
+        s_Payoff = UnityEngine.Object.Instantiate(prefab);
+        // The payoff goes on through the views it opens.
+        UnityEngine.Object.DontDestroyOnLoad(s_Payoff.gameObject);
+
+        s_PayoffType = payoffType;
+        s_IsRewardRevealed = false;
+
+        s_Payoff.Initialize(rideDefinition, lastBiomeEncountered, startEmberAmount, embersCollected, emberUI, newTrophies,
+                            initialTrophyCompletion, rideDefinition.IsFTUX);
+        s_Payoff.OnPayoffComplete = RaisePayoffComplete;
+        s_Payoff.StartPayoff();
+    }
+
+    /// <summary>
+    /// Hands control back to the current payoff state.
+    /// </summary>
+    public static void ResumePayoff()
+    {
+        if (IsInPayoff)
+        {
+            s_Payoff.ResumePayoff();
+        }
+    }
+
+    /// <summary>
+    /// Gives the embers collected once more (the double embers reward).
+    /// </summary>
+    public static void DoubleEmbers()
+    {
+        if (IsInPayoff)
+        {
+            s_Payoff.DoubleEmbers();
+        }
+    }
+
+    public static void DestroyPayoff()
+    {
+        if (s_Payoff != null)
+        {
+            UnityEngine.Object.Destroy(s_Payoff.gameObject);
+        }
+
+        s_Payoff = null;
+    }
+
+    private static void RaisePayoffComplete()
+    {
+        if (OnPayoffComplete != null)
+        {
+            OnPayoffComplete();
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using UnityEngine;
+using TelraTia.AgeGates;
+
+/// <summary>
+/// The rating popup: "rate" asks a grown-up through the age gate and then opens the store page;
+/// "later" closes it.
+/// </summary>
+public class RateThisAppView : View
+{
+    private const string TITLE_KEY = "RATE_THIS_APP_TITLE";
+    private const string MESSAGE_KEY = "RATE_THIS_APP_MSG";
+
+    [SerializeField] private TextMesh m_TitleText;
+    [SerializeField] private TextMesh m_MessageText;
+    [SerializeField] private UIButton m_RateButton;
+    [SerializeField] private UIButton m_LaterButton;
+
+    public override void OnViewLoaded(Dictionary<string, object> parameters)
+    {
+        m_TitleText.text = LocalizationManager.Instance.GetLocalizedString(TITLE_KEY);
+        m_MessageText.text = LocalizationManager.Instance.GetLocalizedString(MESSAGE_KEY);
+        m_RateButton.ButtonFiredResponse += OnRateButtonFired;
+        m_LaterButton.ButtonFiredResponse += OnLaterButtonFired;
+        base.OnViewLoaded(parameters);
+    }
+
+    protected override void OnViewClosed()
+    {
+        m_RateButton.ButtonFiredResponse -= OnRateButtonFired;
+        m_LaterButton.ButtonFiredResponse -= OnLaterButtonFired;
+        base.OnViewClosed();
+    }
+
+    private void OnRateButtonFired()
+    {
+        AgeGateBuilder ageGate = new AgeGateBuilder();
+        ageGate.ShowLeavingAgeGate = true;
+        ageGate.Succeeded += OnRateAgeGateSucceeded;
+        ageGate.ShowAgeGate();
+    }
+
+    private void OnRateAgeGateSucceeded()
+    {
+        SingletonComponent<RateThisAppManager>.Instance.HandleRateItPressed();
+        FlowManager.Instance.TriggerAction(FlowManager.CLOSE_ACTION);
+    }
+
+    private void OnLaterButtonFired()
+    {
+        FlowManager.Instance.TriggerAction(FlowManager.CLOSE_ACTION);
+    }
+}

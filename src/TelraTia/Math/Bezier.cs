@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace TelraTia.Math
+{
+    /// <summary>
+    /// Bezier curve evaluation.
+    /// </summary>
+    public static class Bezier
+    {
+        /// <summary>
+        /// Point at t (0..1) of the cubic curve from p0 to p3 with handles p1 and p2.
+        /// </summary>
+        public static Vector3 Cubic(float t, Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3)
+        {
+            float u = 1f - t;
+            return (u * u * u) * p0 + (3f * u * u * t) * p1 + (3f * u * t * t) * p2 + (t * t * t) * p3;
+        }
+    }
+}

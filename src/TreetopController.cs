@@ -1,0 +1,181 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The living treetop: its animated parts, one branch per character (shown once the character has
+/// earned a flower), the birds and the branch complete effects.
+/// </summary>
+public class TreetopController : MonoBehaviour
+{
+    [Serializable]
+    private class sBranch
+    {
+        [TypeSafeEnum(typeof(eCharacterId))]
+        public string m_CharacterId;
+        public GameObject m_Branch;
+        public ParticleSystem m_RevealParticles;
+
+        public eCharacterId CharacterId { get { return (eCharacterId)m_CharacterId; } }
+    }
+
+    [Header("Animation")]
+    [SerializeField]
+    private List<Animator> m_Animators = new List<Animator>();
+    [SerializeField]
+    private List<ParticleSystem> m_AmbientParticles = new List<ParticleSystem>();
+
+    [Header("Branches")]
+    [SerializeField]
+    private List<sBranch> m_Branches = new List<sBranch>();
+    [SerializeField]
+    private BranchCompleteVFXController m_BranchCompleteVFX;
+
+    [Header("Birds")]
+    [SerializeField]
+    private ParticleSystem m_BirdParticle;
+
+    [Header("Fairy")]
+    [SerializeField]
+    private Transform m_FairyPayoffAnchor;
+
+    private int m_ProgressionState;
+    private bool m_IsPaused;
+
+    public int ProgressionState
+    {
+        get { return m_ProgressionState; }
+    }
+
+    public bool IsPaused
+    {
+        get { return m_IsPaused; }
+    }
+
+    public void Initialize(int progressionState, bool isPaused)
+    {
+        m_ProgressionState = progressionState;
+
+        foreach (sBranch branch in m_Branches)
+        {
+            if (branch.m_Branch != null)
+            {
+                branch.m_Branch.SetActive(HasBranch(branch.CharacterId));
+            }
+        }
+
+        Pause(isPaused);
+    }
+
+    /// <summary>
+    /// Stops or restarts the treetop's animation and particles.
+    /// </summary>
+    public void Pause(bool isPaused)
+    {
+        m_IsPaused = isPaused;
+        SetAnimationSpeed(isPaused ? 0f : 1f);
+
+        foreach (ParticleSystem particles in m_AmbientParticles)
+        {
+            if (particles == null)
+            {
+                continue;
+            }
+
+            if (isPaused)
+            {
+                particles.Pause();
+            }
+            else
+            {
+                particles.Play();
+            }
+        }
+
+        if (isPaused && m_BranchCompleteVFX != null)
+        {
+            m_BranchCompleteVFX.PauseParticles();
+        }
+    }
+
+    /// <summary>
+    /// Slows the animation down to a stop over the given time, then pauses and calls onPaused.
+    /// </summary>
+    public IEnumerator GradualPause(float time, Action onPaused)
+    {
+        for (float t = 0f; t < time; t += Time.deltaTime)
+        {
+            SetAnimationSpeed(1f - t / time);
+            yield return null;
+        }
+
+        Pause(true);
+
+        if (onPaused != null)
+        {
+            onPaused();
+        }
+    }
+
+    public Vector3 GetFairyPayoffPosition()
+    {
+        return m_FairyPayoffAnchor != null ? m_FairyPayoffAnchor.position : transform.position;
+    }
+
+    public void PlayBirdParticle()
+    {
+        if (m_BirdParticle != null)
+        {
+            m_BirdParticle.Play();
+        }
+    }
+
+    /// <summary>
+    /// Shows the branches of the characters that have earned a flower; new ones are revealed.
+    /// </summary>
+    public void ShowBranches()
+    {
+        foreach (sBranch branch in m_Branches)
+        {
+            if (branch.m_Branch == null || branch.m_Branch.activeSelf || !HasBranch(branch.CharacterId))
+            {
+                continue;
+            }
+
+            branch.m_Branch.SetActive(true);
+
+            if (branch.m_RevealParticles != null)
+            {
+                branch.m_RevealParticles.Play();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Plays the branch complete effects of the character of the payoff.
+    /// </summary>
+    public void StartBranchCompletePayoff()
+    {
+        if (m_BranchCompleteVFX != null && PayoffController.PayoffCharacter != null)
+        {
+            m_BranchCompleteVFX.StartPayoff(PayoffController.PayoffCharacter);
+        }
+    }
+
+    private static bool HasBranch(eCharacterId characterId)
+    {
+        return characterId != null && AchievementManager.Instance.FindLastCompletedAchievement(characterId) != null;
+    }
+
+    private void SetAnimationSpeed(float speed)
+    {
+        foreach (Animator animator in m_Animators)
+        {
+            if (animator != null)
+            {
+                animator.speed = speed;
+            }
+        }
+    }
+}

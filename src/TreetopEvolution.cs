@@ -1,0 +1,92 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The treetop's look follows the progression state (from bleak to sunny as rewards are earned).
+/// A state reached since the treetop was last shown is played as an evolution.
+/// </summary>
+public class TreetopEvolution : MonoBehaviour
+{
+    private const string SAVE_KEY_SHOWN_PROGRESSION_STATE = "TreetopShownProgressionState";
+
+    /// <summary>
+    /// One look per progression state, in order.
+    /// </summary>
+    [SerializeField]
+    private List<GameObject> m_StateLooks = new List<GameObject>();
+
+    [SerializeField]
+    private ParticleSystem m_EvolutionParticles;
+
+    [SerializeField]
+    private float m_EvolutionTime = 2f;
+
+    private int m_ProgressionState;
+    private int m_ReachedProgressionState;
+
+    /// <summary>
+    /// The state the treetop shows.
+    /// </summary>
+    public int ProgressionState
+    {
+        get { return m_ProgressionState; }
+    }
+
+    public bool HasEvolution
+    {
+        get { return m_ReachedProgressionState > m_ProgressionState; }
+    }
+
+    public void Initialize()
+    {
+        m_ReachedProgressionState = AchievementManager.Instance.GetProgressionState();
+        // A state lower than the one shown (after a reset) is shown at once.
+        m_ProgressionState = Mathf.Min(SaveManager.Instance.Load(SAVE_KEY_SHOWN_PROGRESSION_STATE, 0), m_ReachedProgressionState);
+        SaveManager.Instance.Save(SAVE_KEY_SHOWN_PROGRESSION_STATE, m_ProgressionState);
+
+        ShowState(m_ProgressionState);
+    }
+
+    /// <summary>
+    /// Plays the change to the state reached, then calls onDone.
+    /// </summary>
+    public void StartEvolution(Action onDone)
+    {
+        StartCoroutine(Evolve(onDone));
+    }
+
+    private IEnumerator Evolve(Action onDone)
+    {
+        if (m_EvolutionParticles != null)
+        {
+            m_EvolutionParticles.Play();
+        }
+
+        yield return new WaitForSeconds(m_EvolutionTime * 0.5f);
+
+        m_ProgressionState = m_ReachedProgressionState;
+        SaveManager.Instance.Save(SAVE_KEY_SHOWN_PROGRESSION_STATE, m_ProgressionState);
+        ShowState(m_ProgressionState);
+
+        yield return new WaitForSeconds(m_EvolutionTime * 0.5f);
+
+        if (onDone != null)
+        {
+            onDone();
+        }
+    }
+
+    private void ShowState(int progressionState)
+    {
+        for (int i = 0; i < m_StateLooks.Count; i++)
+        {
+            if (m_StateLooks[i] != null)
+            {
+                // States past the last look keep the last one.
+                m_StateLooks[i].SetActive(i == Mathf.Min(progressionState, m_StateLooks.Count - 1));
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the platform store app (Google Play / App Store) that shows the game's page: opening a page only records the app id.
+using System.Collections.Generic;
+
+public static class StorePage
+{
+    private static readonly List<string> s_Opened = new List<string>();
+
+    /// <summary>
+    /// The app ids whose store page was opened, oldest first.
+    /// </summary>
+    public static IList<string> Opened
+    {
+        get { return s_Opened.AsReadOnly(); }
+    }
+
+    public static void Open(string appId)
+    {
+        s_Opened.Add(appId);
+    }
+
+    public static void Reset()
+    {
+        s_Opened.Clear();
+    }
+}
