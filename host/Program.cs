@@ -65,11 +65,16 @@ public static class Program
             case "swipe":
                 output.WriteLine(Touches.Swipe(words[1]));
                 return true;
+            case "back":
+                Keys.Press(KeyCode.Escape);
+                Player.Frame(FRAME);
+                output.WriteLine("pressed back");
+                return true;
             case "drag":
                 output.WriteLine(Touches.Drag(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[3], System.Globalization.CultureInfo.InvariantCulture)));
                 return true;
             default:
-                output.WriteLine("unknown command: " + line + " (show, tap NAME, swipe up|down|left|right, drag NAME X Y, wait SECONDS, quit)");
+                output.WriteLine("unknown command: " + line + " (show, tap NAME, swipe up|down|left|right, drag NAME X Y, back, wait SECONDS, quit)");
                 return true;
         }
     }

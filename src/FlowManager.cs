@@ -73,6 +73,15 @@ public class FlowManager : MonoBehaviour
         m_Definitions = JsonSerializer.Deserialize<Dictionary<string, ViewDefinition>>(definition.text);
     }
 
+    private void Update()
+    {
+        // The device's back button.
+        if (Input.GetKeyDown(KeyCode.Escape) && OnBackButtonPressed != null)
+        {
+            OnBackButtonPressed();
+        }
+    }
+
     private void OnDestroy()
     {
         if (s_Instance == this)

@@ -1,4 +1,5 @@
-// Stand-in for Unity's touch input (the engine is not rebuilt): one finger, played by UnityEngine.StandIn.Touchscreen.
+// Stand-in for Unity's touch and key input (the engine is not rebuilt): one finger, played by
+// UnityEngine.StandIn.Touchscreen, and the device's back button (Escape), pressed by UnityEngine.StandIn.Keys.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,8 +21,18 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
+    public enum KeyCode
+    {
+        Escape = 27
+    }
+
     public static class Input
     {
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return StandIn.Keys.IsDown(key);
+        }
+
         public static int touchCount
         {
             get { return StandIn.Touchscreen.Current().Length; }
@@ -41,6 +52,24 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
+    // The device keys the host presses: a press is down during the next frame only.
+    public static class Keys
+    {
+        private static KeyCode? s_Pressed;
+        private static int s_Frame = -1;
+
+        public static void Press(KeyCode key)
+        {
+            s_Pressed = key;
+            s_Frame = Time.frameCount + 1;
+        }
+
+        internal static bool IsDown(KeyCode key)
+        {
+            return s_Pressed == key && Time.frameCount == s_Frame;
+        }
+    }
+
     // The finger the host plays: each Begin/Move/End is what the touch reports on the next frame
     // of its own (one change a frame); between changes a held finger reports Stationary.
     public static class Touchscreen
