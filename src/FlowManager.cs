@@ -8,8 +8,10 @@ using UnityEngine.SceneManagement;
 /// Opens and closes the views. The flow definition (Resources/Flow/FlowDefinition) names, for each
 /// view key, the components of the view's scene and the view that each of its actions opens;
 /// actions under "*" hold for every view. Popups open above the current view, which loses focus;
-/// any other view replaces all open views. CLOSE closes the top view and hands its parameters to
-/// the view beneath, which gains focus.
+/// any other view replaces all open views. CLOSE, or an action that the definition sends to CLOSE,
+/// closes the top view and hands its parameters to the view beneath, which gains focus. A change of full screen goes through the loading screen
+/// (the definition's LOADING_SCREEN): the old views go once it covers the screen, and it uncovers
+/// the new view once that is open.
 /// </summary>
 public class FlowManager : MonoBehaviour
 {
@@ -18,6 +20,7 @@ public class FlowManager : MonoBehaviour
     public const string CLOSE_ACTION = "CLOSE";
     private const string FLOW_DEFINITION_PATH = "Flow/FlowDefinition";
     private const string ANY_VIEW = "*";
+    private const string LOADING_SCREEN_KEY = "LOADING_SCREEN";
     private const string VIEW_PREFAB_PATH = "Views/{0}/{1}";
 
     private class ViewDefinition
@@ -33,6 +36,8 @@ public class FlowManager : MonoBehaviour
     private readonly List<View> m_Views = new List<View>();
     private OnViewDisplayed m_OnDisplayed;
     private Dictionary<string, object> m_CloseParameters;
+    private LoadingScreen m_LoadingScreen;
+    private bool m_IsLoadingScreenShown;
 
     /// <summary>
     /// Called when the back button is pressed; views assign their own handler.
@@ -71,6 +76,16 @@ public class FlowManager : MonoBehaviour
         s_Instance = this;
         TextAsset definition = Resources.Load<TextAsset>(FLOW_DEFINITION_PATH);
         m_Definitions = JsonSerializer.Deserialize<Dictionary<string, ViewDefinition>>(definition.text);
+
+        ViewDefinition loadingScreen;
+
+        if (m_Definitions.TryGetValue(LOADING_SCREEN_KEY, out loadingScreen))
+        {
+            Type type = FindTypes(loadingScreen.Components)[0];
+            m_LoadingScreen = (LoadingScreen)Instantiate(Resources.Load(string.Format(VIEW_PREFAB_PATH, LOADING_SCREEN_KEY, type.Name), type));
+            m_LoadingScreen.name = LOADING_SCREEN_KEY;
+            m_LoadingScreen.gameObject.SetActive(false);
+        }
     }
 
     private void Update()
@@ -96,7 +111,7 @@ public class FlowManager : MonoBehaviour
         View current = CurrentView;
         string currentKey = current != null ? current.Key : ANY_VIEW;
 
-        if (actionKey == CLOSE_ACTION)
+        if (actionKey == CLOSE_ACTION || FindTarget(currentKey, actionKey) == CLOSE_ACTION)
         {
             if (current != null)
             {
@@ -130,19 +145,34 @@ public class FlowManager : MonoBehaviour
         if (target.Popup && current != null)
         {
             current.LoseFocus(parameters);
+            OpenView(targetKey, components, parameters);
+        }
+        else if (m_LoadingScreen != null && current != null)
+        {
+            m_IsLoadingScreenShown = true;
+            m_LoadingScreen.Show(parameters, delegate { ReplaceViews(targetKey, components, parameters); });
         }
         else
         {
-            foreach (View view in m_Views)
-            {
-                Destroy(view.gameObject);
-            }
+            ReplaceViews(targetKey, components, parameters);
+        }
+    }
 
-            m_Views.Clear();
+    private void ReplaceViews(string key, List<Type> components, Dictionary<string, object> parameters)
+    {
+        foreach (View view in m_Views)
+        {
+            Destroy(view.gameObject);
         }
 
-        View opened = LoadView(targetKey, components);
-        opened.Key = targetKey;
+        m_Views.Clear();
+        OpenView(key, components, parameters);
+    }
+
+    private void OpenView(string key, List<Type> components, Dictionary<string, object> parameters)
+    {
+        View opened = LoadView(key, components);
+        opened.Key = key;
         m_Views.Add(opened);
         opened.OnViewLoaded(parameters);
     }
@@ -157,7 +187,16 @@ public class FlowManager : MonoBehaviour
             return;
         }
 
-        IsBusy = false;
+        if (m_IsLoadingScreenShown)
+        {
+            m_IsLoadingScreenShown = false;
+            m_LoadingScreen.Hide(delegate { IsBusy = false; });
+        }
+        else
+        {
+            IsBusy = false;
+        }
+
         OnViewDisplayed onDisplayed = m_OnDisplayed;
         m_OnDisplayed = null;
 

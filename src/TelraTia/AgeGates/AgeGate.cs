@@ -5,8 +5,8 @@ using UnityEngine;
 namespace TelraTia.AgeGates
 {
     /// <summary>
-    /// The age gate popup: asks a question with three answers. The right answer closes it as
-    /// SUCCESS, a wrong one as FAILED, the close button as CANCELLED; the result goes to the view
+    /// The age gate popup: asks a question with three answers. The right answer closes it with the
+    /// SUCCESS action, a wrong one (FAILED) and the close button (CANCELLED) with CLOSE; the result goes to the view
     /// beneath (AgeGateView.RESULT_KEY) and, once the gate has closed, to the opener's callback.
     /// </summary>
     public class AgeGate : View
@@ -163,7 +163,7 @@ namespace TelraTia.AgeGates
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add(AgeGateView.RESULT_KEY, result);
-            FlowManager.Instance.TriggerAction(FlowManager.CLOSE_ACTION, parameters);
+            FlowManager.Instance.TriggerAction(result == AgeGateView.eAgeGateResult.SUCCESS ? AgeGateView.SUCCESS_ACTION_KEY : AgeGateView.CLOSE_ACTION_KEY, parameters);
         }
 
         private static string Localize(string key)

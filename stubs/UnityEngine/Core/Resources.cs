@@ -46,7 +46,11 @@ namespace UnityEngine
 
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                GameObject prefab = (GameObject)Cached("prefab|" + normalized, () => Placeholders.CreatePrefab(LastSegment(normalized)));
+                GameObject prefab = (GameObject)Cached("prefab|" + normalized, () =>
+                {
+                    string prefabFile = FindFile(normalized, true);
+                    return prefabFile != null ? Prefabs.Read(prefabFile, LastSegment(normalized)) : Placeholders.CreatePrefab(LastSegment(normalized));
+                });
 
                 if (type == typeof(GameObject))
                 {
@@ -127,8 +131,8 @@ namespace UnityEngine
             return slash < 0 ? path : path.Substring(slash + 1);
         }
 
-        // <ResourcesPath>/<path>.<any extension>, ignoring Unity .meta files; case-insensitive like Unity.
-        private static string FindFile(string path)
+        // <ResourcesPath>/<path>.<any extension>, ignoring Unity .meta files, or <path>.prefab for a prefab; case-insensitive like Unity.
+        private static string FindFile(string path, bool prefab = false)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -152,7 +156,7 @@ namespace UnityEngine
 
             foreach (string file in Directory.GetFiles(directory))
             {
-                if (!file.EndsWith(".meta", StringComparison.OrdinalIgnoreCase))
+                if (!file.EndsWith(".meta", StringComparison.OrdinalIgnoreCase) && file.EndsWith(Prefabs.Extension, StringComparison.OrdinalIgnoreCase) == prefab)
                 {
                     files.Add(file);
                 }

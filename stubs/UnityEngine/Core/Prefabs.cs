@@ -1,0 +1,213 @@
+// Stand-in for Unity's prefab assets (the engine is not rebuilt): a prefab stored under Resources as
+// <Name>.prefab is read here in a plain JSON form, then whatever it leaves null is filled with
+// placeholders, as for any other prefab (see Placeholders).
+//   object:    { "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
+//   value:     a number, string, bool or enum name; an object (a child named after the field, whose
+//              component of the field's type is set); "@Child/Path" (that object under the root,
+//              or its component of the field's type; in a list field, not an array); an array of
+//              values for a list or array field.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text.Json;
+
+namespace UnityEngine.StandIn
+{
+    internal static class Prefabs
+    {
+        internal const string Extension = ".prefab";
+
+        private struct Reference
+        {
+            public object Target;
+            public FieldInfo Field;
+            public string Path;
+            public IList List;
+            public int Index;
+        }
+
+        internal static GameObject Read(string file, string name)
+        {
+            bool previous = Player.s_AssetMode;
+            Player.s_AssetMode = true;
+
+            try
+            {
+                using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
+                {
+                    List<Reference> references = new List<Reference>();
+                    List<GameObject> built = new List<GameObject>();
+                    GameObject root = Build(name, document.RootElement, null, references, built);
+
+                    foreach (Reference reference in references)
+                    {
+                        Transform found = reference.Path.Length == 0 ? root.transform : root.transform.Find(reference.Path);
+                        Type type = reference.List != null ? ElementType(reference.Field.FieldType) : reference.Field.FieldType;
+                        object value = found == null ? null : type == typeof(GameObject) ? (object)found.gameObject : found.GetComponent(type);
+
+                        if (value == null)
+                        {
+                            throw new InvalidDataException(file + ": no " + type.Name + " at @" + reference.Path);
+                        }
+
+                        if (reference.List != null)
+                        {
+                            reference.List[reference.Index] = value;
+                        }
+                        else
+                        {
+                            reference.Field.SetValue(reference.Target, value);
+                        }
+                    }
+
+                    foreach (GameObject go in built)
+                    {
+                        Placeholders.FillComponents(go, 0);
+                    }
+
+                    return root;
+                }
+            }
+            finally
+            {
+                Player.s_AssetMode = previous;
+            }
+        }
+
+        private static GameObject Build(string name, JsonElement description, Transform parent, List<Reference> references, List<GameObject> built)
+        {
+            GameObject go = new GameObject(name);
+            built.Add(go);
+
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+
+            JsonElement children;
+
+            if (description.TryGetProperty("Children", out children))
+            {
+                foreach (JsonProperty child in children.EnumerateObject())
+                {
+                    Build(child.Name, child.Value, go.transform, references, built);
+                }
+            }
+
+            JsonElement components;
+
+            if (description.TryGetProperty("Components", out components))
+            {
+                foreach (JsonProperty entry in components.EnumerateObject())
+                {
+                    Type type = FindType(entry.Name);
+                    Component component = go.GetComponent(type) ?? go.AddComponent(type);
+
+                    foreach (JsonProperty value in entry.Value.EnumerateObject())
+                    {
+                        FieldInfo field = FindField(type, value.Name);
+                        object converted = Convert(value.Value, field.FieldType, value.Name, go.transform, references, built, component, field, null, 0);
+
+                        if (converted != null)
+                        {
+                            field.SetValue(component, converted);
+                        }
+                    }
+                }
+            }
+
+            return go;
+        }
+
+        private static object Convert(JsonElement value, Type type, string name, Transform owner, List<Reference> references, List<GameObject> built, object target, FieldInfo field, IList list, int index)
+        {
+            if (value.ValueKind == JsonValueKind.String && value.GetString().StartsWith("@"))
+            {
+                references.Add(new Reference { Target = target, Field = field, Path = value.GetString().Substring(1), List = list, Index = index });
+                return null;
+            }
+
+            if (value.ValueKind == JsonValueKind.Array)
+            {
+                Type elementType = ElementType(type);
+                IList items = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+                int i = 0;
+
+                foreach (JsonElement element in value.EnumerateArray())
+                {
+                    items.Add(null);
+                    items[i] = Convert(element, elementType, name + i, owner, references, built, target, field, items, i);
+                    i++;
+                }
+
+                if (type.IsArray)
+                {
+                    Array array = Array.CreateInstance(elementType, items.Count);
+                    items.CopyTo(array, 0);
+                    return array;
+                }
+
+                return items;
+            }
+
+            if (value.ValueKind == JsonValueKind.Object)
+            {
+                GameObject child = Build(name, value, owner, references, built);
+                return type == typeof(GameObject) ? (object)child : child.GetComponent(type) ?? child.AddComponent(type);
+            }
+
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, value.GetString());
+            }
+
+            if (value.ValueKind == JsonValueKind.True || value.ValueKind == JsonValueKind.False)
+            {
+                return value.GetBoolean();
+            }
+
+            if (value.ValueKind == JsonValueKind.Number)
+            {
+                return System.Convert.ChangeType(value.GetDouble(), type, CultureInfo.InvariantCulture);
+            }
+
+            return value.GetString();
+        }
+
+        private static Type ElementType(Type type)
+        {
+            return type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+        }
+
+        private static FieldInfo FindField(Type type, string name)
+        {
+            foreach (FieldInfo field in SerializedFields.Of(type))
+            {
+                if (field.Name == name)
+                {
+                    return field;
+                }
+            }
+
+            throw new InvalidDataException(type.Name + " has no serialized field " + name);
+        }
+
+        private static Type FindType(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type type = assembly.GetType(name);
+
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+
+            throw new InvalidDataException("no component type " + name);
+        }
+    }
+}
