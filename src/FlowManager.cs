@@ -22,6 +22,7 @@ public class FlowManager : MonoBehaviour
     private const string ANY_VIEW = "*";
     private const string LOADING_SCREEN_KEY = "LOADING_SCREEN";
     private const string VIEW_PREFAB_PATH = "Views/{0}/{1}";
+    private const float POPUP_DEPTH = 10f;
 
     private class ViewDefinition
     {
@@ -173,6 +174,8 @@ public class FlowManager : MonoBehaviour
     {
         View opened = LoadView(key, components);
         opened.Key = key;
+        // A popup's scene lies in front of the views beneath it, so it is the first to take touches.
+        opened.transform.position = Vector3.back * POPUP_DEPTH * m_Views.Count;
         m_Views.Add(opened);
         opened.OnViewLoaded(parameters);
     }

@@ -10,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// A fresh app session as the host starts it: a new save folder (or the given one), statics of
-/// the last session cleared, the first scene loaded. Logged messages are collected.
+/// the last session (singletons, the benchmark flag) cleared, the first scene loaded. Logged messages are collected.
 /// </summary>
 public sealed class GameSession : IDisposable
 {
@@ -23,8 +23,26 @@ public sealed class GameSession : IDisposable
         Directory.CreateDirectory(DataPath);
         Player.DataPath = DataPath;
         typeof(Benchmark).GetField("m_IsDone", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        ClearSingletons();
         Application.logMessageReceived += OnLog;
         Program.Start();
+    }
+
+    /// <summary>
+    /// A new process has none of the last session's singletons.
+    /// </summary>
+    private static void ClearSingletons()
+    {
+        foreach (Type type in typeof(AppStart).Assembly.GetTypes())
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (field.FieldType == type && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+        }
     }
 
     public FlowManager Flow
@@ -40,6 +58,47 @@ public sealed class GameSession : IDisposable
     public void Wait(float seconds)
     {
         Player.Run(seconds, Program.FRAME);
+    }
+
+    /// <summary>
+    /// A touch on the named object, as the host plays it.
+    /// </summary>
+    public void Tap(string objectName)
+    {
+        Assert.StartsWith("tapped", Touches.Tap(objectName));
+    }
+
+    /// <summary>
+    /// What the host's show command prints: the open views and the texts on screen.
+    /// </summary>
+    public string Screen()
+    {
+        StringWriter output = new StringWriter();
+        Program.Show(output);
+        return output.ToString();
+    }
+
+    /// <summary>
+    /// Answers the open math age gate rightly or wrongly.
+    /// </summary>
+    public void AnswerAgeGate(bool rightly)
+    {
+        string[] factors = FindText("m_QuestionText").Split(' ');
+        string product = (int.Parse(factors[2]) * int.Parse(factors[4].TrimEnd('?'))).ToString();
+
+        foreach (string button in new[] { "A", "B", "C" })
+        {
+            if ((FindText("m_AnswerText" + button) == product) == rightly)
+            {
+                Tap("m_AnswerButton" + button);
+                return;
+            }
+        }
+    }
+
+    private static string FindText(string objectName)
+    {
+        return GameObject.Find(objectName).GetComponent<TextMesh>().text;
     }
 
     private void OnLog(string text, string stack, LogType type)

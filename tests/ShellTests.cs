@@ -1,0 +1,117 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using TelraTia.JsonUtilities;
+using UnityEngine;
+using Xunit;
+
+public class ShellTests
+{
+    [Fact]
+    public void J03_LoadingScreenCoversTheChangeOfScreen()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Wait(1.2f);
+            View intro = game.Flow.CurrentView;
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
+            parameters.Add(JalriZaLoadingScreen.LOADING_SCREEN_TYPE_KEY, "FADE_TO_WHITE");
+
+            game.Flow.TriggerAction("START", parameters);
+            game.Wait(0.5f);
+            Assert.Same(intro, game.Flow.CurrentView);
+            Assert.True(game.Flow.IsBusy);
+
+            game.Wait(0.7f);
+            Assert.IsType<Benchmark>(game.Flow.CurrentView);
+            Assert.True(game.Flow.IsBusy);
+
+            game.Wait(1.2f);
+            Assert.Equal("SPLASH", game.CurrentViewKey);
+        }
+    }
+
+    [Fact]
+    public void J04_MessageBoxShowsItsTextAndClosesOnConfirm()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Wait(1.2f);
+            View beneath = game.Flow.CurrentView;
+            List<string> calls = new List<string>();
+
+            GenericFunctions.ShowMessageBox("Free some space", null, null, "Storage", () => calls.Add("confirm"), () => calls.Add("close"));
+            game.Wait(0.1f);
+            Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);
+            Assert.Contains("m_MessageText: Free some space", game.Screen());
+            Assert.Contains("m_ConfirmButtonText: OK", game.Screen());
+            Assert.Equal(View.eStateId.FOCUS_LOST, beneath.State);
+
+            game.Tap("m_ConfirmButton");
+            game.Wait(0.1f);
+
+            Assert.Same(beneath, game.Flow.CurrentView);
+            Assert.Equal(new[] { "close", "confirm" }, calls.OrderBy(call => call));
+        }
+    }
+
+    [Fact]
+    public void J07_RatingPromptOpensTheStorePageBehindTheAgeGate()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Wait(1.2f);
+            StorePage.Reset();
+
+            Assert.False(RateThisAppManager.Instance.TriggerPopup());
+            Assert.False(RateThisAppManager.Instance.TriggerPopup());
+            Assert.True(RateThisAppManager.Instance.TriggerPopup());
+            game.Wait(0.1f);
+            Assert.Equal("RATE_THIS_APP", game.CurrentViewKey);
+
+            game.Tap("m_RateButton");
+            game.Wait(0.1f);
+            Assert.Equal("AGE_GATE_POPUP", game.CurrentViewKey);
+            game.AnswerAgeGate(true);
+            game.Wait(0.2f);
+
+            Assert.Equal(new[] { GameConstants.APPSTORE_APP_ID }, StorePage.Opened);
+            Assert.True(RateThisAppManager.Instance.IsAppRated);
+            Assert.Equal("INTRO", game.CurrentViewKey);
+            Assert.False(RateThisAppManager.Instance.TriggerPopup());
+        }
+    }
+
+    [Fact]
+    public void J09_ConfigurationAndServerFilesServeTheLocalData()
+    {
+        using (GameSession game = new GameSession())
+        {
+            ArrayList order = GenericFunctions.GetConfigurationArrayList("CharacterCarouselOrder");
+
+            Assert.Equal("LILY", order[0]);
+            Assert.Equal(10, order.Count);
+            Assert.NotEmpty(SegmentManager.Instance.Segments);
+            Assert.Equal(SegmentManager.Instance.Segments.Count, SegmentManager.Instance.Segments.Select(segment => segment.SegmentId).Distinct().Count());
+        }
+    }
+
+    [Fact]
+    public void J10_ProgressSurvivesARestart()
+    {
+        string dataPath;
+        using (GameSession first = new GameSession())
+        {
+            EmberManager.Instance.GiveEmbers("Test", 25f);
+            SaveManager.Instance.HasViewedStable = true;
+            first.Wait(0.1f);
+            dataPath = first.DataPath;
+        }
+
+        using (GameSession second = new GameSession(dataPath))
+        {
+            Assert.Equal(25, EmberManager.Instance.CurrentEmbers);
+            Assert.True(SaveManager.Instance.HasViewedStable);
+        }
+    }
+}
