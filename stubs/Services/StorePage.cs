@@ -1,4 +1,4 @@
-// Stand-in for the platform store app (Google Play / App Store) that shows the game's page: opening a page only records the app id.
+// Stand-in for the platform store app (Google Play / App Store) that shows the game's page: opening a page only records the app id and logs it.
 using System.Collections.Generic;
 
 public static class StorePage
@@ -16,6 +16,7 @@ public static class StorePage
     public static void Open(string appId)
     {
         s_Opened.Add(appId);
+        UnityEngine.Debug.Log("Store page: " + appId);
     }
 
     public static void Reset()
