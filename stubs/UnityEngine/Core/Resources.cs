@@ -26,6 +26,12 @@ namespace UnityEngine
             string normalized = (path ?? "").Replace('\\', '/').Trim('/');
             Type type = systemTypeInstance ?? typeof(Object);
 
+            // A path ending in '/' names a folder, which is no asset.
+            if (path != null && (path.EndsWith("/") || path.EndsWith("\\")))
+            {
+                return null;
+            }
+
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
                 string file = FindFile(normalized);
