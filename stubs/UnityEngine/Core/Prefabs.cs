@@ -2,7 +2,7 @@
 // <Name>.prefab is read here in a plain JSON form, then whatever it leaves null is filled with
 // placeholders, as for any other prefab (see Placeholders).
 //   object:    { "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
-//   value:     a number, string, bool or enum name; an object (a child named after the field, whose
+//   value:     null (left empty in the scene: no placeholder either); a number, string, bool or enum name; an object (a child named after the field, whose
 //              component of the field's type is set); "@Child/Path" (that object under the root,
 //              or its component of the field's type; in a list field, not an array); an array of
 //              values for a list or array field.
@@ -40,7 +40,8 @@ namespace UnityEngine.StandIn
                 {
                     List<Reference> references = new List<Reference>();
                     List<GameObject> built = new List<GameObject>();
-                    GameObject root = Build(name, document.RootElement, null, references, built);
+                    List<Reference> empty = new List<Reference>();
+                    GameObject root = Build(name, document.RootElement, null, references, built, empty);
 
                     foreach (Reference reference in references)
                     {
@@ -68,6 +69,17 @@ namespace UnityEngine.StandIn
                         Placeholders.FillComponents(go, 0);
                     }
 
+                    foreach (Reference field in empty)
+                    {
+                        Object placeholder = field.Field.GetValue(field.Target) as Object;
+                        field.Field.SetValue(field.Target, null);
+
+                        if (placeholder != null)
+                        {
+                            Object.DestroyImmediate(placeholder is Component ? ((Component)placeholder).gameObject : placeholder, true);
+                        }
+                    }
+
                     return root;
                 }
             }
@@ -77,7 +89,7 @@ namespace UnityEngine.StandIn
             }
         }
 
-        private static GameObject Build(string name, JsonElement description, Transform parent, List<Reference> references, List<GameObject> built)
+        private static GameObject Build(string name, JsonElement description, Transform parent, List<Reference> references, List<GameObject> built, List<Reference> empty)
         {
             GameObject go = new GameObject(name);
             built.Add(go);
@@ -93,7 +105,7 @@ namespace UnityEngine.StandIn
             {
                 foreach (JsonProperty child in children.EnumerateObject())
                 {
-                    Build(child.Name, child.Value, go.transform, references, built);
+                    Build(child.Name, child.Value, go.transform, references, built, empty);
                 }
             }
 
@@ -109,7 +121,14 @@ namespace UnityEngine.StandIn
                     foreach (JsonProperty value in entry.Value.EnumerateObject())
                     {
                         FieldInfo field = FindField(type, value.Name);
-                        object converted = Convert(value.Value, field.FieldType, value.Name, go.transform, references, built, component, field, null, 0);
+
+                        if (value.Value.ValueKind == JsonValueKind.Null)
+                        {
+                            empty.Add(new Reference { Target = component, Field = field });
+                            continue;
+                        }
+
+                        object converted = Convert(value.Value, field.FieldType, value.Name, go.transform, references, built, empty, component, field, null, 0);
 
                         if (converted != null)
                         {
@@ -122,7 +141,7 @@ namespace UnityEngine.StandIn
             return go;
         }
 
-        private static object Convert(JsonElement value, Type type, string name, Transform owner, List<Reference> references, List<GameObject> built, object target, FieldInfo field, IList list, int index)
+        private static object Convert(JsonElement value, Type type, string name, Transform owner, List<Reference> references, List<GameObject> built, List<Reference> empty, object target, FieldInfo field, IList list, int index)
         {
             if (value.ValueKind == JsonValueKind.String && value.GetString().StartsWith("@"))
             {
@@ -139,7 +158,7 @@ namespace UnityEngine.StandIn
                 foreach (JsonElement element in value.EnumerateArray())
                 {
                     items.Add(null);
-                    items[i] = Convert(element, elementType, name + i, owner, references, built, target, field, items, i);
+                    items[i] = Convert(element, elementType, name + i, owner, references, built, empty, target, field, items, i);
                     i++;
                 }
 
@@ -155,7 +174,7 @@ namespace UnityEngine.StandIn
 
             if (value.ValueKind == JsonValueKind.Object)
             {
-                GameObject child = Build(name, value, owner, references, built);
+                GameObject child = Build(name, value, owner, references, built, empty);
                 return type == typeof(GameObject) ? (object)child : child.GetComponent(type) ?? child.AddComponent(type);
             }
 
