@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the music, jingles, one-shot SFX and tagged looping SFX (start, loop and end clips) on its
-/// own audio sources, and keeps a log of every clip it starts.
+/// own audio sources, and keeps a log of every clip it starts (music and jingles also go to the
+/// debug log).
 /// </summary>
 public class AudioManager : MonoBehaviour
 {
@@ -562,5 +563,11 @@ public class AudioManager : MonoBehaviour
         }
 
         m_PlayLog.Add(kind + " " + clipName);
+
+        // Music and jingles are told to the log as well; SFX would drown it.
+        if (kind == "MUSIC" || kind == "JINGLE")
+        {
+            Debug.Log("Audio: " + kind + " " + clipName);
+        }
     }
 }

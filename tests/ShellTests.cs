@@ -1,7 +1,9 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TelraTia.JsonUtilities;
+using TelraTia.Voiceovers;
 using UnityEngine;
 using Xunit;
 
@@ -113,5 +115,56 @@ public class ShellTests
             Assert.Equal(25, EmberManager.Instance.CurrentEmbers);
             Assert.True(SaveManager.Instance.HasViewedStable);
         }
+    }
+
+    [Fact]
+    public void J08_LaunchInterstitialFindsNoAdAndTheTreetopStays()
+    {
+        using (GameSession game = ReturningPlayerAtTheTreetop(4f))
+        {
+            Assert.Contains("SHOW Launch", AdNetwork.Requests);
+            Assert.Equal("TREETOP", game.CurrentViewKey);
+        }
+    }
+
+    [Fact]
+    public void J11_GameLaunchReachesTheTelemetryLog()
+    {
+        using (GameSession game = ReturningPlayerAtTheTreetop(4f))
+        {
+            Assert.Contains("Log: Telemetry: SwrveMessage_GameLaunch", game.Log);
+        }
+    }
+
+    [Fact]
+    public void J12_TreetopFairyGuideSpeaksWhenItChangesItsIdle()
+    {
+        using (GameSession game = ReturningPlayerAtTheTreetop(26f))
+        {
+            Assert.Equal(new[] { "TREE_EXIT", "TREE_EXIT" }, VoiceoverManager.Instance.PlayLog);
+        }
+    }
+
+    [Fact]
+    public void J13_TreetopPlaysTheMenuMusicAndTheBleakAmbience()
+    {
+        using (GameSession game = ReturningPlayerAtTheTreetop(4f))
+        {
+            Assert.Equal("MUSIC m_MainMenuMusic", AudioManager.Instance.PlayLog[0]);
+            Assert.Contains("LOOP Bleak m_BleakStart", AudioManager.Instance.PlayLog);
+        }
+    }
+
+    /// <summary>
+    /// A returning player whose daily bonus is not ready, some seconds after the start.
+    /// </summary>
+    private static GameSession ReturningPlayerAtTheTreetop(float seconds)
+    {
+        GameSession game = new GameSession();
+        AdNetwork.Reset();
+        SaveManager.Instance.HasCompletedNewFtux = true;
+        SaveManager.Instance.NextDailyRewardTime = DateTime.Now.AddDays(1);
+        game.Wait(seconds);
+        return game;
     }
 }

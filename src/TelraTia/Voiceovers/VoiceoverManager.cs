@@ -246,6 +246,7 @@ namespace TelraTia.Voiceovers
             }
 
             m_PlayLog.Add(voiceoverName);
+            Debug.Log("Voiceover: " + voiceoverName);
         }
     }
 }
