@@ -1,7 +1,8 @@
 // Stand-in for Unity's prefab assets (the engine is not rebuilt): a prefab stored under Resources as
 // <Name>.prefab is read here in a plain JSON form, then whatever it leaves null is filled with
 // placeholders, as for any other prefab (see Placeholders).
-//   object:    { "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
+//   object:    { "Position": [x, y, z], "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
+//              (Position, the local position, is optional: where the scene places the object)
 //   value:     a number, string, bool or enum name; an object (a child named after the field, whose
 //              component of the field's type is set); "@Child/Path" (that object under the root,
 //              or its component of the field's type; in a list field, not an array); an array of
@@ -85,6 +86,13 @@ namespace UnityEngine.StandIn
             if (parent != null)
             {
                 go.transform.SetParent(parent, false);
+            }
+
+            JsonElement position;
+
+            if (description.TryGetProperty("Position", out position))
+            {
+                go.transform.localPosition = new Vector3(position[0].GetSingle(), position[1].GetSingle(), position[2].GetSingle());
             }
 
             JsonElement children;
