@@ -85,8 +85,13 @@ public static class Program
     public static void Show(TextWriter output)
     {
         View current = FlowManager.IsInstanceNull ? null : FlowManager.Instance.CurrentView;
-        var views = UnityEngine.Object.FindObjectsOfType<View>().OrderByDescending(view => view == current);
+        var views = UnityEngine.Object.FindObjectsOfType<View>().OrderByDescending(view => view == current).ThenBy(view => view.transform.position.z);
         output.WriteLine("views: " + string.Join(", ", views.Select(view => view.Key + " (" + view.GetType().Name + ")")));
+
+        if (UnityEngine.Object.FindObjectsOfType<LoadingScreen>().Length > 0)
+        {
+            output.WriteLine("  the loading screen covers the screen");
+        }
 
         foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(text => !string.IsNullOrEmpty(text.text)))
         {

@@ -5,6 +5,7 @@ using System.Linq;
 using TelraTia.JsonUtilities;
 using TelraTia.Voiceovers;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class ShellTests
@@ -58,12 +59,57 @@ public class ShellTests
     }
 
     [Fact]
+    public void J05_WrongAnswerKeepsTheSettingsShut()
+    {
+        using (GameSession game = ReturningPlayerAtTheMainMenu())
+        {
+            game.Tap("CustomInfoMenuButton(Clone)");
+            game.Wait(0.1f);
+            Assert.Equal("AGE_GATE", game.CurrentViewKey);
+
+            game.AnswerAgeGate(false);
+            game.Wait(0.2f);
+
+            Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+            Assert.Equal("CLOSE", game.Flow.LastUsedActionKey);
+            Assert.DoesNotContain(game.Log, line => line.Contains("GO_TO_SETTINGS"));
+        }
+    }
+
+    [Fact]
+    public void J06_ResetInTheSettingsWipesProgressAndStartsTheFirstRide()
+    {
+        using (GameSession game = ReturningPlayerAtTheMainMenu())
+        {
+            SaveManager.Instance.HasViewedStable = true;
+            AchievementManager.Instance.GetAchievements("Rose")["Rose_01"].IsCompleted = true;
+            game.Tap("CustomInfoMenuButton(Clone)");
+            game.Wait(0.1f);
+            game.AnswerAgeGate(true);
+            game.Wait(0.2f);
+            Assert.Equal("SETTINGS", game.CurrentViewKey);
+
+            game.Tap("m_ResetButton");
+            game.Wait(0.1f);
+            Assert.Contains("m_MessageText: Your progress has been reset.", game.Screen());
+            Assert.False(SaveManager.Instance.HasCompletedNewFtux);
+            Assert.False(SaveManager.Instance.HasViewedStable);
+            Assert.False(AchievementManager.Instance.GetAchievements("Rose")["Rose_01"].IsCompleted);
+
+            game.Tap("m_ConfirmButton");
+            game.Wait(0.1f);
+            Assert.Contains(game.Log, line => line.Contains("Flow: SETTINGS --GO_TO_GAME_SCENE--> GAME_SCENE"));
+        }
+    }
+
+    [Fact]
     public void J07_RatingPromptOpensTheStorePageBehindTheAgeGate()
     {
         using (GameSession game = new GameSession())
         {
             game.Wait(1.2f);
             StorePage.Reset();
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
             Assert.False(RateThisAppManager.Instance.TriggerPopup());
             Assert.False(RateThisAppManager.Instance.TriggerPopup());
@@ -153,6 +199,18 @@ public class ShellTests
             Assert.Equal("MUSIC m_MainMenuMusic", AudioManager.Instance.PlayLog[0]);
             Assert.Contains("LOOP Bleak m_BleakStart", AudioManager.Instance.PlayLog);
         }
+    }
+
+    /// <summary>
+    /// A returning player who went on from the treetop to the main menu.
+    /// </summary>
+    private static GameSession ReturningPlayerAtTheMainMenu()
+    {
+        GameSession game = ReturningPlayerAtTheTreetop(4f);
+        game.Tap("m_MainMenuButton");
+        game.Wait(3f);
+        Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+        return game;
     }
 
     /// <summary>

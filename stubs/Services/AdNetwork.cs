@@ -1,4 +1,4 @@
-// Stand-in for the ad networks behind the game's ads (Chartboost, MoPub, Vungle): there is never an ad to show; requests are only recorded.
+// Stand-in for the ad networks behind the game's ads (Chartboost, MoPub, Vungle): there is never an ad to show; requests are only recorded and logged.
 using System;
 using System.Collections.Generic;
 
@@ -37,6 +37,7 @@ public static class AdNetwork
     public static bool Show(string location, Action<bool> onClosed)
     {
         s_Requests.Add("SHOW " + location);
+        UnityEngine.Debug.Log("Ad network: no ad to show for " + location);
         return false;
     }
 

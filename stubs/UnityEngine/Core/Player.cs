@@ -76,6 +76,9 @@ namespace UnityEngine.StandIn
         /// </summary>
         public static string BundleVersion { get; set; } = "1.0";
 
+        // What Application.internetReachability answers when set; else this machine's network.
+        public static NetworkReachability? InternetReachability { get; set; }
+
         public static string ResourcesPath
         {
             get { return s_ResourcesPath ?? (s_ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources")); }
@@ -171,6 +174,7 @@ namespace UnityEngine.StandIn
             Screen.s_Width = 1920;
             Screen.s_Height = 1080;
             QuitRequested = false;
+            InternetReachability = null;
             PlayerPrefs.Load();
         }
 
