@@ -49,6 +49,8 @@ public class FairyGuideBehaviour : SubjectObserver
             m_FairyGuide.transform.parent = transform;
             m_FairyGuide.transform.localPosition = Vector3.zero;
         }
+
+        RegisterSubjectsList();
     }
     #endregion SubjectObserver virtual functions
 }

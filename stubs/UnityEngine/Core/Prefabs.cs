@@ -5,8 +5,9 @@
 //              (Position, the local position, is optional: where the scene places the object)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose
-//              component of the field's type is set); "@Child/Path" (that object under the root,
-//              or its component of the field's type; in a list field, not an array); an array of
+//              component of the field's type is set); "@Child/Path" or "@Child/Path:Type" (that
+//              object under the root, or its component of the field's type or of Type; "@" is the
+//              root; in a list field, not an array); an array of
 //              values for a list or array field.
 using System;
 using System.Collections;
@@ -47,8 +48,9 @@ namespace UnityEngine.StandIn
 
                     foreach (Reference reference in references)
                     {
-                        Transform found = reference.Path.Length == 0 ? root.transform : root.transform.Find(reference.Path);
-                        Type type = reference.List != null ? ElementType(reference.Field.FieldType) : reference.Field.FieldType;
+                        string[] pathAndType = reference.Path.Split(':');
+                        Transform found = pathAndType[0].Length == 0 ? root.transform : root.transform.Find(pathAndType[0]);
+                        Type type = pathAndType.Length > 1 ? FindType(pathAndType[1]) : reference.List != null ? ElementType(reference.Field.FieldType) : reference.Field.FieldType;
                         object value = found == null ? null : type == typeof(GameObject) ? (object)found.gameObject : found.GetComponent(type);
 
                         if (value == null)
