@@ -45,6 +45,31 @@ public sealed class GameSession : IDisposable
         }
     }
 
+    /// <summary>
+    /// A returning player who went on from the treetop to the main menu.
+    /// </summary>
+    public static GameSession ReturningPlayerAtTheMainMenu()
+    {
+        GameSession game = ReturningPlayerAtTheTreetop(4f);
+        game.Tap("m_MainMenuButton");
+        game.Wait(3f);
+        Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+        return game;
+    }
+
+    /// <summary>
+    /// A returning player whose daily bonus is not ready, some seconds after the start.
+    /// </summary>
+    public static GameSession ReturningPlayerAtTheTreetop(float seconds)
+    {
+        GameSession game = new GameSession();
+        AdNetwork.Reset();
+        SaveManager.Instance.HasCompletedNewFtux = true;
+        SaveManager.Instance.NextDailyRewardTime = DateTime.Now.AddDays(1);
+        game.Wait(seconds);
+        return game;
+    }
+
     public FlowManager Flow
     {
         get { return FlowManager.Instance; }

@@ -61,7 +61,7 @@ public class ShellTests
     [Fact]
     public void J05_WrongAnswerKeepsTheSettingsShut()
     {
-        using (GameSession game = ReturningPlayerAtTheMainMenu())
+        using (GameSession game = GameSession.ReturningPlayerAtTheMainMenu())
         {
             game.Tap("CustomInfoMenuButton(Clone)");
             game.Wait(0.1f);
@@ -79,7 +79,7 @@ public class ShellTests
     [Fact]
     public void J06_ResetInTheSettingsWipesProgressAndStartsTheFirstRide()
     {
-        using (GameSession game = ReturningPlayerAtTheMainMenu())
+        using (GameSession game = GameSession.ReturningPlayerAtTheMainMenu())
         {
             SaveManager.Instance.HasViewedStable = true;
             AchievementManager.Instance.GetAchievements("Rose")["Rose_01"].IsCompleted = true;
@@ -166,7 +166,7 @@ public class ShellTests
     [Fact]
     public void J08_LaunchInterstitialFindsNoAdAndTheTreetopStays()
     {
-        using (GameSession game = ReturningPlayerAtTheTreetop(4f))
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
         {
             Assert.Contains("SHOW Launch", AdNetwork.Requests);
             Assert.Equal("TREETOP", game.CurrentViewKey);
@@ -176,7 +176,7 @@ public class ShellTests
     [Fact]
     public void J11_GameLaunchReachesTheTelemetryLog()
     {
-        using (GameSession game = ReturningPlayerAtTheTreetop(4f))
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
         {
             Assert.Contains("Log: Telemetry: SwrveMessage_GameLaunch", game.Log);
         }
@@ -185,7 +185,7 @@ public class ShellTests
     [Fact]
     public void J12_TreetopFairyGuideSpeaksWhenItChangesItsIdle()
     {
-        using (GameSession game = ReturningPlayerAtTheTreetop(26f))
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(26f))
         {
             Assert.Equal(new[] { "TREE_EXIT", "TREE_EXIT" }, VoiceoverManager.Instance.PlayLog);
         }
@@ -194,35 +194,10 @@ public class ShellTests
     [Fact]
     public void J13_TreetopPlaysTheMenuMusicAndTheBleakAmbience()
     {
-        using (GameSession game = ReturningPlayerAtTheTreetop(4f))
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
         {
             Assert.Equal("MUSIC m_MainMenuMusic", AudioManager.Instance.PlayLog[0]);
             Assert.Contains("LOOP Bleak m_BleakStart", AudioManager.Instance.PlayLog);
         }
-    }
-
-    /// <summary>
-    /// A returning player who went on from the treetop to the main menu.
-    /// </summary>
-    private static GameSession ReturningPlayerAtTheMainMenu()
-    {
-        GameSession game = ReturningPlayerAtTheTreetop(4f);
-        game.Tap("m_MainMenuButton");
-        game.Wait(3f);
-        Assert.Equal("MAIN_MENU", game.CurrentViewKey);
-        return game;
-    }
-
-    /// <summary>
-    /// A returning player whose daily bonus is not ready, some seconds after the start.
-    /// </summary>
-    private static GameSession ReturningPlayerAtTheTreetop(float seconds)
-    {
-        GameSession game = new GameSession();
-        AdNetwork.Reset();
-        SaveManager.Instance.HasCompletedNewFtux = true;
-        SaveManager.Instance.NextDailyRewardTime = DateTime.Now.AddDays(1);
-        game.Wait(seconds);
-        return game;
     }
 }
