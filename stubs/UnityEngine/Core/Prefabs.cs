@@ -2,7 +2,8 @@
 // <Name>.prefab is read here in a plain JSON form, then whatever it leaves null is filled with
 // placeholders, as for any other prefab (see Placeholders).
 //   object:    { "Position": [x, y, z], "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
-//              (Position, the local position, is optional: where the scene places the object)
+//              (Position, the local position, is optional: where the scene places the object;
+//              "Prefab": "Resources/path" makes the object an instance of that prefab first)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose
 //              component of the field's type is set); "@Child/Path" or "@Child/Path:Type" (that
@@ -95,12 +96,26 @@ namespace UnityEngine.StandIn
 
         private static GameObject Build(string name, JsonElement description, Transform parent, List<Reference> references, List<GameObject> built, List<Reference> empty)
         {
-            GameObject go = new GameObject(name);
-            built.Add(go);
+            JsonElement template;
+            GameObject go;
 
-            if (parent != null)
+            if (description.TryGetProperty("Prefab", out template))
             {
-                go.transform.SetParent(parent, false);
+                // An instance of another prefab: its own values below override the prefab's.
+                using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(System.IO.Path.Combine(Player.ResourcesPath, template.GetString() + Extension))))
+                {
+                    go = Build(name, document.RootElement, parent, references, built, empty);
+                }
+            }
+            else
+            {
+                go = new GameObject(name);
+                built.Add(go);
+
+                if (parent != null)
+                {
+                    go.transform.SetParent(parent, false);
+                }
             }
 
             JsonElement position;
