@@ -3,10 +3,13 @@
 // placeholders, as for any other prefab (see Placeholders).
 //   object:    { "Position": [x, y, z], "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
 //              (Position, the local position, is optional: where the scene places the object;
-//              "Prefab": "Resources/path" makes the object an instance of that prefab first)
+//              "Prefab": "Resources/path" makes the object an instance of that prefab first;
+//              "Name" names the object, as the scene does, instead of its key or file;
+//              "Layer": "UI" puts it on that layer, as its children are unless they say otherwise)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose
-//              component of the field's type is set); "@Child/Path" or "@Child/Path:Type" (that
+//              component of the field's type is set; for a [Serializable] class or struct field,
+//              its fields, whose objects are children of the owner); "@Child/Path" or "@Child/Path:Type" (that
 //              object under the root, or its component of the field's type or of Type; "@" is the
 //              root; in a list field, not an array); an array of
 //              values for a list or array field.
@@ -31,6 +34,8 @@ namespace UnityEngine.StandIn
             public string Path;
             public IList List;
             public int Index;
+            // A [Serializable] struct put back where it was set, once the references into it are set.
+            public object Struct;
         }
 
         internal static GameObject Read(string file, string name)
@@ -49,6 +54,12 @@ namespace UnityEngine.StandIn
 
                     foreach (Reference reference in references)
                     {
+                        if (reference.Struct != null)
+                        {
+                            Assign(reference, reference.Struct);
+                            continue;
+                        }
+
                         string[] pathAndType = reference.Path.Split(':');
                         Transform found = pathAndType[0].Length == 0 ? root.transform : root.transform.Find(pathAndType[0]);
                         Type type = pathAndType.Length > 1 ? FindType(pathAndType[1]) : reference.List != null ? ElementType(reference.Field.FieldType) : reference.Field.FieldType;
@@ -59,14 +70,7 @@ namespace UnityEngine.StandIn
                             throw new InvalidDataException(file + ": no " + type.Name + " at @" + reference.Path);
                         }
 
-                        if (reference.List != null)
-                        {
-                            reference.List[reference.Index] = value;
-                        }
-                        else
-                        {
-                            reference.Field.SetValue(reference.Target, value);
-                        }
+                        Assign(reference, value);
                     }
 
                     foreach (GameObject go in built)
@@ -94,6 +98,18 @@ namespace UnityEngine.StandIn
             }
         }
 
+        private static void Assign(Reference reference, object value)
+        {
+            if (reference.List != null)
+            {
+                reference.List[reference.Index] = value;
+            }
+            else
+            {
+                reference.Field.SetValue(reference.Target, value);
+            }
+        }
+
         private static GameObject Build(string name, JsonElement description, Transform parent, List<Reference> references, List<GameObject> built, List<Reference> empty)
         {
             JsonElement template;
@@ -115,7 +131,22 @@ namespace UnityEngine.StandIn
                 if (parent != null)
                 {
                     go.transform.SetParent(parent, false);
+                    go.layer = parent.gameObject.layer;
                 }
+            }
+
+            JsonElement layer;
+
+            if (description.TryGetProperty("Layer", out layer))
+            {
+                go.layer = LayerMask.NameToLayer(layer.GetString());
+            }
+
+            JsonElement sceneName;
+
+            if (description.TryGetProperty("Name", out sceneName))
+            {
+                go.name = sceneName.GetString();
             }
 
             JsonElement position;
@@ -183,7 +214,7 @@ namespace UnityEngine.StandIn
 
                 foreach (JsonElement element in value.EnumerateArray())
                 {
-                    items.Add(null);
+                    items.Add(elementType.IsValueType ? Activator.CreateInstance(elementType) : null);
                     items[i] = Convert(element, elementType, name + i, owner, references, built, empty, target, field, items, i);
                     i++;
                 }
@@ -196,6 +227,30 @@ namespace UnityEngine.StandIn
                 }
 
                 return items;
+            }
+
+            if (value.ValueKind == JsonValueKind.Object && SerializedFields.IsPlainSerializable(type))
+            {
+                object instance = SerializedFields.New(type);
+
+                foreach (JsonProperty member in value.EnumerateObject())
+                {
+                    FieldInfo memberField = FindField(type, member.Name);
+                    object converted = Convert(member.Value, memberField.FieldType, member.Name, owner, references, built, empty, instance, memberField, null, 0);
+
+                    if (converted != null)
+                    {
+                        memberField.SetValue(instance, converted);
+                    }
+                }
+
+                if (type.IsValueType)
+                {
+                    // A struct is copied where it is set: the copy is set again after the references.
+                    references.Add(new Reference { Target = target, Field = field, List = list, Index = index, Struct = instance });
+                }
+
+                return instance;
             }
 
             if (value.ValueKind == JsonValueKind.Object)
