@@ -499,7 +499,11 @@ public class ScrollItemController : BaseItemController
         {
             m_HideUnshownItems = false;
 
-            foreach (ScrollDataItem item in items)
+            // Also the entries under the data that it leaves out of its list (an ad pack with no ad).
+            List<ScrollDataItem> entries = new List<ScrollDataItem>(items);
+            entries.AddRange(m_ScrollData.GetComponentsInChildren<ScrollDataItem>(true));
+
+            foreach (ScrollDataItem item in entries)
             {
                 if (item != null && !shown.Contains(item))
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using TelraTia.UnityIAP.Products;
+using TelraTia.UnityIAP.UI.Dialogs;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
@@ -10,7 +11,7 @@ namespace TelraTia.UnityIAP
     /// <summary>
     /// The in-app store: the product catalogue (Resources/Store/Catalogue, "ID=Type:Price[:OriginalPrice]")
     /// and the purchases made through the app store. Observers are notified with the product after
-    /// each completed purchase.
+    /// each completed purchase; a purchase the app store has not been paid for shows the pending dialog.
     /// </summary>
     public class Store : ISubject
     {
@@ -102,7 +103,9 @@ namespace TelraTia.UnityIAP
             }
             else
             {
+                // Not paid yet: the purchase completes if the app store later reports it bought.
                 Debug.Log("Store: the purchase of " + productId + " was not paid");
+                new PurchasePendingDialog().Show();
             }
         }
 
