@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -10,10 +11,12 @@ using Xunit;
 
 /// <summary>
 /// A fresh app session as the host starts it: a new save folder (or the given one), statics of
-/// the last session (singletons, the benchmark flag) cleared, the first scene loaded. Logged messages are collected.
+/// the last session put back as a new process has them, the first scene loaded. Logged messages are collected.
 /// </summary>
 public sealed class GameSession : IDisposable
 {
+    private static Dictionary<FieldInfo, object[]> s_Statics;
+
     public readonly List<string> Log = new List<string>();
     public readonly string DataPath;
 
@@ -22,24 +25,65 @@ public sealed class GameSession : IDisposable
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
         Player.DataPath = DataPath;
-        typeof(Benchmark).GetField("m_IsDone", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        ClearSingletons();
+        RestoreStatics();
         Application.logMessageReceived += OnLog;
         Program.Start();
     }
 
     /// <summary>
-    /// A new process has none of the last session's singletons.
+    /// The game's static fields as a new process has them: taken before the first session, put
+    /// back before each (singletons, flags, events, and the contents of static collections).
     /// </summary>
-    private static void ClearSingletons()
+    private static void RestoreStatics()
     {
+        bool first = s_Statics == null;
+        s_Statics = s_Statics ?? new Dictionary<FieldInfo, object[]>();
+
         foreach (Type type in typeof(AppStart).Assembly.GetTypes())
         {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            foreach (FieldInfo field in type.IsGenericTypeDefinition ? new FieldInfo[0] : type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (field.FieldType == type && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters)
+                if (field.IsLiteral)
                 {
-                    field.SetValue(null, null);
+                    continue;
+                }
+
+                object[] initial;
+
+                if (first)
+                {
+                    object value = field.GetValue(null);
+                    s_Statics[field] = initial = new object[] { value, value is IDictionary ? new Hashtable((IDictionary)value) : value is IList ? new ArrayList((IList)value) : null };
+                }
+                else if (!s_Statics.TryGetValue(field, out initial))
+                {
+                    continue;
+                }
+
+                if (!field.IsInitOnly)
+                {
+                    field.SetValue(null, initial[0]);
+                }
+
+                if (initial[0] is IDictionary && !((IDictionary)initial[0]).IsReadOnly)
+                {
+                    IDictionary dictionary = (IDictionary)initial[0];
+                    dictionary.Clear();
+
+                    foreach (DictionaryEntry entry in (Hashtable)initial[1])
+                    {
+                        dictionary.Add(entry.Key, entry.Value);
+                    }
+                }
+                else if (initial[0] is IList && !((IList)initial[0]).IsFixedSize)
+                {
+                    IList list = (IList)initial[0];
+                    list.Clear();
+
+                    foreach (object item in (ArrayList)initial[1])
+                    {
+                        list.Add(item);
+                    }
                 }
             }
         }

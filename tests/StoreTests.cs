@@ -4,20 +4,8 @@ using System.Reflection;
 using JalriZa.Extensions;
 using Xunit;
 
-public class StoreTests : IDisposable
+public class StoreTests
 {
-    /// <summary>
-    /// The ember store listens to the ad helper's static events until it closes; a session that
-    /// ends with it open would leave them to the next session, which a new process does not have.
-    /// </summary>
-    public void Dispose()
-    {
-        foreach (string name in new[] { "OnAdRewardResult", "OnAdFailure" })
-        {
-            typeof(AdvertisementHelper).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-    }
-
     [Fact]
     public void J16_ACharacterBoughtWithEmbersIsUnlockedForGood()
     {
@@ -43,7 +31,6 @@ public class StoreTests : IDisposable
         using (GameSession game = new GameSession(dataPath))
         {
             game.Wait(1.2f);
-            StoreExtensions.UpdateLockedItemCache();
 
             Assert.False(eCharacterId.CRIMSON.IsItemLocked());
             Assert.Equal(500, EmberManager.Instance.CurrentEmbers);
@@ -120,13 +107,11 @@ public class StoreTests : IDisposable
     }
 
     /// <summary>
-    /// A returning player with this balance who went on from the treetop to the main menu. The
-    /// locked-character cache outlives a session here (not a process), so it is read anew.
+    /// A returning player with this balance who went on from the treetop to the main menu.
     /// </summary>
     private static GameSession AtTheMainMenuWith(int embers)
     {
         GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f);
-        StoreExtensions.UpdateLockedItemCache();
         EmberManager.Instance.GiveEmbers("Test", embers);
         game.Tap("m_MainMenuButton");
         game.Wait(3f);
