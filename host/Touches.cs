@@ -96,13 +96,40 @@ public static class Touches
     }
 
     /// <summary>
-    /// The active object of that name; of several, a touchable one opened last.
+    /// The active object of that name; of several, a touchable one opened last; of several such in
+    /// one view (a carousel's entries), the one nearest the middle of the screen.
     /// </summary>
     private static GameObject Find(string objectName)
     {
         List<GameObject> named = Player.SceneObjects.Where(go => go.activeInHierarchy && go.name == objectName).ToList();
         GameObject touchable = named.LastOrDefault(go => Colliders(go).Count > 0);
-        return touchable != null ? touchable : named.LastOrDefault();
+
+        if (touchable == null)
+        {
+            return named.LastOrDefault();
+        }
+
+        GameObject view = ViewOf(touchable);
+        return named.Where(go => Colliders(go).Count > 0 && ViewOf(go) == view).OrderBy(FromMiddle).First();
+    }
+
+    private static GameObject ViewOf(GameObject go)
+    {
+        View view = go.GetComponentInParent<View>();
+        return view != null ? view.gameObject : go.transform.root.gameObject;
+    }
+
+    private static float FromMiddle(GameObject go)
+    {
+        Camera camera = TouchManager.GetCameraForLayer(go.layer);
+
+        if (camera == null)
+        {
+            return 0f;
+        }
+
+        Vector2 point = camera.WorldToScreenPoint(Colliders(go)[0].center);
+        return (point - new Vector2(Screen.width * 0.5f, Screen.height * 0.5f)).magnitude;
     }
 
     /// <summary>

@@ -193,7 +193,7 @@ public class MainMenuView : MainMenuTransitionView
 		{
 			m_ProgressionShader.Initialize(AchievementManager.Instance.GetProgressionState());
 		}
-		if (FlowManager.Instance.LastActiveViewKey == "FAILED_RUN_POPUP" && parameters.ContainsKey("PARAMETER_ENDLESS_MODE"))
+		if (FlowManager.Instance.LastActiveViewKey == "FAILED_RUN_MENU" && parameters.ContainsKey("PARAMETER_ENDLESS_MODE"))
 		{
 			m_IsFromEndlessModePopup = true;
 		}

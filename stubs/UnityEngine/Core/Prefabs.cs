@@ -2,8 +2,9 @@
 // <Name>.prefab is read here in a plain JSON form, then whatever it leaves null is filled with
 // placeholders, as for any other prefab (see Placeholders).
 //   object:    { "Position": [x, y, z], "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
-//              (Position, the local position, is optional: where the scene places the object;
-//              "Prefab": "Resources/path" makes the object an instance of that prefab first)
+//              (Position, the local position, and Scale, the local scale, are optional: where the
+//              scene places the object and how large; "Prefab": "Resources/path" makes the object
+//              an instance of that prefab first, whose own "@" references start at the instance)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose
 //              component of the field's type is set); "@Child/Path" or "@Child/Path:Type" (that
@@ -28,6 +29,7 @@ namespace UnityEngine.StandIn
         {
             public object Target;
             public FieldInfo Field;
+            public Transform Scope;
             public string Path;
             public IList List;
             public int Index;
@@ -45,12 +47,12 @@ namespace UnityEngine.StandIn
                     List<Reference> references = new List<Reference>();
                     List<GameObject> built = new List<GameObject>();
                     List<Reference> empty = new List<Reference>();
-                    GameObject root = Build(name, document.RootElement, null, references, built, empty);
+                    GameObject root = Build(name, document.RootElement, null, null, references, built, empty);
 
                     foreach (Reference reference in references)
                     {
                         string[] pathAndType = reference.Path.Split(':');
-                        Transform found = pathAndType[0].Length == 0 ? root.transform : root.transform.Find(pathAndType[0]);
+                        Transform found = pathAndType[0].Length == 0 ? reference.Scope : reference.Scope.Find(pathAndType[0]);
                         Type type = pathAndType.Length > 1 ? FindType(pathAndType[1]) : reference.List != null ? ElementType(reference.Field.FieldType) : reference.Field.FieldType;
                         object value = found == null ? null : type == typeof(GameObject) ? (object)found.gameObject : found.GetComponent(type);
 
@@ -94,7 +96,8 @@ namespace UnityEngine.StandIn
             }
         }
 
-        private static GameObject Build(string name, JsonElement description, Transform parent, List<Reference> references, List<GameObject> built, List<Reference> empty)
+        // scope: the object "@" paths start from (null: the object built here).
+        private static GameObject Build(string name, JsonElement description, Transform parent, Transform scope, List<Reference> references, List<GameObject> built, List<Reference> empty)
         {
             JsonElement template;
             GameObject go;
@@ -104,7 +107,7 @@ namespace UnityEngine.StandIn
                 // An instance of another prefab: its own values below override the prefab's.
                 using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(System.IO.Path.Combine(Player.ResourcesPath, template.GetString() + Extension))))
                 {
-                    go = Build(name, document.RootElement, parent, references, built, empty);
+                    go = Build(name, document.RootElement, parent, null, references, built, empty);
                 }
             }
             else
@@ -118,11 +121,23 @@ namespace UnityEngine.StandIn
                 }
             }
 
+            if (scope == null)
+            {
+                scope = go.transform;
+            }
+
             JsonElement position;
 
             if (description.TryGetProperty("Position", out position))
             {
                 go.transform.localPosition = new Vector3(position[0].GetSingle(), position[1].GetSingle(), position[2].GetSingle());
+            }
+
+            JsonElement scale;
+
+            if (description.TryGetProperty("Scale", out scale))
+            {
+                go.transform.localScale = new Vector3(scale[0].GetSingle(), scale[1].GetSingle(), scale[2].GetSingle());
             }
 
             JsonElement children;
@@ -131,7 +146,7 @@ namespace UnityEngine.StandIn
             {
                 foreach (JsonProperty child in children.EnumerateObject())
                 {
-                    Build(child.Name, child.Value, go.transform, references, built, empty);
+                    Build(child.Name, child.Value, go.transform, scope, references, built, empty);
                 }
             }
 
@@ -154,7 +169,7 @@ namespace UnityEngine.StandIn
                             continue;
                         }
 
-                        object converted = Convert(value.Value, field.FieldType, value.Name, go.transform, references, built, empty, component, field, null, 0);
+                        object converted = Convert(value.Value, field.FieldType, value.Name, go.transform, scope, references, built, empty, component, field, null, 0);
 
                         if (converted != null)
                         {
@@ -167,11 +182,11 @@ namespace UnityEngine.StandIn
             return go;
         }
 
-        private static object Convert(JsonElement value, Type type, string name, Transform owner, List<Reference> references, List<GameObject> built, List<Reference> empty, object target, FieldInfo field, IList list, int index)
+        private static object Convert(JsonElement value, Type type, string name, Transform owner, Transform scope, List<Reference> references, List<GameObject> built, List<Reference> empty, object target, FieldInfo field, IList list, int index)
         {
             if (value.ValueKind == JsonValueKind.String && value.GetString().StartsWith("@"))
             {
-                references.Add(new Reference { Target = target, Field = field, Path = value.GetString().Substring(1), List = list, Index = index });
+                references.Add(new Reference { Target = target, Field = field, Scope = scope, Path = value.GetString().Substring(1), List = list, Index = index });
                 return null;
             }
 
@@ -184,7 +199,7 @@ namespace UnityEngine.StandIn
                 foreach (JsonElement element in value.EnumerateArray())
                 {
                     items.Add(null);
-                    items[i] = Convert(element, elementType, name + i, owner, references, built, empty, target, field, items, i);
+                    items[i] = Convert(element, elementType, name + i, owner, scope, references, built, empty, target, field, items, i);
                     i++;
                 }
 
@@ -200,7 +215,7 @@ namespace UnityEngine.StandIn
 
             if (value.ValueKind == JsonValueKind.Object)
             {
-                GameObject child = Build(name, value, owner, references, built, empty);
+                GameObject child = Build(name, value, owner, scope, references, built, empty);
                 return type == typeof(GameObject) ? (object)child : child.GetComponent(type) ?? child.AddComponent(type);
             }
 
