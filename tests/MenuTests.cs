@@ -8,12 +8,6 @@ using Xunit;
 
 public class MenuTests
 {
-    public MenuTests()
-    {
-        // A new process has no character picked yet: the carousel starts on the first unlocked one.
-        CarouselItemManager.LastSelectedCharater = null;
-    }
-
     [Fact]
     public void J14_SwipeChangesTheCentredCharacterAndPlayOpensTheStableOfAnUnlockedOne()
     {
@@ -51,7 +45,7 @@ public class MenuTests
             Assert.Equal("TREETOP", game.CurrentViewKey);
 
             ReturnFromAnEndlessFail(game);
-            Assert.StartsWith("Warning: Flow: MAIN_MENU --GO_TO_STORE--> STORE_POPUP", game.Log.Last(line => line.Contains("Flow:")));
+            Assert.StartsWith("Log: Flow: MAIN_MENU --GO_TO_STORE--> STORE_POPUP", game.Log.Last(line => line.Contains("Flow:")));
             Assert.Contains(game.Log, line => line.Contains("MAIN_MENU.LOCKED_BOX_CLICKED {character=Crimson}"));
             Assert.Equal("Crimson", Centred().ItemId);
             Assert.Equal("CRIMSON", SaveManager.Instance.CharacterUpsellLastChosen);
@@ -70,7 +64,7 @@ public class MenuTests
 
             game.Tap("m_StartGameButton");
             Assert.Contains("Telemetry: MAIN_MENU.LOCKED_BOX_CLICKED {character=" + locked + "}", game.Log.Last(line => line.Contains("Telemetry:")));
-            Assert.StartsWith("Warning: Flow: MAIN_MENU --GO_TO_STORE--> STORE_POPUP", game.Log.Last(line => line.Contains("Flow:")));
+            Assert.StartsWith("Log: Flow: MAIN_MENU --GO_TO_STORE--> STORE_POPUP", game.Log.Last(line => line.Contains("Flow:")));
         }
     }
 
@@ -81,22 +75,13 @@ public class MenuTests
         {
             eCharacterId.CRIMSON.PurchaseCharacterWithEmbers();
             StoreExtensions.UpdateLockedItemCache();
+            game.Tap("m_MainMenuButton");
+            game.Wait(3f);
 
-            try
-            {
-                game.Tap("m_MainMenuButton");
-                game.Wait(3f);
-
-                List<LockableCarouselScrollDataItem> order = Carousel().ComponentList.Cast<LockableCarouselScrollDataItem>().ToList();
-                Assert.Equal(new[] { "Lily", "Crimson" }, order.Skip(8).Select(item => item.ItemId));
-                Assert.All(order.Take(8), item => Assert.True(item.IsLocked));
-                Assert.Equal(order.Take(8).Select(item => item.EmberCost).OrderBy(cost => cost), order.Take(8).Select(item => item.EmberCost));
-            }
-            finally
-            {
-                eCharacterId.CRIMSON.ResetCharacterEmberPurchase();
-                StoreExtensions.UpdateLockedItemCache();
-            }
+            List<LockableCarouselScrollDataItem> order = Carousel().ComponentList.Cast<LockableCarouselScrollDataItem>().ToList();
+            Assert.Equal(new[] { "Lily", "Crimson" }, order.Skip(8).Select(item => item.ItemId));
+            Assert.All(order.Take(8), item => Assert.True(item.IsLocked));
+            Assert.Equal(order.Take(8).Select(item => item.EmberCost).OrderBy(cost => cost), order.Take(8).Select(item => item.EmberCost));
         }
     }
 
