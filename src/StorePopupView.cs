@@ -9,7 +9,7 @@ using UnityEngine;
 /// (EMBER_STORE, the ember price), its ember button. Once the pack is bought either way the popup
 /// closes with UNLOCKED_PACK_NAMES, the names of the packs bought; closed otherwise, it unlocks none.
 /// </summary>
-public class StorePopupView : View
+public class StorePopupView : TransitionView
 {
     public const string CHARACTER_ID_KEY = "CHARACTER_ID";
     public const string EMBER_PRICE_KEY = "EMBER_STORE";
