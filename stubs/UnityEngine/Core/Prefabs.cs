@@ -6,7 +6,9 @@
 //              scene places the object and how large; "Prefab": "Resources/path" makes the object
 //              an instance of that prefab first, whose own "@" references start at the instance;
 //              "Name" names the object, as the scene does, instead of its key or file;
-//              "Layer": "UI" puts it on that layer, as its children are unless they say otherwise)
+//              "Layer": "UI" puts it on that layer, as its children are unless they say otherwise;
+//              "Active": false leaves it inactive in the scene;
+//              an engine component's values are its stand-in fields, e.g. "m_Loop" of a ParticleSystem)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose
 //              component of the field's type is set; for a [Serializable] class or struct field,
@@ -210,6 +212,13 @@ namespace UnityEngine.StandIn
                 }
             }
 
+            JsonElement active;
+
+            if (description.TryGetProperty("Active", out active))
+            {
+                go.SetActive(active.GetBoolean());
+            }
+
             return go;
         }
 
@@ -302,6 +311,17 @@ namespace UnityEngine.StandIn
             foreach (FieldInfo field in SerializedFields.Of(type))
             {
                 if (field.Name == name)
+                {
+                    return field;
+                }
+            }
+
+            // An engine component keeps its inspector values in its own fields (m_Loop, m_Duration, ...).
+            for (Type t = type; t != null && t.Assembly == SerializedFields.Engine; t = t.BaseType)
+            {
+                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+
+                if (field != null)
                 {
                     return field;
                 }
