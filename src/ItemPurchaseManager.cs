@@ -372,8 +372,8 @@ public class ItemPurchaseManager : SubjectObserver
 		else if (StableDataManager.Instance.NumberOfArmoursPurchased(armoursOfType) == 0)
         {
 			// Otherwise, when none of this character's armour of this enhancement is owned yet,
-			// the voiceover is sent at once instead of on purchase.
-			NotifyObservers(VoiceoverEventHandler.BuildParameters(ARMOR_PURCHASED_EVENT, enhancementType));
+			// the voiceover is queued for the purchase.
+			m_OnPurchaseVOData = VoiceoverEventHandler.BuildParameters(ARMOR_PURCHASED_EVENT, enhancementType);
         }
     }
 }

@@ -10,7 +10,7 @@
 //              "Active": false leaves it inactive in the scene;
 //              an engine component's values are its stand-in fields, e.g. "m_Loop" of a ParticleSystem)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
-//              enum name; an object (a child named after the field, whose
+//              enum name; [x, y] or [x, y, z] for a vector; an object (a child named after the field, whose
 //              component of the field's type is set; for a [Serializable] class or struct field,
 //              its fields, whose objects are children of the owner); "@Child/Path" or "@Child/Path:Type" (that
 //              object under the root, or its component of the field's type or of Type; "@" is the
@@ -228,6 +228,12 @@ namespace UnityEngine.StandIn
             {
                 references.Add(new Reference { Target = target, Field = field, Scope = scope, Path = value.GetString().Substring(1), List = list, Index = index });
                 return null;
+            }
+
+            if (value.ValueKind == JsonValueKind.Array && (type == typeof(Vector2) || type == typeof(Vector3)))
+            {
+                Vector3 vector = new Vector3(value[0].GetSingle(), value[1].GetSingle(), value.GetArrayLength() > 2 ? value[2].GetSingle() : 0f);
+                return type == typeof(Vector2) ? (object)(Vector2)vector : vector;
             }
 
             if (value.ValueKind == JsonValueKind.Array)
