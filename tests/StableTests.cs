@@ -127,7 +127,7 @@ public class StableTests
             game.Tap("Slot3");
             game.Wait(0.5f);
             Assert.Equal("ITEM_PURCHASE_POPUP", game.CurrentViewKey);
-            Assert.Contains("m_TitleText: FOOD_CARROT_TITLE", game.Screen());
+            Assert.Contains("m_TitleText: Carrot", game.Screen());
 
             game.Tap("BuyButton");
             game.Wait(1f);
@@ -197,6 +197,24 @@ public class StableTests
 
             Assert.Equal(before + 3, EmberManager.Instance.CurrentEmbers);
             Assert.True(SaveManager.Instance.EmberGameFtuxComplete);
+        }
+    }
+
+    [Fact]
+    public void J29_TheFoodTutorialRunsOnceUntilTheCharacterIsFed()
+    {
+        using (GameSession game = AtTheStable())
+        {
+            const string started = "Telemetry: STABLE_FTUX.STARTED {activity=FoodFtux}";
+            Choose(game, "Food");
+            Assert.Contains(game.Log, line => line.Contains(started));
+
+            Drag("Slot2", 0f, 600f);
+            Assert.True(SaveManager.Instance.FoodFtuxComplete);
+
+            Choose(game, "Brush");
+            Choose(game, "Food");
+            Assert.Single(game.Log, line => line.Contains(started));
         }
     }
 
