@@ -5,11 +5,13 @@
 //              (Position, the local position, is optional: where the scene places the object;
 //              "Prefab": "Resources/path" makes the object an instance of that prefab first)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
-//              enum name; an object (a child named after the field, whose
-//              component of the field's type is set); "@Child/Path" or "@Child/Path:Type" (that
-//              object under the root, or its component of the field's type or of Type; "@" is the
-//              root; in a list field, not an array); an array of
-//              values for a list or array field.
+//              enum name; an object (a child named after the field, whose component of the field's
+//              type is set; for a [Serializable] class or struct field, its fields by name);
+//              "@Child/Path" or "@Child/Path:Type" (that object under the root, or its component of
+//              the field's type or of Type; "@" is the root; in a list field, not an array); an
+//              array of values for a list or array field, or of the components of an engine vector
+//              or colour ([x, y, z]).
+//   An engine component's fields go by the names Unity serializes them under ("m_IsTrigger").
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -175,6 +177,22 @@ namespace UnityEngine.StandIn
                 return null;
             }
 
+            if (value.ValueKind == JsonValueKind.Array && type.IsValueType && type.Assembly == SerializedFields.Engine)
+            {
+                // An engine vector or colour: its components in order (x, y, z, w or r, g, b, a).
+                object vector = Activator.CreateInstance(type);
+                FieldInfo[] members = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+                int member = 0;
+
+                foreach (JsonElement element in value.EnumerateArray())
+                {
+                    members[member].SetValue(vector, System.Convert.ChangeType(element.GetDouble(), members[member].FieldType, CultureInfo.InvariantCulture));
+                    member++;
+                }
+
+                return vector;
+            }
+
             if (value.ValueKind == JsonValueKind.Array)
             {
                 Type elementType = ElementType(type);
@@ -183,7 +201,7 @@ namespace UnityEngine.StandIn
 
                 foreach (JsonElement element in value.EnumerateArray())
                 {
-                    items.Add(null);
+                    items.Add(elementType.IsValueType ? Activator.CreateInstance(elementType) : null);
                     items[i] = Convert(element, elementType, name + i, owner, references, built, empty, target, field, items, i);
                     i++;
                 }
@@ -196,6 +214,25 @@ namespace UnityEngine.StandIn
                 }
 
                 return items;
+            }
+
+            if (value.ValueKind == JsonValueKind.Object && SerializedFields.IsPlainSerializable(type))
+            {
+                // A [Serializable] class or struct of the game: its fields, set in place.
+                object instance = SerializedFields.New(type);
+
+                foreach (JsonProperty member in value.EnumerateObject())
+                {
+                    FieldInfo memberField = FindField(type, member.Name);
+                    object converted = Convert(member.Value, memberField.FieldType, name + "_" + member.Name, owner, references, built, empty, instance, memberField, null, 0);
+
+                    if (converted != null)
+                    {
+                        memberField.SetValue(instance, converted);
+                    }
+                }
+
+                return instance;
             }
 
             if (value.ValueKind == JsonValueKind.Object)
@@ -232,6 +269,17 @@ namespace UnityEngine.StandIn
             foreach (FieldInfo field in SerializedFields.Of(type))
             {
                 if (field.Name == name)
+                {
+                    return field;
+                }
+            }
+
+            // An engine component's own fields, by the names Unity serializes them under (m_IsTrigger, m_Size...).
+            for (Type t = type; t != null && t.Assembly == SerializedFields.Engine; t = t.BaseType)
+            {
+                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+
+                if (field != null)
                 {
                     return field;
                 }

@@ -38,7 +38,7 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
-        // Called by the player loop once per frame: OnTriggerEnter(other) to both objects of every pair that
+        // Called by the player loop once per frame: OnTriggerEnter(other) to both sides of every pair that
         // started overlapping since the last step, where at least one of the two colliders is a trigger.
         internal static void Step()
         {
@@ -73,8 +73,19 @@ namespace UnityEngine
             s_Touching = touching;
             foreach (Pair p in entered)
             {
-                if (Live(p.A) && Live(p.B)) p.A.gameObject.SendMessage("OnTriggerEnter", p.B, SendMessageOptions.DontRequireReceiver);
-                if (Live(p.A) && Live(p.B)) p.B.gameObject.SendMessage("OnTriggerEnter", p.A, SendMessageOptions.DontRequireReceiver);
+                if (Live(p.A) && Live(p.B)) Enter(p.A, p.B);
+                if (Live(p.A) && Live(p.B)) Enter(p.B, p.A);
+            }
+        }
+
+        // OnTriggerEnter(other) to the collider's object and, as in Unity, to its Rigidbody's object.
+        static void Enter(Collider self, Collider other)
+        {
+            self.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+            Rigidbody body = self.AttachedBody();
+            if (body != null && !ReferenceEquals(body.gameObject, self.gameObject) && Live(self) && Live(other))
+            {
+                body.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
             }
         }
 

@@ -22,7 +22,23 @@ namespace UnityEngine
 
     public sealed class Skybox : Behaviour
     {
-        public Material material { get; set; }
+        private Material m_Material;
+        private bool m_IsSet;
+
+        // A skybox made in place of scene content gets one blank material, as its scene would have.
+        public Material material
+        {
+            get
+            {
+                if (!m_IsSet)
+                {
+                    m_Material = new Material(Shader.Find("Skybox/6 Sided")) { name = "Default-Skybox" };
+                    m_IsSet = true;
+                }
+                return m_Material;
+            }
+            set { m_Material = value; m_IsSet = true; }
+        }
     }
 
     public static class RenderSettings
