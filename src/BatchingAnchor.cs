@@ -20,6 +20,12 @@ public class BatchingAnchor : BatchController<PropBatchController>
 
     public override bool AddToBatch(Mesh sourceMesh, Vector3 spawnPosition, Prop.sTransform[] propTransforms)
     {
+        // A prop the terrain's steepness rejected comes without transforms and is left out.
+        if (propTransforms == null)
+        {
+            return false;
+        }
+
         if (m_FillingBatch == null)
         {
             m_FillingBatch = FetchUnit();

@@ -43,6 +43,7 @@ public class RideTests
             Configure("DistanceToCoverPerBiome_EVERBLOOM_WOODS", 100.0);
             GameSceneView ride = OpenRide(game, RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), new List<eBiomeId> { eBiomeId.FLOWER_FIELDS }));
             Assert.Equal(eBiomeId.EVERBLOOM_WOODS, ride.Biome.Id);
+            Assert.NotEmpty(ride.Biome.GetComponentsInChildren<PropBatchController>());
 
             game.Wait(9f);
             Assert.Equal(new[] { "END_OF_BIOME" }, events.Biomes);
@@ -52,6 +53,8 @@ public class RideTests
             Assert.Equal(new[] { "END_OF_BIOME", "PORTAL", "BIOME_COMPLETED EVERBLOOM_WOODS" }, events.Biomes);
             Assert.Equal(eBiomeId.FLOWER_FIELDS, ride.Biome.Id);
             Assert.Equal(eBiomeId.FLOWER_FIELDS, FrameUpdateVariables.CurrentBiomeId);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<Biome>());
+            Assert.NotEmpty(ride.Biome.GetComponentsInChildren<PropBatchController>());
             Assert.Equal(DayCycleController.eTimeOfDay.SUNRISE, ride.Weather.TimeOfDay);
             Assert.Equal(eWeatherId.FINE, ride.Weather.CurrentWeatherId);
             Assert.Equal(new[] { "FINE", "LIGHT_RAIN", "MIST" }, ride.Weather.PossibleWeather.OrderBy(id => id));
@@ -85,6 +88,28 @@ public class RideTests
             Assert.True(notices.Contains(GameSceneView.EVENT_RUN_START));
             Assert.Null(intro.CurrentState);
             Assert.False(HudPanel(ride).IsHidden);
+        }
+    }
+
+    [Fact]
+    public void ASpotlessRiderStartsWithASpeedBurstBeforeTheRunVoiceover()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            foreach (eBodyPartId bodyPart in new[] { eBodyPartId.HEAD, eBodyPartId.BODY, eBodyPartId.LEGS })
+            {
+                StableDataManager.Instance.IncreaseCleanliness(eCharacterId.LILY, bodyPart, 1f);
+            }
+            GameSceneView ride = OpenRide(game, RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null));
+            ViewNotices notices = new ViewNotices(ride);
+
+            Assert.Equal(FrameUpdateVariables.MaxSpeed, FrameUpdateVariables.Speed);
+            game.Wait(4f);
+            Assert.False(notices.Contains(GameSceneView.EVENT_RUN_START));
+            Assert.False(HudPanel(ride).IsHidden);
+
+            game.Wait(1.5f);
+            Assert.True(notices.Contains(GameSceneView.EVENT_RUN_START));
         }
     }
 
@@ -183,7 +208,6 @@ public class RideTests
             RideDefinition ride = RideDefinition.CreateRide(eCharacterId.ROSE, new CharacterData(eCharacterId.ROSE), null);
 
             Assert.True(ride.ShowIntroBiome);
-            Assert.Equal(eBiomeId.EVERBLOOM_WOODS, RideDefinition.STARTING_BIOME);
             Assert.Equal(new[] { eBiomeId.FLOWER_FIELDS, eBiomeId.TUNDRA_FOREST, eBiomeId.DESERT, eBiomeId.JUNGLE, eBiomeId.EVERBLOOM_WOODS }, ride.BiomeEncounterOrder);
         }
     }

@@ -74,6 +74,14 @@ namespace UnityEngine.StandIn
                     foreach (GameObject go in built)
                     {
                         Placeholders.FillComponents(go, 0);
+
+                        // A described mesh filter holds its mesh, which is art: a blank one.
+                        MeshFilter filter = go.GetComponent<MeshFilter>();
+
+                        if (filter != null && filter.sharedMesh == null)
+                        {
+                            filter.sharedMesh = new Mesh { name = go.name };
+                        }
                     }
 
                     foreach (Reference field in empty)
