@@ -267,8 +267,10 @@ public class FlowManager : MonoBehaviour
     /// </summary>
     private View LoadView(string key, List<Type> components)
     {
-        View view = (View)Instantiate(Resources.Load(string.Format(VIEW_PREFAB_PATH, key, components[0].Name), components[0]));
-        view.name = key;
+        UnityEngine.Object scene = Resources.Load(string.Format(VIEW_PREFAB_PATH, key, components[0].Name), components[0]);
+        View view = (View)Instantiate(scene);
+        // The view's object keeps the name its scene gives it; code compares it.
+        view.name = scene.name;
 
         for (int i = 1; i < components.Count; i++)
         {

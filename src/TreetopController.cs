@@ -4,31 +4,23 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The living treetop: its animated parts, one branch per character (shown once the character has
-/// earned a flower), the birds and the branch complete effects.
+/// The living treetop: its animated parts, one branch per progression state (the branches of the
+/// states reached are shown), the birds and the branch complete effects.
 /// </summary>
 public class TreetopController : MonoBehaviour
 {
-    [Serializable]
-    private class sBranch
-    {
-        [TypeSafeEnum(typeof(eCharacterId))]
-        public string m_CharacterId;
-        public GameObject m_Branch;
-        public ParticleSystem m_RevealParticles;
-
-        public eCharacterId CharacterId { get { return (eCharacterId)m_CharacterId; } }
-    }
-
     [Header("Animation")]
     [SerializeField]
     private List<Animator> m_Animators = new List<Animator>();
     [SerializeField]
     private List<ParticleSystem> m_AmbientParticles = new List<ParticleSystem>();
 
+    /// <summary>
+    /// One per progression state above 0, in order.
+    /// </summary>
     [Header("Branches")]
     [SerializeField]
-    private List<sBranch> m_Branches = new List<sBranch>();
+    private List<GameObject> m_Branches = new List<GameObject>();
     [SerializeField]
     private BranchCompleteVFXController m_BranchCompleteVFX;
 
@@ -57,11 +49,11 @@ public class TreetopController : MonoBehaviour
     {
         m_ProgressionState = progressionState;
 
-        foreach (sBranch branch in m_Branches)
+        for (int i = 0; i < m_Branches.Count; i++)
         {
-            if (branch.m_Branch != null)
+            if (m_Branches[i] != null)
             {
-                branch.m_Branch.SetActive(HasBranch(branch.CharacterId));
+                m_Branches[i].SetActive(i < progressionState);
             }
         }
 
@@ -132,22 +124,17 @@ public class TreetopController : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the branches of the characters that have earned a flower; new ones are revealed.
+    /// Shows the branches of the progression state reached since the treetop was initialized.
     /// </summary>
     public void ShowBranches()
     {
-        foreach (sBranch branch in m_Branches)
+        m_ProgressionState = AchievementManager.Instance.GetProgressionState();
+
+        for (int i = 0; i < m_Branches.Count && i < m_ProgressionState; i++)
         {
-            if (branch.m_Branch == null || branch.m_Branch.activeSelf || !HasBranch(branch.CharacterId))
+            if (m_Branches[i] != null)
             {
-                continue;
-            }
-
-            branch.m_Branch.SetActive(true);
-
-            if (branch.m_RevealParticles != null)
-            {
-                branch.m_RevealParticles.Play();
+                m_Branches[i].SetActive(true);
             }
         }
     }
@@ -161,11 +148,6 @@ public class TreetopController : MonoBehaviour
         {
             m_BranchCompleteVFX.StartPayoff(PayoffController.PayoffCharacter);
         }
-    }
-
-    private static bool HasBranch(eCharacterId characterId)
-    {
-        return characterId != null && AchievementManager.Instance.FindLastCompletedAchievement(characterId) != null;
     }
 
     private void SetAnimationSpeed(float speed)

@@ -5,12 +5,10 @@ using UnityEngine;
 
 /// <summary>
 /// The treetop's look follows the progression state (from bleak to sunny as rewards are earned).
-/// A state reached since the treetop was last shown is played as an evolution.
+/// A state reached since the treetop was initialized is played as an evolution.
 /// </summary>
 public class TreetopEvolution : MonoBehaviour
 {
-    private const string SAVE_KEY_SHOWN_PROGRESSION_STATE = "TreetopShownProgressionState";
-
     /// <summary>
     /// One look per progression state, in order.
     /// </summary>
@@ -24,7 +22,6 @@ public class TreetopEvolution : MonoBehaviour
     private float m_EvolutionTime = 2f;
 
     private int m_ProgressionState;
-    private int m_ReachedProgressionState;
 
     /// <summary>
     /// The state the treetop shows.
@@ -36,16 +33,12 @@ public class TreetopEvolution : MonoBehaviour
 
     public bool HasEvolution
     {
-        get { return m_ReachedProgressionState > m_ProgressionState; }
+        get { return AchievementManager.Instance.GetProgressionState() > m_ProgressionState; }
     }
 
     public void Initialize()
     {
-        m_ReachedProgressionState = AchievementManager.Instance.GetProgressionState();
-        // A state lower than the one shown (after a reset) is shown at once.
-        m_ProgressionState = Mathf.Min(SaveManager.Instance.Load(SAVE_KEY_SHOWN_PROGRESSION_STATE, 0), m_ReachedProgressionState);
-        SaveManager.Instance.Save(SAVE_KEY_SHOWN_PROGRESSION_STATE, m_ProgressionState);
-
+        m_ProgressionState = AchievementManager.Instance.GetProgressionState();
         ShowState(m_ProgressionState);
     }
 
@@ -66,8 +59,7 @@ public class TreetopEvolution : MonoBehaviour
 
         yield return new WaitForSeconds(m_EvolutionTime * 0.5f);
 
-        m_ProgressionState = m_ReachedProgressionState;
-        SaveManager.Instance.Save(SAVE_KEY_SHOWN_PROGRESSION_STATE, m_ProgressionState);
+        m_ProgressionState = AchievementManager.Instance.GetProgressionState();
         ShowState(m_ProgressionState);
 
         yield return new WaitForSeconds(m_EvolutionTime * 0.5f);

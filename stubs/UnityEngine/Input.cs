@@ -68,6 +68,12 @@ namespace UnityEngine.StandIn
         {
             return s_Pressed == key && Time.frameCount == s_Frame;
         }
+
+        internal static void Reset()
+        {
+            s_Pressed = null;
+            s_Frame = -1;
+        }
     }
 
     // The finger the host plays: each Begin/Move/End is what the touch reports on the next frame

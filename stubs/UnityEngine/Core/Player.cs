@@ -175,6 +175,7 @@ namespace UnityEngine.StandIn
             Screen.s_Height = 1080;
             QuitRequested = false;
             InternetReachability = null;
+            Keys.Reset();
             PlayerPrefs.Load();
         }
 

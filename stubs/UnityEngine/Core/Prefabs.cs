@@ -3,10 +3,12 @@
 // placeholders, as for any other prefab (see Placeholders).
 //   object:    { "Position": [x, y, z], "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
 //              (Position, the local position, is optional: where the scene places the object;
-//              "Prefab": "Resources/path" makes the object an instance of that prefab first)
+//              "Prefab": "Resources/path" makes the object an instance of that prefab first;
+//              "Name" names the object, as the scene does, instead of its key or file)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose
-//              component of the field's type is set); "@Child/Path" or "@Child/Path:Type" (that
+//              component of the field's type is set; for a [Serializable] class or struct field,
+//              its fields, whose objects are children of the owner); "@Child/Path" or "@Child/Path:Type" (that
 //              object under the root, or its component of the field's type or of Type; "@" is the
 //              root; in a list field, not an array); an array of
 //              values for a list or array field.
@@ -118,6 +120,13 @@ namespace UnityEngine.StandIn
                 }
             }
 
+            JsonElement sceneName;
+
+            if (description.TryGetProperty("Name", out sceneName))
+            {
+                go.name = sceneName.GetString();
+            }
+
             JsonElement position;
 
             if (description.TryGetProperty("Position", out position))
@@ -196,6 +205,24 @@ namespace UnityEngine.StandIn
                 }
 
                 return items;
+            }
+
+            if (value.ValueKind == JsonValueKind.Object && SerializedFields.IsPlainSerializable(type))
+            {
+                object instance = SerializedFields.New(type);
+
+                foreach (JsonProperty member in value.EnumerateObject())
+                {
+                    FieldInfo memberField = FindField(type, member.Name);
+                    object converted = Convert(member.Value, memberField.FieldType, member.Name, owner, references, built, empty, instance, memberField, null, 0);
+
+                    if (converted != null)
+                    {
+                        memberField.SetValue(instance, converted);
+                    }
+                }
+
+                return instance;
             }
 
             if (value.ValueKind == JsonValueKind.Object)
