@@ -4,7 +4,8 @@
 //   object:    { "Position": [x, y, z], "Components": { "TypeName": { "m_Field": value, ... }, ... }, "Children": { "Name": object, ... } }
 //              (Position, the local position, and Scale, the local scale, are optional: where the
 //              scene places the object and how large; "Prefab": "Resources/path" makes the object
-//              an instance of that prefab first, whose own "@" references start at the instance)
+//              an instance of that prefab first, whose own "@" references start at the instance;
+//              "Name" names the object, as the scene does, instead of its key or file)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose component of the field's
 //              type is set; for a [Serializable] class or struct field, its fields by name);
@@ -136,6 +137,13 @@ namespace UnityEngine.StandIn
                 scope = go.transform;
             }
 
+            JsonElement sceneName;
+
+            if (description.TryGetProperty("Name", out sceneName))
+            {
+                go.name = sceneName.GetString();
+            }
+
             JsonElement position;
 
             if (description.TryGetProperty("Position", out position))
@@ -247,7 +255,7 @@ namespace UnityEngine.StandIn
                 foreach (JsonProperty member in value.EnumerateObject())
                 {
                     FieldInfo memberField = FindField(type, member.Name);
-                    object converted = Convert(member.Value, memberField.FieldType, name + "_" + member.Name, owner, scope, references, built, empty, instance, memberField, null, 0);
+                    object converted = Convert(member.Value, memberField.FieldType, member.Name, owner, scope, references, built, empty, instance, memberField, null, 0);
 
                     if (converted != null)
                     {
