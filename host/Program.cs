@@ -88,6 +88,12 @@ public static class Program
         var views = UnityEngine.Object.FindObjectsOfType<View>().OrderByDescending(view => view == current).ThenBy(view => view.transform.position.z);
         output.WriteLine("views: " + string.Join(", ", views.Select(view => view.Key + " (" + view.GetType().Name + ")")));
 
+        // The rendered world, in short: where the main camera looks from.
+        if (Camera.main != null && Camera.main.enabled)
+        {
+            output.WriteLine("  camera at " + Camera.main.transform.position);
+        }
+
         if (UnityEngine.Object.FindObjectsOfType<LoadingScreen>().Length > 0)
         {
             output.WriteLine("  the loading screen covers the screen");
