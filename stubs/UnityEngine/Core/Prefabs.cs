@@ -7,15 +7,15 @@
 //              an instance of that prefab first, whose own "@" references start at the instance;
 //              "Name" names the object, as the scene does, instead of its key or file;
 //              "Layer": "UI" puts it on that layer, as its children are unless they say otherwise;
-//              "Active": false leaves it inactive in the scene;
-//              an engine component's values are its stand-in fields, e.g. "m_Loop" of a ParticleSystem)
+//              "Active": false leaves it inactive in the scene)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
-//              enum name; [x, y] or [x, y, z] for a vector; an object (a child named after the field, whose
-//              component of the field's type is set; for a [Serializable] class or struct field,
-//              its fields, whose objects are children of the owner); "@Child/Path" or "@Child/Path:Type" (that
-//              object under the root, or its component of the field's type or of Type; "@" is the
-//              root; in a list field, not an array); an array of
-//              values for a list or array field.
+//              enum name; an object (a child named after the field, whose component of the field's
+//              type is set; for a [Serializable] class or struct field, its fields by name);
+//              "@Child/Path" or "@Child/Path:Type" (that object under the root, or its component of
+//              the field's type or of Type; "@" is the root; in a list field, not an array); an
+//              array of values for a list or array field, or of the components of an engine vector
+//              or colour ([x, y, z]).
+//   An engine component's fields go by the names Unity serializes them under ("m_IsTrigger").
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -80,6 +80,14 @@ namespace UnityEngine.StandIn
                     foreach (GameObject go in built)
                     {
                         Placeholders.FillComponents(go, 0);
+
+                        // A described mesh filter holds its mesh, which is art: a blank one.
+                        MeshFilter filter = go.GetComponent<MeshFilter>();
+
+                        if (filter != null && filter.sharedMesh == null)
+                        {
+                            filter.sharedMesh = new Mesh { name = go.name };
+                        }
                     }
 
                     foreach (Reference field in empty)
@@ -230,10 +238,20 @@ namespace UnityEngine.StandIn
                 return null;
             }
 
-            if (value.ValueKind == JsonValueKind.Array && (type == typeof(Vector2) || type == typeof(Vector3)))
+            if (value.ValueKind == JsonValueKind.Array && type.IsValueType && type.Assembly == SerializedFields.Engine)
             {
-                Vector3 vector = new Vector3(value[0].GetSingle(), value[1].GetSingle(), value.GetArrayLength() > 2 ? value[2].GetSingle() : 0f);
-                return type == typeof(Vector2) ? (object)(Vector2)vector : vector;
+                // An engine vector or colour: its components in order (x, y, z, w or r, g, b, a).
+                object vector = Activator.CreateInstance(type);
+                FieldInfo[] members = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+                int member = 0;
+
+                foreach (JsonElement element in value.EnumerateArray())
+                {
+                    members[member].SetValue(vector, System.Convert.ChangeType(element.GetDouble(), members[member].FieldType, CultureInfo.InvariantCulture));
+                    member++;
+                }
+
+                return vector;
             }
 
             if (value.ValueKind == JsonValueKind.Array)
@@ -261,6 +279,7 @@ namespace UnityEngine.StandIn
 
             if (value.ValueKind == JsonValueKind.Object && SerializedFields.IsPlainSerializable(type))
             {
+                // A [Serializable] class or struct of the game: its fields, set in place.
                 object instance = SerializedFields.New(type);
 
                 foreach (JsonProperty member in value.EnumerateObject())
@@ -322,10 +341,10 @@ namespace UnityEngine.StandIn
                 }
             }
 
-            // An engine component keeps its inspector values in its own fields (m_Loop, m_Duration, ...).
+            // An engine component's own fields, by the names Unity serializes them under (m_IsTrigger, m_Size...).
             for (Type t = type; t != null && t.Assembly == SerializedFields.Engine; t = t.BaseType)
             {
-                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
 
                 if (field != null)
                 {
