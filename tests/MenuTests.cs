@@ -24,7 +24,7 @@ public class MenuTests
 
             game.Tap("m_StartGameButton");
             Assert.Contains("Telemetry: MAIN_MENU.CHARACTER_SELECTED {character=Lily}", game.Log.Last(line => line.Contains("Telemetry:")));
-            Assert.StartsWith("Warning: Flow: MAIN_MENU --GO_TO_STABLE--> STABLE", game.Log.Last(line => line.Contains("Flow:")));
+            Assert.StartsWith("Log: Flow: MAIN_MENU --GO_TO_STABLE--> STABLE", game.Log.Last(line => line.Contains("Flow:")));
         }
     }
 
