@@ -253,9 +253,7 @@ public class InsertCoinsPopupView : View
 
     private void OnEmberCostButtonFired()
     {
-        // Strict check: the player needs more embers than the cost, so an exact balance does not
-        // buy a continue.
-        if (EmberManager.Instance.CurrentEmbers > m_EmberCost)
+        if (EmberManager.Instance.CurrentEmbers >= m_EmberCost)
         {
             m_Timer.Stop();
             m_HasSucceeded = true;

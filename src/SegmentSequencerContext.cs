@@ -45,6 +45,11 @@ public class SegmentSequencerContext : Context
     private bool m_HasPassedPortal;
     private List<sLaidSegment> m_SegmentsAhead = new List<sLaidSegment>();
 
+    public RideDefinition Ride
+    {
+        get { return m_Ride; }
+    }
+
     public CharacterData CharacterData
     {
         get { return m_Ride.CharacterData; }

@@ -1,12 +1,29 @@
 using UnityEngine;
 
 /// <summary>
-/// Ride camera state that films the rider from the side (side scrolling stretches).
+/// Ride camera state that films the rider from the side (side scrolling stretches). While it
+/// lasts the ride is side scrolling and the rider keeps to the middle lane.
 /// </summary>
 public class SideCameraState : RideCameraState
 {
     [Header("Side")]
     [SerializeField] private bool m_FromTheRight = true;
+
+    public override void OnBegin()
+    {
+        base.OnBegin();
+
+        FrameUpdateVariables.IsSideScrolling = true;
+        m_CameraContext.Player.IsSideMode = true;
+    }
+
+    public override void OnEnd()
+    {
+        base.OnEnd();
+
+        FrameUpdateVariables.IsSideScrolling = false;
+        m_CameraContext.Player.IsSideMode = false;
+    }
 
     /// <summary>
     /// The camera direction is across the path instead of along it; the camera looks at the rider.

@@ -5,7 +5,8 @@
 //              (Position, the local position, and Scale, the local scale, are optional: where the
 //              scene places the object and how large; "Prefab": "Resources/path" makes the object
 //              an instance of that prefab first, whose own "@" references start at the instance;
-//              "Name" names the object, as the scene does, instead of its key or file)
+//              "Name" names the object, as the scene does, instead of its key or file; "Layer": "UI"
+//              puts the object and all under it, placeholders too, on that layer)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose component of the field's
 //              type is set; for a [Serializable] class or struct field, its fields by name);
@@ -38,10 +39,15 @@ namespace UnityEngine.StandIn
             public int Index;
         }
 
+        // The layers the description gives, per object, for the prefab being read.
+        private static Dictionary<GameObject, int> s_Layers = new Dictionary<GameObject, int>();
+
         internal static GameObject Read(string file, string name)
         {
             bool previous = Player.s_AssetMode;
+            Dictionary<GameObject, int> previousLayers = s_Layers;
             Player.s_AssetMode = true;
+            s_Layers = new Dictionary<GameObject, int>();
 
             try
             {
@@ -87,6 +93,20 @@ namespace UnityEngine.StandIn
                         }
                     }
 
+                    // Outer objects come first in the built list, so an inner layer wins under it.
+                    foreach (GameObject go in built)
+                    {
+                        int layer;
+
+                        if (s_Layers.TryGetValue(go, out layer))
+                        {
+                            foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+                            {
+                                t.gameObject.layer = layer;
+                            }
+                        }
+                    }
+
                     foreach (Reference field in empty)
                     {
                         Object placeholder = field.Field.GetValue(field.Target) as Object;
@@ -104,6 +124,7 @@ namespace UnityEngine.StandIn
             finally
             {
                 Player.s_AssetMode = previous;
+                s_Layers = previousLayers;
             }
         }
 
@@ -142,6 +163,13 @@ namespace UnityEngine.StandIn
             if (description.TryGetProperty("Name", out sceneName))
             {
                 go.name = sceneName.GetString();
+            }
+
+            JsonElement layerName;
+
+            if (description.TryGetProperty("Layer", out layerName))
+            {
+                s_Layers[go] = LayerMask.NameToLayer(layerName.GetString());
             }
 
             JsonElement position;

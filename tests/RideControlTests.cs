@@ -1,0 +1,426 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class RideControlTests
+{
+    [Fact]
+    public void J32_SwipeLeftChangesLaneAndSwipeUpJumps()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            PlayerController rider = OpenRide(game, Ride("START_02")).Player;
+            game.Wait(1f);
+
+            Touches.Swipe("left");
+            game.Wait(0.5f);
+            Assert.Equal(-FrameUpdateVariables.LaneWidth, rider.LanePositionOffset);
+            Assert.Equal(-FrameUpdateVariables.LaneWidth, rider.MovementAnchor.localPosition.x, 2);
+
+            Touches.Swipe("up");
+            game.Wait(0.2f);
+            Assert.True(rider.IsJumping);
+            Assert.True(rider.CurrentHeightAboveGround > 1f);
+
+            game.Wait(1f);
+            Assert.False(rider.IsJumping);
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void J33_RidingIntoPetalsEmbersAndHeartsCountsThem()
+    {
+        using (GameSession game = ReturningPlayer())
+        using (Events events = new Events(GameEvent.OnObstacleHit))
+        {
+            GameSceneView ride = OpenRide(game, Ride("START_02", "START_01", "HARD_ROCKS_01"));
+            UnityEngine.Object.FindObjectOfType<HeartGenerator>().IsAlwaysSpawningHearts = true;
+
+            // The middle lane: six petals, one ember, a rock, then a heart.
+            game.Wait(11f);
+
+            Assert.True(PetalUI(ride).PetalsCollected >= 6);
+            Assert.True(EmberUI(ride).EmberCount >= 1);
+            Assert.True(events.Count(GameEvent.OnObstacleHit) >= 1);
+            Assert.Equal(3, ride.PlayerContext.PlayerHealth);
+            Assert.Contains("m_PetalText: " + PetalUI(ride).PetalsCollected, game.Screen());
+            Assert.Contains("m_CounterText: " + EmberUI(ride).EmberCount, game.Screen());
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void J34_AHitCostsAHeartAndAJumpOverCounts()
+    {
+        using (GameSession game = ReturningPlayer())
+        using (Events events = new Events(GameEvent.OnObstacleHit, GameEvent.OnObstacleJumped))
+        {
+            GameSceneView ride = OpenRide(game, Ride("EASY_ROCKS_01"));
+
+            WaitFor(game, () => events.Count(GameEvent.OnObstacleHit) == 1, 6f);
+            Assert.Equal(2, ride.PlayerContext.PlayerHealth);
+
+            // The next rock in the rider's lane is jumped.
+            WaitFor(game, () => RockAhead(5.5f, 7f), 6f);
+            Touches.Swipe("up");
+            WaitFor(game, () => events.Count(GameEvent.OnObstacleJumped) == 1, 4f);
+            Assert.Equal(1, events.Count(GameEvent.OnObstacleHit));
+            Assert.Equal(2, ride.PlayerContext.PlayerHealth);
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void J35_APowerupItemStartsItsPowerupAndItEndsAfterItsDuration()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            Configure("ShieldDuration", 2.0);
+            Configure("MinPowerupItemSpawnProbability", 1.0);
+            GameSceneView ride = OpenRide(game, Ride("HARD_BOULDER_01"));
+            TimeBasedPowerupContext powerup = ride.PlayerContext.PowerupContext;
+            Assert.IsType<PowerupShieldContext>(powerup);
+
+            // The powerup item lies in the right lane.
+            Touches.Swipe("right");
+            WaitFor(game, () => ride.PlayerContext.IsPowerupActive, 6f);
+            game.Wait(0.6f);
+            Assert.Equal((string)ePowerupStateId.LOOP_STATE, powerup.CurrentState.StateId);
+
+            game.Wait(2.5f);
+            Assert.False(ride.PlayerContext.IsPowerupActive);
+            Assert.Null(powerup.CurrentState);
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void J39_TheFirstRideWaitsForTheTaughtSwipe()
+    {
+        using (GameSession game = new GameSession())
+        {
+            WaitFor(game, () => game.CurrentViewKey == "GAME_SCENE", 8f);
+            GameSceneView ride = (GameSceneView)game.Flow.CurrentView;
+            SegmentFTUXWaitForInputState teaching = ride.SegmentSequencer.GetComponentInChildren<SegmentFTUXWaitForInputState>();
+
+            // A tree stands in the middle lane: a swipe to the side is taught, not a jump.
+            WaitFor(game, () => teaching.IsWaiting, 16f);
+            float depth = FrameUpdateVariables.CenteredPosition.z;
+            game.Wait(1f);
+            Assert.True(FrameUpdateVariables.CenteredPosition.z - depth < 1f);
+            Touches.Swipe("up");
+            Assert.True(teaching.IsWaiting);
+            Assert.False(ride.Player.IsJumping);
+
+            Touches.Swipe("left");
+            Assert.False(teaching.IsWaiting);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(-FrameUpdateVariables.LaneWidth, ride.Player.LanePositionOffset);
+
+            // Then a log across the lanes: the jump.
+            WaitFor(game, () => teaching.IsWaiting, 6f);
+            Assert.Equal(new[] { SwipeDetector.eSwipeDirection.UP }, teaching.TaughtSwipes);
+            Touches.Swipe("up");
+            game.Wait(2f);
+            Assert.Equal(3, ride.PlayerContext.PlayerHealth);
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void J40_PauseOpensThePauseMenuAndResumeContinues()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            GameSceneView ride = OpenRide(game, Ride("START_02"));
+            game.Wait(1f);
+
+            PressBack();
+            Assert.Equal("PAUSE_MENU", game.CurrentViewKey);
+            Assert.True(PauseManager.Instance.IsPaused);
+            float depth = FrameUpdateVariables.CenteredPosition.z;
+            game.Wait(1f);
+            Assert.Equal(depth, FrameUpdateVariables.CenteredPosition.z);
+
+            game.Tap("ResumeButton");
+            game.Wait(0.2f);
+            Assert.Equal("GAME_SCENE", game.CurrentViewKey);
+            Assert.Contains("m_CountdownNumber: 3", game.Screen());
+            Assert.True(PauseManager.Instance.IsPaused);
+
+            game.Wait(3f);
+            Assert.False(PauseManager.Instance.IsPaused);
+            depth = FrameUpdateVariables.CenteredPosition.z;
+            game.Wait(0.5f);
+            Assert.True(FrameUpdateVariables.CenteredPosition.z > depth);
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void J41_WithNoHeartsLeftInsertCoinsOpensAndPayingContinues()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            EmberManager.Instance.SetTotalEmbers(100);
+            GameSceneView ride = OpenLosingRide(game);
+
+            game.Tap("m_EmberButton");
+            Assert.Equal(0, EmberManager.Instance.CurrentEmbers);
+            Assert.Equal(3, ride.PlayerContext.PlayerHealth);
+
+            WaitFor(game, () => game.CurrentViewKey == "GAME_SCENE", 3f);
+            WaitFor(game, () => ride.PlayerContext.CurrentState is PlayerAccelerationState, 5f);
+            game.Wait(0.5f);
+            Assert.True(FrameUpdateVariables.Speed > 0f);
+            Assert.False(ride.Player.InputDisabled);
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void TooFewEmbersBuyNoContinue()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            EmberManager.Instance.SetTotalEmbers(99);
+            GameSceneView ride = OpenLosingRide(game);
+
+            game.Tap("m_EmberButton");
+            game.Wait(0.5f);
+
+            Assert.Equal("INSERT_COINS", game.CurrentViewKey);
+            Assert.Equal(99, EmberManager.Instance.CurrentEmbers);
+            Assert.Equal(0, ride.PlayerContext.PlayerHealth);
+        }
+    }
+
+    [Fact]
+    public void TheContinueTimeRunningOutFailsTheRun()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            Configure("InsertCoinsTime", 1.0);
+            GameSceneView ride = OpenLosingRide(game);
+
+            game.Wait(1.5f);
+
+            Assert.NotEqual("INSERT_COINS", game.CurrentViewKey);
+            Assert.True(ride.PlayerContext.CurrentState is PlayerFailedRunState || ride.PlayerContext.CurrentState is PlayerGameOverState);
+            Assert.True(ride.Player.InputDisabled);
+        }
+    }
+
+    [Fact]
+    public void LosingAllHeartsAgainAfterAContinueFailsTheRunAtOnce()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            EmberManager.Instance.SetTotalEmbers(100);
+            GameSceneView ride = OpenLosingRide(game);
+            game.Tap("m_EmberButton");
+            WaitFor(game, () => ride.PlayerContext.CurrentState is PlayerAccelerationState, 8f);
+
+            WaitFor(game, () => ride.PlayerContext.PlayerHealth == 0, 20f);
+            game.Wait(0.1f);
+
+            Assert.True(ride.PlayerContext.CurrentState is PlayerFailedRunState);
+            game.Wait(2f);
+            Assert.Single(game.Log, line => line.EndsWith("--GO_TO_INSERT_COINS--> INSERT_COINS"));
+        }
+    }
+
+    [Fact]
+    public void TheShieldBreaksObstaclesInsteadOfCostingHearts()
+    {
+        using (GameSession game = ReturningPlayer())
+        using (Events events = new Events(GameEvent.OnObstacleHit, GameEvent.OnObstacleDestroyed))
+        {
+            GameSceneView ride = OpenRide(game, Ride("MEDIUM_LOG_01"));
+            game.Wait(0.5f);
+            ride.PlayerContext.PowerupContext.StartPowerup();
+
+            WaitFor(game, () => events.Count(GameEvent.OnObstacleDestroyed) == 1, 4f);
+
+            Assert.Equal(0, events.Count(GameEvent.OnObstacleHit));
+            Assert.Equal(3, ride.PlayerContext.PlayerHealth);
+        }
+    }
+
+    [Fact]
+    public void ASideScrollingStretchKeepsTheRiderInItsLaneUntilItEnds()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            GameSceneView ride = OpenRide(game, Ride("SIDE_SCROLL_01"));
+
+            WaitFor(game, () => FrameUpdateVariables.IsSideScrolling, 4f);
+            Touches.Swipe("left");
+            game.Wait(0.5f);
+            Assert.Equal(0f, ride.Player.LanePositionOffset);
+
+            WaitFor(game, () => !FrameUpdateVariables.IsSideScrolling, 6f);
+            Touches.Swipe("left");
+            game.Wait(0.5f);
+            Assert.Equal(-FrameUpdateVariables.LaneWidth, ride.Player.LanePositionOffset);
+        }
+    }
+
+    /// <summary>
+    /// A new session of a player who has had the first ride.
+    /// </summary>
+    private static GameSession ReturningPlayer()
+    {
+        GameSession game = new GameSession();
+        SaveManager.Instance.HasCompletedNewFtux = true;
+        return game;
+    }
+
+    /// <summary>
+    /// Lily's ride over the given segments, again and again.
+    /// </summary>
+    private static RideDefinition Ride(params string[] segmentIds)
+    {
+        RideDefinition ride = RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null);
+        ride.LoopingSegments = segmentIds.Select(id => SegmentManager.Instance.GetSegment(id)).ToList();
+        return ride;
+    }
+
+    /// <summary>
+    /// The player leaves the intro for the given ride.
+    /// </summary>
+    private static GameSceneView OpenRide(GameSession game, RideDefinition ride)
+    {
+        // A new process starts without the ride values a previous session's ride left behind.
+        FrameUpdateVariables.Clear();
+        FrameUpdateVariables.IsSideScrolling = false;
+        WaitFor(game, () => game.CurrentViewKey == "INTRO", 10f);
+
+        game.Flow.TriggerAction("GO_TO_GAME_SCENE", new Dictionary<string, object> { { GameSceneView.PARAM_KEY_RIDE_DEFINITION, ride } });
+        WaitFor(game, () => game.CurrentViewKey == "GAME_SCENE", 10f);
+        game.Wait(0.1f);
+        return (GameSceneView)game.Flow.CurrentView;
+    }
+
+    /// <summary>
+    /// A ride into logs across the lanes, up to the insert coins popup.
+    /// </summary>
+    private static GameSceneView OpenLosingRide(GameSession game)
+    {
+        GameSceneView ride = OpenRide(game, Ride("MEDIUM_LOG_01"));
+        WaitFor(game, () => game.CurrentViewKey == "INSERT_COINS", 20f);
+        Assert.Equal(0, ride.PlayerContext.PlayerHealth);
+        return ride;
+    }
+
+    private static void WaitFor(GameSession game, Func<bool> condition, float seconds)
+    {
+        for (float waited = 0f; !condition(); waited += Program.FRAME)
+        {
+            Assert.True(waited < seconds, "not within " + seconds + " s");
+            game.Wait(Program.FRAME);
+        }
+    }
+
+    private static void PressBack()
+    {
+        Keys.Press(KeyCode.Escape);
+        Player.Frame(Program.FRAME);
+    }
+
+    /// <summary>
+    /// A rock in the rider's lane, ahead of it within the given distances.
+    /// </summary>
+    private static bool RockAhead(float from, float to)
+    {
+        ObstacleGenerator obstacles = UnityEngine.Object.FindObjectOfType<ObstacleGenerator>();
+        PlayerController rider = UnityEngine.Object.FindObjectOfType<PlayerController>();
+        List<PathItem> rocks;
+
+        if (!obstacles.ItemsInUse.TryGetValue("Rock", out rocks))
+        {
+            return false;
+        }
+
+        return rocks.Any(rock => rock.IsColliderEnabled && Mathf.Abs(rock.LaneOffset - rider.LanePositionOffset) < 0.1f
+                                 && rock.transform.position.z - FrameUpdateVariables.CenteredPosition.z > from
+                                 && rock.transform.position.z - FrameUpdateVariables.CenteredPosition.z < to);
+    }
+
+    private static PetalUIController PetalUI(GameSceneView ride)
+    {
+        return ride.GetComponentInChildren<PetalUIController>();
+    }
+
+    private static InGameEmberUI EmberUI(GameSceneView ride)
+    {
+        return ride.GetComponentInChildren<InGameEmberUI>();
+    }
+
+    private static bool IsFault(string line)
+    {
+        return line.StartsWith("Exception") || line.StartsWith("Error");
+    }
+
+    /// <summary>
+    /// Sets a configuration value, as the remote configuration would.
+    /// </summary>
+    private static void Configure(string key, object value)
+    {
+        Hashtable values = (Hashtable)typeof(ConfigurationManager).GetField("m_Values", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ConfigurationManager.Instance);
+        values[key] = value;
+    }
+
+    /// <summary>
+    /// Counts the game events fired while it lasts.
+    /// </summary>
+    private sealed class Events : IDisposable
+    {
+        private readonly GameEvent[] m_Events;
+        private readonly List<GameEvent> m_Fired = new List<GameEvent>();
+
+        public Events(params GameEvent[] gameEvents)
+        {
+            m_Events = gameEvents;
+
+            foreach (GameEvent gameEvent in m_Events)
+            {
+                GameEvents.Register(gameEvent, this);
+            }
+        }
+
+        public int Count(GameEvent gameEvent)
+        {
+            return m_Fired.Count(fired => fired == gameEvent);
+        }
+
+        public void Dispose()
+        {
+            foreach (GameEvent gameEvent in m_Events)
+            {
+                GameEvents.Unregister(gameEvent, this);
+            }
+        }
+
+        private void OnObstacleHit(object sender, params object[] args)
+        {
+            m_Fired.Add(GameEvent.OnObstacleHit);
+        }
+
+        private void OnObstacleJumped(object sender, params object[] args)
+        {
+            m_Fired.Add(GameEvent.OnObstacleJumped);
+        }
+
+        private void OnObstacleDestroyed(object sender, params object[] args)
+        {
+            m_Fired.Add(GameEvent.OnObstacleDestroyed);
+        }
+    }
+}
