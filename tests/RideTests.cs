@@ -118,7 +118,10 @@ public class RideTests
     {
         using (GameSession game = ReturningPlayer())
         {
-            GameSceneView ride = OpenRide(game, null);
+            // A ride with no obstacles, so nothing slows the rider while the companions catch up.
+            RideDefinition quiet = RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null);
+            quiet.LoopingSegments = new List<Segment> { SegmentManager.Instance.GetSegment("START_02") };
+            GameSceneView ride = OpenRide(game, quiet);
             ExtraGuardianController[] companions = UnityEngine.Object.FindObjectsOfType<ExtraGuardianController>();
             Assert.Equal(2, companions.Length);
             Assert.All(companions, companion => Assert.False(IsShown(companion)));
