@@ -161,12 +161,16 @@ public class FlowManager : MonoBehaviour
 
     private void ReplaceViews(string key, List<Type> components, Dictionary<string, object> parameters)
     {
-        foreach (View view in m_Views)
+        List<View> replaced = new List<View>(m_Views);
+        m_Views.Clear();
+
+        foreach (View view in replaced)
         {
+            // The replaced view still runs its closing sequence (a view saves what it holds there).
+            view.Close();
             Destroy(view.gameObject);
         }
 
-        m_Views.Clear();
         OpenView(key, components, parameters);
     }
 

@@ -551,7 +551,7 @@ public class StableDataManager
     {
         float cleanliness = SaveManager.Instance.Load(
             string.Format(CLEANLINESS_CHARACTER_KEY, characterId, bodyPart), 
-            -1);
+            -1f);
 
         if (cleanliness == -1)
         {
@@ -580,7 +580,7 @@ public class StableDataManager
     {
         float appetite = SaveManager.Instance.Load(
             string.Format(APPETITE_CHARACTER_KEY, characterId), 
-            -1);
+            -1f);
 
         // Until the new FTUX is completed, the configured default always overrides the saved
         // appetite.

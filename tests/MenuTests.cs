@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,19 +32,24 @@ public class MenuTests
     [Fact]
     public void J15_TheNthEndlessFailOpensTheStoreForTheCheapestLockedCharacter()
     {
-        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
+        string save;
+
+        using (GameSession game = new GameSession())
         {
+            save = game.DataPath;
+            SaveManager.Instance.HasCompletedNewFtux = true;
+            SaveManager.Instance.NextDailyRewardTime = DateTime.Now.AddDays(1);
+            AchievementManager.Instance.GetAllAchievementsForCharacter(eCharacterId.LILY).ForEach(achievement => achievement.IsCompleted = true);
             int frequency = ConfigurationManager.Instance.GetIntValue("CharacterUpsellFrequency", 0);
             SaveManager.Instance.CharacterUpsellCount = frequency - 2;
 
             ReturnFromAnEndlessFail(game);
             Assert.Equal("MAIN_MENU", game.CurrentViewKey);
             Assert.DoesNotContain(game.Log, line => line.Contains("GO_TO_STORE"));
+        }
 
-            game.Tap("TreetopButton");
-            game.Wait(4f);
-            Assert.Equal("TREETOP", game.CurrentViewKey);
-
+        using (GameSession game = new GameSession(LetGoOfThePreviousSession(save)))
+        {
             ReturnFromAnEndlessFail(game);
             Assert.StartsWith("Log: Flow: MAIN_MENU --GO_TO_STORE--> STORE_POPUP", game.Log.Last(line => line.Contains("Flow:")));
             Assert.Contains(game.Log, line => line.Contains("MAIN_MENU.LOCKED_BOX_CLICKED {character=Crimson}"));
@@ -102,16 +108,46 @@ public class MenuTests
     }
 
     /// <summary>
-    /// Plays the part of the failed-run menu (not in the flow yet) after an endless run: it counts
-    /// the run for the upsell and goes to the main menu with the endless-mode parameter.
+    /// From the intro, an endless ride of Lily (all her achievements earned) is lost: the failed-run
+    /// popup counts the run for the upsell, and its main-menu button is tapped.
     /// </summary>
     private static void ReturnFromAnEndlessFail(GameSession game)
     {
-        IDictionary definitions = (IDictionary)typeof(FlowManager).GetField("m_Definitions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Flow);
-        definitions["FAILED_RUN_MENU"] = definitions["TREETOP"];
-        game.Flow.CurrentView.Key = "FAILED_RUN_MENU";
-        SaveManager.Instance.CharacterUpsellCount++;
-        game.Flow.TriggerAction("GO_TO_MAIN_MENU", new Dictionary<string, object> { { "PARAMETER_ENDLESS_MODE", false } });
+        FrameUpdateVariables.Clear();
+        WaitFor(game, "INTRO");
+        game.Flow.TriggerAction("GO_TO_GAME_SCENE");
+        WaitFor(game, "GAME_SCENE");
+        game.Wait(3f);
+        GameSceneView ride = (GameSceneView)game.Flow.CurrentView;
+        Assert.True(ride.PlayerContext.RideDefinition.IsEndless);
+
+        // The last heart lost and the continue declined.
+        ride.PlayerContext.SetCurrentState(ePlayerStateId.FAILEDRUN_STATE);
+        WaitFor(game, "FAILED_RUN_MENU");
+        game.Tap("m_MainMenuButton");
+        WaitFor(game, "MAIN_MENU");
         game.Wait(4f);
+    }
+
+    private static void WaitFor(GameSession game, string viewKey)
+    {
+        for (int i = 0; i < 300 && game.CurrentViewKey != viewKey; i++)
+        {
+            game.Wait(0.1f);
+        }
+
+        Assert.Equal(viewKey, game.CurrentViewKey);
+    }
+
+    /// <summary>
+    /// The managers of the ended session are dropped and finalized before the next one starts:
+    /// their finalizers clear the singleton fields, which must not happen to the next session's.
+    /// </summary>
+    private static string LetGoOfThePreviousSession(string save)
+    {
+        typeof(GameSession).GetMethod("RestoreStatics", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        return save;
     }
 }

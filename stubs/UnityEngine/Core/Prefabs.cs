@@ -5,7 +5,9 @@
 //              (Position, the local position, and Scale, the local scale, are optional: where the
 //              scene places the object and how large; "Prefab": "Resources/path" makes the object
 //              an instance of that prefab first, whose own "@" references start at the instance;
-//              "Name" names the object, as the scene does, instead of its key or file)
+//              "Name" names the object, as the scene does, instead of its key or file; "Layer" puts the
+//              object and all under it, placeholders too, on that layer, e.g. "UI" for what the GUI
+//              camera shows; an object without it takes its parent's layer)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose component of the field's
 //              type is set; for a [Serializable] class or struct field, its fields by name);
@@ -144,6 +146,17 @@ namespace UnityEngine.StandIn
                 go.name = sceneName.GetString();
             }
 
+            JsonElement layer;
+
+            if (description.TryGetProperty("Layer", out layer))
+            {
+                SetLayer(go.transform, LayerMask.NameToLayer(layer.GetString()));
+            }
+            else if (parent != null && !description.TryGetProperty("Prefab", out template))
+            {
+                go.layer = parent.gameObject.layer;
+            }
+
             JsonElement position;
 
             if (description.TryGetProperty("Position", out position))
@@ -198,6 +211,16 @@ namespace UnityEngine.StandIn
             }
 
             return go;
+        }
+
+        private static void SetLayer(Transform transform, int layer)
+        {
+            transform.gameObject.layer = layer;
+
+            foreach (Transform child in transform)
+            {
+                SetLayer(child, layer);
+            }
         }
 
         private static object Convert(JsonElement value, Type type, string name, Transform owner, Transform scope, List<Reference> references, List<GameObject> built, List<Reference> empty, object target, FieldInfo field, IList list, int index)

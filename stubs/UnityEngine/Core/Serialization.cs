@@ -279,6 +279,7 @@ namespace UnityEngine.StandIn
 
                 GameObject child = new GameObject(fieldName);
                 child.m_Transform.SetParent(owner, false);
+                child.layer = owner.gameObject.layer;
                 // Side by side, two units apart, so that no two placeholders take the same touch.
                 child.m_Transform.localPosition = new Vector3(2f * owner.childCount, 0f, 0f);
 
