@@ -25,11 +25,11 @@ public sealed class GameSession : IDisposable
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
         Player.DataPath = DataPath;
+        RestoreStatics();
         // The last session's objects are gone in a new process: their finalizers run now, not in
         // the middle of this session (some clear the live singleton).
         GC.Collect();
         GC.WaitForPendingFinalizers();
-        RestoreStatics();
         Application.logMessageReceived += OnLog;
         Program.Start();
     }

@@ -6,7 +6,8 @@
 //              scene places the object and how large; "Prefab": "Resources/path" makes the object
 //              an instance of that prefab first, whose own "@" references start at the instance;
 //              "Name" names the object, as the scene does, instead of its key or file;
-//              "Layer": "UI" puts it on that layer, as its children are unless they say otherwise;
+//              "Layer": "UI" puts it and all under it on that layer (an object without it takes
+//              its parent's layer);
 //              "Active": false leaves it inactive in the scene)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose component of the field's
@@ -153,18 +154,18 @@ namespace UnityEngine.StandIn
                 scope = go.transform;
             }
 
-            JsonElement layer;
-
-            if (description.TryGetProperty("Layer", out layer))
-            {
-                go.layer = LayerMask.NameToLayer(layer.GetString());
-            }
-
             JsonElement sceneName;
 
             if (description.TryGetProperty("Name", out sceneName))
             {
                 go.name = sceneName.GetString();
+            }
+
+            JsonElement layer;
+
+            if (description.TryGetProperty("Layer", out layer))
+            {
+                SetLayer(go.transform, LayerMask.NameToLayer(layer.GetString()));
             }
 
             JsonElement position;
@@ -228,6 +229,16 @@ namespace UnityEngine.StandIn
             }
 
             return go;
+        }
+
+        private static void SetLayer(Transform transform, int layer)
+        {
+            transform.gameObject.layer = layer;
+
+            foreach (Transform child in transform)
+            {
+                SetLayer(child, layer);
+            }
         }
 
         private static object Convert(JsonElement value, Type type, string name, Transform owner, Transform scope, List<Reference> references, List<GameObject> built, List<Reference> empty, object target, FieldInfo field, IList list, int index)
