@@ -65,6 +65,9 @@ public static class Program
             case "swipe":
                 output.WriteLine(Touches.Swipe(words[1]));
                 return true;
+            case "press":
+                output.WriteLine(Press(string.Join(" ", words.Skip(1))));
+                return true;
             case "back":
                 Keys.Press(KeyCode.Escape);
                 Player.Frame(FRAME);
@@ -74,9 +77,24 @@ public static class Program
                 output.WriteLine(Touches.Drag(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[3], System.Globalization.CultureInfo.InvariantCulture)));
                 return true;
             default:
-                output.WriteLine("unknown command: " + line + " (show, tap NAME, swipe up|down|left|right, drag NAME X Y, back, wait SECONDS, quit)");
+                output.WriteLine("unknown command: " + line + " (show, tap NAME, swipe up|down|left|right, drag NAME X Y, press LABEL, back, wait SECONDS, quit)");
                 return true;
         }
+    }
+
+    /// <summary>
+    /// A click on the on-screen GUI button (OnGUI) of that label, heard during the next frame.
+    /// </summary>
+    public static string Press(string label)
+    {
+        if (!GuiButtons.Drawn.Contains(label))
+        {
+            return "no GUI button labelled " + label;
+        }
+
+        GuiButtons.Press(label);
+        Player.Frame(FRAME);
+        return "pressed " + label;
     }
 
     /// <summary>
@@ -97,6 +115,11 @@ public static class Program
         if (UnityEngine.Object.FindObjectsOfType<LoadingScreen>().Length > 0)
         {
             output.WriteLine("  the loading screen covers the screen");
+        }
+
+        foreach (string label in GuiButtons.Drawn)
+        {
+            output.WriteLine("  GUI button: " + label);
         }
 
         foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>().Where(text => !string.IsNullOrEmpty(text.text)))

@@ -701,6 +701,7 @@ public class StableDataManager
         m_FoodData.Clear();
         m_ArmorData.Clear();
         m_DecorData.Clear();
+        Save();
     }
 
     /// <summary>

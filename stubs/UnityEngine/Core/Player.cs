@@ -16,6 +16,7 @@ namespace UnityEngine.StandIn
             Coroutines,
             Invokes,
             LateUpdate,
+            GUI,
             EndOfFrame,
             Destroy
         }
@@ -176,6 +177,7 @@ namespace UnityEngine.StandIn
             QuitRequested = false;
             InternetReachability = null;
             Keys.Reset();
+            GuiButtons.Reset();
             PlayerPrefs.Load();
         }
 
@@ -208,6 +210,11 @@ namespace UnityEngine.StandIn
 
                 s_Phase = Phase.LateUpdate;
                 RunMessage("LateUpdate");
+
+                s_Phase = Phase.GUI;
+                GuiButtons.BeginPass();
+                RunMessage("OnGUI");
+                GuiButtons.EndPass();
 
                 s_Phase = Phase.EndOfFrame;
                 ResumeCoroutines(true);

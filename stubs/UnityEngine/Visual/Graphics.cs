@@ -1,4 +1,4 @@
-// Stand-in for Unity's Graphics, immediate-mode GUI, Gizmos, TextMesh and Font (the engine is not rebuilt): inert, except that TextMesh keeps its text and colour.
+// Stand-in for Unity's Graphics, immediate-mode GUI, Gizmos, TextMesh and Font (the engine is not rebuilt): inert, except that TextMesh keeps its text and colour and a GUI button can be pressed by its label.
 namespace UnityEngine
 {
     public static class Graphics
@@ -20,10 +20,10 @@ namespace UnityEngine
     {
         public static Color color { get; set; } = Color.white;
 
-        // No one presses on-screen debug buttons here.
+        // Drawn during the frame's OnGUI pass; true once, when the host pressed it (see StandIn.GuiButtons).
         public static bool Button(Rect position, string text)
         {
-            return false;
+            return StandIn.GuiButtons.Draw(text);
         }
 
         public static void Label(Rect position, string text)
@@ -82,5 +82,63 @@ namespace UnityEngine
         public float characterSize { get; set; } = 1f;
         public float lineSpacing { get; set; } = 1f;
         public bool richText { get; set; } = true;
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    // The immediate-mode GUI buttons (GUI.Button) the OnGUI pass draws, and the host's press of
+    // one by its label (line breaks read as spaces): the press is heard during the next frame only.
+    public static class GuiButtons
+    {
+        private static readonly System.Collections.Generic.List<string> s_Drawn = new System.Collections.Generic.List<string>();
+        private static readonly System.Collections.Generic.List<string> s_Drawing = new System.Collections.Generic.List<string>();
+        private static string s_Pressed;
+        private static int s_Frame = -1;
+
+        // The labels of the buttons drawn in the last frame.
+        public static System.Collections.Generic.IReadOnlyList<string> Drawn
+        {
+            get { return s_Drawn; }
+        }
+
+        public static void Press(string label)
+        {
+            s_Pressed = label;
+            s_Frame = Time.frameCount + 1;
+        }
+
+        internal static void BeginPass()
+        {
+            s_Drawing.Clear();
+        }
+
+        internal static void EndPass()
+        {
+            s_Drawn.Clear();
+            s_Drawn.AddRange(s_Drawing);
+        }
+
+        internal static bool Draw(string text)
+        {
+            string label = (text ?? string.Empty).Replace('\n', ' ');
+            s_Drawing.Add(label);
+
+            if (s_Pressed == label && Time.frameCount == s_Frame)
+            {
+                s_Pressed = null;
+                return true;
+            }
+
+            return false;
+        }
+
+        internal static void Reset()
+        {
+            s_Drawn.Clear();
+            s_Drawing.Clear();
+            s_Pressed = null;
+            s_Frame = -1;
+        }
     }
 }
