@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A stable tutorial run by the fairy: its states (and itself) hear the subjects it lists, and while
-/// a state runs, each tutorial step notified (eStableFtuxStateId) moves it to the state of that id.
+/// A stable tutorial run by the fairy: it hears the subjects it lists, and its states hear those that
+/// are not views (a view speaks while it loads, before the states have started); while a state runs,
+/// each tutorial step notified (eStableFtuxStateId) moves it to the state of that id.
 /// </summary>
 public class StableFairyGuideContext : Context
 {
@@ -22,7 +23,7 @@ public class StableFairyGuideContext : Context
 
         foreach (Subject subject in m_Subjects)
         {
-            if (subject == null)
+            if (subject == null || subject is View)
             {
                 continue;
             }

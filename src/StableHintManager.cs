@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Replays an activity's hint (through its ActivityHintManager) when the player has done nothing in
 /// that activity for its inactivity time, once the activity's tutorial is done; also starts the
-/// thought bubbles. It hears the wheel (eActivity) and the "User_Active..."/"User_Inactive..." news
-/// of the subjects it lists.
+/// thought bubbles. It and the bubbles hear the wheel (eActivity) and the "User_Active..."/
+/// "User_Inactive..." news of the subjects it lists.
 /// </summary>
 public class StableHintManager : SubjectObserver
 {
@@ -43,6 +43,15 @@ public class StableHintManager : SubjectObserver
     {
         base.Awake();
         RegisterSubjectsList();
+
+        foreach (Subject subject in m_Subjects)
+        {
+            if (subject != null && m_BubbleHintManager != null)
+            {
+                subject.RegisterObserver(m_BubbleHintManager);
+            }
+        }
+
         m_InactivityTimer.IsHandlingPauseManager = true;
         m_InactivityTimer.m_OnDone += OnPlayerInactive;
     }

@@ -219,6 +219,40 @@ public class StableTests
     }
 
     [Fact]
+    public void J29_TheArmourTutorialEndsOnceAPieceIsBought()
+    {
+        using (GameSession game = AtTheStable(() => EmberManager.Instance.GiveEmbers("Test", 500)))
+        {
+            Choose(game, "Food");
+            Choose(game, "Armor");
+            Assert.Contains(game.Log, line => line.Contains("Telemetry: STABLE_FTUX.STARTED {activity=ArmorFtux}"));
+
+            game.Tap("Slot2");
+            game.Tap("BuyButton");
+            game.Wait(1.5f);
+
+            Assert.True(SaveManager.Instance.ArmorFtuxComplete);
+            Assert.Contains(game.Log, line => line.Contains("Telemetry: STABLE_FTUX.COMPLETED {activity=ArmorFtux}"));
+        }
+    }
+
+    [Fact]
+    public void J29_AfterItsTutorialAnIdleActivityPointsAtTheTrayAgain()
+    {
+        using (GameSession game = AtTheStable(() => SaveManager.Instance.FoodFtuxComplete = true))
+        {
+            Choose(game, "Food");
+            State hint = GameObject.Find("FoodFtux").GetComponent<ActivityFtuxContext>().CurrentState;
+            Assert.Null(hint);
+
+            game.Wait(11f);
+
+            hint = GameObject.Find("FoodFtux").GetComponent<ActivityFtuxContext>().CurrentState;
+            Assert.Equal("ITEM_IN_TRAY", hint.StateId);
+        }
+    }
+
+    [Fact]
     public void J30_ArmourBoughtInTheStableIsWornAndOwnedAfterARestart()
     {
         string save;
