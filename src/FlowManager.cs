@@ -111,8 +111,9 @@ public class FlowManager : MonoBehaviour
         parameters = parameters ?? new Dictionary<string, object>();
         View current = CurrentView;
         string currentKey = current != null ? current.Key : ANY_VIEW;
+        string targetKey = actionKey == CLOSE_ACTION ? CLOSE_ACTION : FindTarget(currentKey, actionKey);
 
-        if (actionKey == CLOSE_ACTION || FindTarget(currentKey, actionKey) == CLOSE_ACTION)
+        if (targetKey == CLOSE_ACTION)
         {
             if (current != null)
             {
@@ -127,7 +128,6 @@ public class FlowManager : MonoBehaviour
             return;
         }
 
-        string targetKey = FindTarget(currentKey, actionKey);
         ViewDefinition target = null;
         List<Type> components = targetKey != null && m_Definitions.TryGetValue(targetKey, out target) ? FindTypes(target.Components) : null;
 
