@@ -5,9 +5,10 @@ using UnityEngine;
 
 /// <summary>
 /// The treetop's look follows the progression state (from bleak to sunny as rewards are earned).
-/// A state reached since the treetop was initialized is played as an evolution.
+/// A state reached since the treetop was initialized is played as an evolution, told to the
+/// observers (the treetop's voiceovers) with the stage it grows from.
 /// </summary>
-public class TreetopEvolution : MonoBehaviour
+public class TreetopEvolution : Subject
 {
     /// <summary>
     /// One look per progression state, in order.
@@ -52,6 +53,8 @@ public class TreetopEvolution : MonoBehaviour
 
     private IEnumerator Evolve(Action onDone)
     {
+        NotifyObservers(VoiceoverEventHandler.BuildParameters("TreetopEvolutionStarted", m_ProgressionState));
+
         if (m_EvolutionParticles != null)
         {
             m_EvolutionParticles.Play();

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using JalriZa.Extensions;
+using TrophySystem;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +27,46 @@ public class MenuTests
             game.Tap("m_StartGameButton");
             Assert.Contains("Telemetry: MAIN_MENU.CHARACTER_SELECTED {character=Lily}", game.Log.Last(line => line.Contains("Telemetry:")));
             Assert.StartsWith("Log: Flow: MAIN_MENU --GO_TO_STABLE--> STABLE", game.Log.Last(line => line.Contains("Flow:")));
+        }
+    }
+
+    [Fact]
+    public void J14_PlayOnACharacterJustBoughtWithEmbersOpensItsStable()
+    {
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
+        {
+            EmberManager.Instance.GiveEmbers("Test", 1800);
+            game.Tap("m_MainMenuButton");
+            game.Wait(3f);
+
+            for (int i = 0; i < 4; i++)
+            {
+                Swipe(game, "right");
+            }
+
+            Assert.Equal("Crimson", Centred().ItemId);
+            game.Tap("m_StartGameButton");
+            game.Wait(2f);
+            game.Tap("EmberButton");
+            game.Wait(3f);
+
+            game.Tap("m_StartGameButton");
+            Assert.Contains("Telemetry: MAIN_MENU.CHARACTER_SELECTED {character=Crimson}", game.Log.Last(line => line.Contains("Telemetry:")));
+            Assert.StartsWith("Log: Flow: MAIN_MENU --GO_TO_STABLE--> STABLE", game.Log.Last(line => line.Contains("Flow:")));
+        }
+    }
+
+    [Fact]
+    public void J14_TheFirstVisitPlaysTheCarouselAndTrophyVoiceovers()
+    {
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
+        {
+            TrophyManager.Instance.GetEarnedTrophies(false).First(trophy => trophy.Id == "FIRST_RIDE").IsEarned = true;
+            game.Tap("m_MainMenuButton");
+            game.Wait(3f);
+
+            Assert.Contains("Log: Voiceover: SELECT_HORSE_SWIPE", game.Log);
+            Assert.Contains("Log: Voiceover: FTUX_17_ACHIEVEMENTS", game.Log);
         }
     }
 

@@ -139,6 +139,23 @@ public class PayoffTests
     }
 
     [Fact]
+    public void J44_WithLowEnergyTheFailedRunPopupHidesRetryAndItsMainMenuButtonGoesToTheMainMenu()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            SaveManager.Instance.Save("LILY_Appetite", 0.05f);
+            LoseTheRun(OpenRide(game));
+            WaitFor(game, "FAILED_RUN_MENU");
+            game.Wait(1f);
+            Assert.Null(GameObject.Find("m_RestartButton"));
+
+            game.Tap("m_MainMenuButton");
+            WaitFor(game, "MAIN_MENU");
+            Assert.Contains("Log: Telemetry: RUN.LOST {choice=main_menu}", game.Log);
+        }
+    }
+
+    [Fact]
     public void AfterTheLastAchievementTheCharactersRidesAreEndless()
     {
         using (GameSession game = ReturningPlayer())

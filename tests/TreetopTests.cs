@@ -23,6 +23,19 @@ public class TreetopTests
     }
 
     [Fact]
+    public void J19_ATreetopThatGrowsPlaysItsEvolutionVoiceover()
+    {
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
+        {
+            EarnRewards(5);
+            ((TreetopView)game.Flow.CurrentView).TriggerEvolution();
+            game.Wait(3f);
+
+            Assert.Contains("Log: Voiceover: EVOLUTION_1", game.Log);
+        }
+    }
+
+    [Fact]
     public void J20_AReadyBonusOpensByItselfGivesItsEmbersOnceAndCloses()
     {
         string save;
@@ -72,6 +85,21 @@ public class TreetopTests
             game.Tap("m_MainMenuButton");
             game.Wait(3f);
             Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+        }
+    }
+
+    [Fact]
+    public void J21_TheTrophyMenusEmberButtonOpensTheEmberStore()
+    {
+        using (GameSession game = GameSession.ReturningPlayerAtTheMainMenu())
+        {
+            game.Tap("TrophyButton");
+            game.Wait(4f);
+
+            game.Tap("m_EmberStoreButton");
+            game.Wait(1f);
+
+            Assert.Equal("EMBER_STORE_POPUP", game.CurrentViewKey);
         }
     }
 
