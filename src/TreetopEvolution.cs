@@ -10,6 +10,8 @@ using UnityEngine;
 /// </summary>
 public class TreetopEvolution : Subject
 {
+    private const string SHOWN_STATE_KEY = "TreetopShownProgressionState";
+
     /// <summary>
     /// One look per progression state, in order.
     /// </summary>
@@ -39,7 +41,10 @@ public class TreetopEvolution : Subject
 
     public void Initialize()
     {
-        m_ProgressionState = AchievementManager.Instance.GetProgressionState();
+        int reached = AchievementManager.Instance.GetProgressionState();
+
+        // In a payoff the treetop first shows the state it last showed, so a state reached in the run evolves.
+        m_ProgressionState = PayoffController.IsInPayoff ? Mathf.Min(SaveManager.Instance.Load(SHOWN_STATE_KEY, reached), reached) : reached;
         ShowState(m_ProgressionState);
     }
 
@@ -75,6 +80,8 @@ public class TreetopEvolution : Subject
 
     private void ShowState(int progressionState)
     {
+        SaveManager.Instance.Save(SHOWN_STATE_KEY, progressionState);
+
         for (int i = 0; i < m_StateLooks.Count; i++)
         {
             if (m_StateLooks[i] != null)

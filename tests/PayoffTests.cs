@@ -36,6 +36,30 @@ public class PayoffTests
     }
 
     [Fact]
+    public void J19_ATreetopThatGrowsInTheRunsPayoffPlaysItsEvolutionVoiceover()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            // Four rewards earned when the treetop shows: the run's achievement is the fifth, its first threshold.
+            AchievementManager.Instance.GetAllAchievementsForCharacter(eCharacterId.LILY).Take(4).ToList().ForEach(achievement => achievement.IsCompleted = true);
+            WaitFor(game, "TREETOP");
+            FrameUpdateVariables.Clear();
+            game.Wait(3f);
+            game.Tap("m_MainMenuButton");
+            game.Wait(3f);
+            game.Tap("m_StartGameButton");
+            game.Wait(3f);
+            game.Tap("PlayButton");
+            WaitFor(game, "GAME_SCENE");
+            game.Wait(3f);
+            ReachThePetalGoal((GameSceneView)game.Flow.CurrentView);
+
+            WaitFor(game, "MAIN_MENU");
+            Assert.Contains("Log: Voiceover: EVOLUTION_1", game.Log);
+        }
+    }
+
+    [Fact]
     public void J43_WithoutAnAdTheDoubleEmbersOfferIsSkippedAndTheNormalAmountStays()
     {
         using (GameSession game = ReturningPlayer())

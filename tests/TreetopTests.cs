@@ -23,19 +23,6 @@ public class TreetopTests
     }
 
     [Fact]
-    public void J19_ATreetopThatGrowsPlaysItsEvolutionVoiceover()
-    {
-        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
-        {
-            EarnRewards(5);
-            ((TreetopView)game.Flow.CurrentView).TriggerEvolution();
-            game.Wait(3f);
-
-            Assert.Contains("Log: Voiceover: EVOLUTION_1", game.Log);
-        }
-    }
-
-    [Fact]
     public void J20_AReadyBonusOpensByItselfGivesItsEmbersOnceAndCloses()
     {
         string save;
