@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// A stable tutorial run by the fairy: it hears the subjects it lists, and its states hear those that
-/// are not views (a view speaks while it loads, before the states have started); while a state runs,
-/// each tutorial step notified (eStableFtuxStateId) moves it to the state of that id.
+/// A stable tutorial run by the fairy: it hears the subjects it lists, and its states hear the trays
+/// among them (the others, such as the view or the sticker manager, may speak while the view loads,
+/// before the states have started); while a state runs, each tutorial step notified
+/// (eStableFtuxStateId) moves it to the state of that id.
 /// </summary>
 public class StableFairyGuideContext : Context
 {
@@ -23,7 +24,7 @@ public class StableFairyGuideContext : Context
 
         foreach (Subject subject in m_Subjects)
         {
-            if (subject == null || subject is View)
+            if (!(subject is StableItemManager))
             {
                 continue;
             }

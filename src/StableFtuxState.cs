@@ -70,9 +70,10 @@ public class StableFtuxState : State
         {
             SetFtuxComplete();
         }
-        else if (IsFtuxComplete(m_Activity) && step == null)
+        else if (IsFtuxComplete(m_Activity) && (step == null || step.StateId == (string)eStableFtuxStateId.PURCHASE_ITEM))
         {
-            // The completed tutorial has played its last step.
+            // The completed tutorial has played its last step, or the player buys again before it
+            // has (the tutorial is not taught twice).
             SetStableContextToNoneState();
         }
     }

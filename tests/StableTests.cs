@@ -43,17 +43,25 @@ public class StableTests
     }
 
     [Fact]
-    public void J23_DraggingTheBrushOverTheCharacterCleansThePartsUnderIt()
+    public void J23_ThreeStrokesOfTheBrushFromTheTrayCleanTheDirtyParts()
     {
-        using (GameSession game = AtTheStable())
+        using (GameSession game = AtTheStable(() =>
+        {
+            SaveManager.Instance.Save("LILY_Cleanliness_BODY", 0.8f);
+            SaveManager.Instance.Save("LILY_Cleanliness_LEGS", 0.8f);
+        }))
         {
             Choose(game, "Brush");
 
-            Drag("Slot2", 0f, 600f);
-            Drag("m_Item(Clone)", 0f, 300f);
+            for (int stroke = 0; stroke < 3; stroke++)
+            {
+                Drag("Slot2", 0f, 600f);
+                game.Wait(1f);
+            }
 
-            Assert.True(SaveManager.Instance.Load("LILY_Cleanliness_BODY", 0f) > 0.5f);
-            Assert.True(SaveManager.Instance.Load("LILY_Cleanliness_LEGS", 0f) > 0.5f);
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
+            Assert.Equal(1f, SaveManager.Instance.Load("LILY_Cleanliness_BODY", 0f));
+            Assert.Equal(1f, SaveManager.Instance.Load("LILY_Cleanliness_LEGS", 0f));
         }
     }
 
@@ -91,7 +99,7 @@ public class StableTests
     }
 
     [Fact]
-    public void J26_AStickerBoughtInTheStableIsPlacedAndBackAfterARestart()
+    public void J26_AStickerBoughtAndMovedIsBackAfterARestartAndTheStableStillFeedsAndRides()
     {
         string save;
 
@@ -101,19 +109,33 @@ public class StableTests
             Choose(game, "Food");
             Choose(game, "Decor");
             game.Tap("Slot2");
+            game.Wait(0.5f);
+            Assert.Contains("m_TitleText: Lily Sticker 1", game.Screen());
             game.Tap("BuyButton");
             game.Wait(1f);
-            Assert.Equal(1, StickerOnStageManager.Instance.Count);
 
+            Drag("LILY_01", 200f, -100f);
+            game.Wait(1f);
             game.Tap("BackButton");
             game.Wait(3f);
-            Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
         }
 
         using (GameSession game = Restarted(save))
         {
-            Assert.Equal(1, StickerOnStageManager.Instance.Count);
-            Assert.Contains("LILY_01", SaveManager.Instance.Load("LILY_StableStickers", string.Empty));
+            Vector3 sticker = ((DroppedItem)UnityEngine.Object.FindObjectOfType(typeof(DroppedItem))).transform.position;
+            Assert.True(sticker.x > 0f && sticker.y < 0f);
+            Assert.NotNull(GameObject.Find("LilyStable"));
+            float appetite = StableDataManager.Instance.GetAppetite(eCharacterId.LILY);
+
+            Choose(game, "Food");
+            Drag("Slot2", 0f, 600f);
+            Assert.True(StableDataManager.Instance.GetAppetite(eCharacterId.LILY) > appetite);
+
+            game.Tap("PlayButton");
+            game.Wait(3f);
+            Assert.Equal("GAME_SCENE", game.CurrentViewKey);
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
         }
     }
 
@@ -219,20 +241,51 @@ public class StableTests
     }
 
     [Fact]
-    public void J29_TheArmourTutorialEndsOnceAPieceIsBought()
+    public void J29_TheArmourTutorialEndsOnceAPieceIsBoughtAndIsNotTaughtAgain()
     {
-        using (GameSession game = AtTheStable(() => EmberManager.Instance.GiveEmbers("Test", 500)))
+        using (GameSession game = AtTheStable(() => EmberManager.Instance.GiveEmbers("Test", 700)))
         {
             Choose(game, "Food");
             Choose(game, "Armor");
             Assert.Contains(game.Log, line => line.Contains("Telemetry: STABLE_FTUX.STARTED {activity=ArmorFtux}"));
 
+            // A drag along the tray brings its last piece into reach.
+            Drag("Slot4", -600f, 0f);
+            game.Wait(2f);
             game.Tap("Slot2");
+            game.Wait(0.5f);
+            Assert.Contains("m_TitleText: Ember Leg Armour", game.Screen());
+            game.Tap("BuyButton");
+            game.Wait(1.5f);
+            Assert.True(SaveManager.Instance.ArmorFtuxComplete);
+
+            game.Tap("Slot1");
             game.Tap("BuyButton");
             game.Wait(1.5f);
 
-            Assert.True(SaveManager.Instance.ArmorFtuxComplete);
-            Assert.Contains(game.Log, line => line.Contains("Telemetry: STABLE_FTUX.COMPLETED {activity=ArmorFtux}"));
+            Assert.True(StableDataManager.Instance.IsPurchased((eArmourId)"LILY_EMBER_LEGS"));
+            Assert.True(StableDataManager.Instance.IsPurchased((eArmourId)"LILY_EMBER_BODY"));
+            Assert.Single(game.Log, line => line.Contains("Telemetry: STABLE_FTUX.COMPLETED {activity=ArmorFtux}"));
+        }
+    }
+
+    [Fact]
+    public void J29_AfterAFeedAnIdleHungryCharacterThinksOfFood()
+    {
+        using (GameSession game = AtTheStable(() =>
+        {
+            SaveManager.Instance.FoodFtuxComplete = true;
+            SaveManager.Instance.BrushFtuxComplete = true;
+            SaveManager.Instance.Save("LILY_Appetite", 0.7f);
+        }))
+        {
+            Choose(game, "Food");
+            Drag("Slot2", 0f, 600f);
+
+            game.Wait(15f);
+
+            Assert.True(((BubbleHint)UnityEngine.Object.FindObjectOfType(typeof(BubbleHint))).IsShowing);
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
         }
     }
 
