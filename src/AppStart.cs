@@ -20,6 +20,7 @@ public class AppStart : MonoBehaviour
         SegmentSequencerManager.Instance.Initialize();
         StoreExtensions.InitializeCharacterEmberPacks();
 
+        gameObject.AddComponent<MoreAppsManager>();
         gameObject.AddComponent<FlowManager>();
         FlowManager.Instance.TriggerAction(START_ACTION);
     }

@@ -9,7 +9,8 @@ using UnityEngine.SceneManagement;
 /// view key, the components of the view's scene and the view that each of its actions opens;
 /// actions under "*" hold for every view. Popups open above the current view, which loses focus;
 /// any other view replaces all open views. CLOSE, or an action that the definition sends to CLOSE,
-/// closes the top view and hands its parameters to the view beneath, which gains focus. A change of full screen goes through the loading screen
+/// closes the top view and hands its parameters to the view beneath, which gains focus; with no view
+/// beneath (a dialog's handlers that close after the dialog has gone), CLOSE does nothing. A change of full screen goes through the loading screen
 /// (the definition's LOADING_SCREEN): the old views go once it covers the screen, and it uncovers
 /// the new view once that is open.
 /// </summary>
@@ -115,7 +116,7 @@ public class FlowManager : MonoBehaviour
 
         if (targetKey == CLOSE_ACTION)
         {
-            if (current != null)
+            if (m_Views.Count > 1)
             {
                 Debug.Log(string.Format("Flow: {0} --{1}-->", currentKey, actionKey));
                 LastActiveViewKey = currentKey;

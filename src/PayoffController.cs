@@ -28,7 +28,7 @@ public static class PayoffController
     private static bool s_IsRewardRevealed;
 
     /// <summary>
-    /// Raised when the payoff ends, before it is destroyed.
+    /// Raised when the payoff ends, once it is no longer open (IsInPayoff is false).
     /// </summary>
     public static event Action OnPayoffComplete;
 
@@ -190,6 +190,10 @@ public static class PayoffController
 
     private static void RaisePayoffComplete()
     {
+        // The payoff is closed before its end is told: the main menu's marketing then asks for
+        // what follows it, and a handler that subscribed during the payoff hears this end.
+        DestroyPayoff();
+
         if (OnPayoffComplete != null)
         {
             OnPayoffComplete();

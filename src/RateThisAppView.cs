@@ -3,8 +3,9 @@ using UnityEngine;
 using TelraTia.AgeGates;
 
 /// <summary>
-/// The rating popup: "rate" asks a grown-up through the age gate and then opens the store page;
-/// "later" closes it.
+/// The rating popup: "rate" asks a grown-up through the age gate; back from the gate,
+/// CustomRateThisAppView.OnReturnFromRateThisAppAgeGate opens the store page on a pass and closes
+/// the popup either way. "later" closes it.
 /// </summary>
 public class RateThisAppView : View
 {
@@ -36,14 +37,13 @@ public class RateThisAppView : View
     {
         AgeGateBuilder ageGate = new AgeGateBuilder();
         ageGate.ShowLeavingAgeGate = true;
-        ageGate.Succeeded += OnRateAgeGateSucceeded;
         ageGate.ShowAgeGate();
     }
 
-    private void OnRateAgeGateSucceeded()
+    protected override void OnFocusGain()
     {
-        SingletonComponent<RateThisAppManager>.Instance.HandleRateItPressed();
-        FlowManager.Instance.TriggerAction(FlowManager.CLOSE_ACTION);
+        base.OnFocusGain();
+        CustomRateThisAppView.OnReturnFromRateThisAppAgeGate(true);
     }
 
     private void OnLaterButtonFired()

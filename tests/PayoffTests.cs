@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using TrophySystem;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class PayoffTests
@@ -199,6 +200,39 @@ public class PayoffTests
             Assert.Contains("Log: Voiceover: FTUX_02_NEW_BRANCHES", game.Log);
             Assert.Equal(100, EmberManager.Instance.CurrentEmbers);
             Assert.True(SaveManager.Instance.HasCompletedNewFtux);
+        }
+    }
+
+    [Fact]
+    public void J07_ASuccessfulRunCountsItsRatingChanceAtItsPayoff()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            SaveManager.Instance.Save("RateThisAppChances", 2);
+
+            ReachThePetalGoal(OpenRide(game));
+            WaitFor(game, "RATE_THIS_APP");
+
+            Assert.Contains("Log: Flow: MAIN_MENU --GO_TO_RATE_THIS_APP--> RATE_THIS_APP", game.Log);
+            Assert.False(PayoffController.IsInPayoff);
+        }
+    }
+
+    [Fact]
+    public void J08_FromTheFailedRunPopupTheMainMenuAsksForTheHomeButtonInterstitial()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            AdNetwork.Reset();
+            LoseTheRun(OpenRide(game));
+            WaitFor(game, "FAILED_RUN_MENU");
+
+            game.Tap("m_MainMenuButton");
+            WaitFor(game, "MAIN_MENU");
+            game.Wait(1f);
+
+            Assert.Equal(new[] { "SHOW Fail", "SHOW HomeButton" }, AdNetwork.Requests.Where(request => request.StartsWith("SHOW")));
         }
     }
 

@@ -34,6 +34,30 @@ public class RideControlTests
     }
 
     [Fact]
+    public void J13_ARideAsksForItsGallopJumpLaneChangePetalAndAmbienceSounds()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            OpenRide(game, Ride("START_02", "START_01"));
+            game.Wait(1f);
+
+            Touches.Swipe("left");
+            game.Wait(0.5f);
+            Touches.Swipe("up");
+            game.Wait(8f);
+
+            IList<string> sounds = AudioManager.Instance.PlayLog;
+            Assert.Contains("SFX LaneChange", sounds);
+            Assert.Contains("SFX Jump", sounds);
+            Assert.Contains("SFX Landing", sounds);
+            Assert.Contains("SFX PetalCollect", sounds);
+            Assert.Contains(sounds, sound => sound.StartsWith("LOOP Gallop"));
+            Assert.Contains(sounds, sound => sound.StartsWith("LOOP DayAmbience") || sound.StartsWith("LOOP NightAmbience"));
+            Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
     public void J33_RidingIntoPetalsEmbersAndHeartsCountsThem()
     {
         using (GameSession game = ReturningPlayer())

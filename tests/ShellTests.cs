@@ -59,6 +59,26 @@ public class ShellTests
     }
 
     [Fact]
+    public void J04_OfflineAPurchaseShowsTheNoInternetDialogAndAsksTheStoreNothing()
+    {
+        using (GameSession game = GameSession.ReturningPlayerAtTheMainMenu())
+        {
+            Player.InternetReachability = NetworkReachability.NotReachable;
+            game.Tap("m_EmberStoreButton");
+            game.Wait(0.5f);
+            game.Tap("MediumBuyButton");
+            game.Wait(0.2f);
+            game.AnswerAgeGate(true);
+            game.Wait(0.2f);
+
+            Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);
+            Assert.Contains("m_TitleText: No Internet", game.Screen());
+            Assert.Contains("m_MessageText: The store cannot be reached without an internet connection.", game.Screen());
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Log: Store:"));
+        }
+    }
+
+    [Fact]
     public void J05_WrongAnswerKeepsTheSettingsShut()
     {
         using (GameSession game = GameSession.ReturningPlayerAtTheMainMenu())
@@ -131,6 +151,30 @@ public class ShellTests
     }
 
     [Fact]
+    public void J07_AWrongAgeGateAnswerClosesTheRatingPrompt()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Wait(1.2f);
+            StorePage.Reset();
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            SaveManager.Instance.Save("RateThisAppChances", 2);
+            Assert.True(RateThisAppManager.Instance.TriggerPopup());
+            game.Wait(0.1f);
+
+            game.Tap("m_RateButton");
+            game.Wait(0.1f);
+            game.AnswerAgeGate(false);
+            game.Wait(0.2f);
+
+            Assert.Equal("INTRO", game.CurrentViewKey);
+            Assert.Contains("Log: Flow: RATE_THIS_APP --CLOSE-->", game.Log);
+            Assert.Empty(StorePage.Opened);
+            Assert.False(RateThisAppManager.Instance.IsAppRated);
+        }
+    }
+
+    [Fact]
     public void J09_ConfigurationAndServerFilesServeTheLocalData()
     {
         using (GameSession game = new GameSession())
@@ -170,6 +214,20 @@ public class ShellTests
         {
             Assert.Contains("SHOW Launch", AdNetwork.Requests);
             Assert.Equal("TREETOP", game.CurrentViewKey);
+        }
+    }
+
+    [Fact]
+    public void J08_TheMainMenuShowsMoreAppsOnItsFirstVisit()
+    {
+        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
+        {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            game.Tap("m_MainMenuButton");
+            game.Wait(3f);
+
+            Assert.NotNull(GameObject.Find("MainMenu_MoreAppsAnchor(Clone)"));
+            Assert.Contains("CACHE MoreApps", AdNetwork.Requests);
         }
     }
 

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Reflection;
 using JalriZa.Extensions;
 using TelraTia.Settings.Configurations;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class StartTests
@@ -67,6 +69,29 @@ public class StartTests
             Assert.Contains(game.Log, line => line.Contains("--GO_TO_TREETOP-->"));
             Assert.DoesNotContain(game.Log, line => line.Contains("GO_TO_GAME_SCENE"));
             Assert.Equal(string.Empty, SaveManager.Instance.UserType);
+        }
+    }
+
+    [Fact]
+    public void J02_AFullDeviceHoldsTheIntroUntilSpaceIsFreed()
+    {
+        using (GameSession game = new GameSession())
+        {
+            SaveManager.Instance.HasCompletedNewFtux = true;
+            game.Wait(0.5f);
+            // The save folder's file system is full (/proc has no free space); what was saved still reads.
+            FieldInfo dataPath = typeof(Player).GetField("s_DataPath", BindingFlags.NonPublic | BindingFlags.Static);
+            dataPath.SetValue(null, "/proc");
+            game.Wait(1f);
+            Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);
+            Assert.Contains("m_MessageText: Your device is full. Free some space to continue.", game.Screen());
+
+            dataPath.SetValue(null, game.DataPath);
+            game.Tap("m_ConfirmButton");
+            game.Wait(3.5f);
+
+            Assert.Contains(game.Log, line => line.Contains("INTRO --GO_TO_TREETOP--> TREETOP"));
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
         }
     }
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using JalriZa.Extensions;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class StoreTests
@@ -42,6 +44,7 @@ public class StoreTests
     {
         using (GameSession game = AtTheMainMenuWith(200))
         {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             game.Tap("m_EmberStoreButton");
             game.Wait(0.5f);
             game.Tap("SmallBuyButton");

@@ -11,7 +11,8 @@ namespace TelraTia.UnityIAP
     /// <summary>
     /// The in-app store: the product catalogue (Resources/Store/Catalogue, "ID=Type:Price[:OriginalPrice]")
     /// and the purchases made through the app store. Observers are notified with the product after
-    /// each completed purchase; a purchase the app store has not been paid for shows the pending dialog.
+    /// each completed purchase; a purchase the app store has not been paid for shows the pending dialog,
+    /// and one without an internet connection the internet unreachable dialog.
     /// </summary>
     public class Store : ISubject
     {
@@ -96,6 +97,11 @@ namespace TelraTia.UnityIAP
             else if (!product.IsPurchasable)
             {
                 Debug.LogWarning("Store: " + productId + " is already purchased");
+            }
+            else if (!LandanoInternetReachability.Instance.IsInternetReachable)
+            {
+                // The connection check failed: the app store is not asked.
+                new InternetUnreachableDialog().Show();
             }
             else if (AppStore.Purchase(productId))
             {

@@ -15,7 +15,8 @@
 //              "@Child/Path" or "@Child/Path:Type" (that object under the root, or its component of
 //              the field's type or of Type; "@" is the root; in a list field, not an array); an
 //              array of values for a list or array field, or of the components of an engine vector
-//              or colour ([x, y, z]).
+//              or colour ([x, y, z]); for an asset field (an AudioClip...), a string: a blank asset
+//              of that name.
 //   An engine component's fields go by the names Unity serializes them under ("m_IsTrigger").
 using System;
 using System.Collections;
@@ -247,6 +248,11 @@ namespace UnityEngine.StandIn
             {
                 references.Add(new Reference { Target = target, Field = field, Scope = scope, Path = value.GetString().Substring(1), List = list, Index = index });
                 return null;
+            }
+
+            if (value.ValueKind == JsonValueKind.String && typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+            {
+                return Placeholders.CreateAsset(type, value.GetString());
             }
 
             if (value.ValueKind == JsonValueKind.Array && type.IsValueType && type.Assembly == SerializedFields.Engine)
