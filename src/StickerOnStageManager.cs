@@ -50,11 +50,6 @@ public class StickerOnStageManager : SubjectObserver
         get { return s_Instance == null; }
     }
 
-    public int Count
-    {
-        get { return m_StickersOnStage.Count; }
-    }
-
     protected override void Awake()
     {
         base.Awake();

@@ -26,6 +26,9 @@ public sealed class GameSession : IDisposable
         Directory.CreateDirectory(DataPath);
         Player.DataPath = DataPath;
         RestoreStatics();
+        // Nothing bought and no ad loaded, unless the test's own calls say so.
+        UnityEngine.Purchasing.AppStore.Reset();
+        AdNetwork.Reset();
         // The last session's objects are gone in a new process: their finalizers run now, not in
         // the middle of this session (some clear the live singleton).
         GC.Collect();
@@ -111,7 +114,6 @@ public sealed class GameSession : IDisposable
     public static GameSession ReturningPlayerAtTheTreetop(float seconds)
     {
         GameSession game = new GameSession();
-        AdNetwork.Reset();
         SaveManager.Instance.HasCompletedNewFtux = true;
         SaveManager.Instance.NextDailyRewardTime = DateTime.Now.AddDays(1);
         game.Wait(seconds);
@@ -152,12 +154,12 @@ public sealed class GameSession : IDisposable
     }
 
     /// <summary>
-    /// Answers the open math age gate rightly or wrongly.
+    /// Answers the open age gate ("What is 3 x 4?" or "Tap the circle") rightly or wrongly.
     /// </summary>
     public void AnswerAgeGate(bool rightly)
     {
         string[] factors = FindText("m_QuestionText").Split(' ');
-        string product = (int.Parse(factors[2]) * int.Parse(factors[4].TrimEnd('?'))).ToString();
+        string product = factors[0] == "Tap" ? factors[2] : (int.Parse(factors[2]) * int.Parse(factors[4].TrimEnd('?'))).ToString();
 
         foreach (string button in new[] { "A", "B", "C" })
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using TrophySystem;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 public class PayoffTests
@@ -73,6 +74,29 @@ public class PayoffTests
             Assert.DoesNotContain(game.Log, line => line.Contains("GO_TO_DOUBLE_EMBERS"));
             Assert.Equal(20, EmberManager.Instance.CurrentEmbers);
             Assert.Equal(0, SaveManager.Instance.DoubleEmbersAttempts);
+        }
+    }
+
+    [Fact]
+    public void J43_WithAnAdLoadedTheOfferAfterAFailedRunDoublesTheRunsEmbersForTheAd()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            GameSceneView ride = OpenRide(game);
+            CollectEmbers(ride, 20);
+            AdNetwork.Load("Reward");
+            AdNetwork.Load("DOUBLE_EMBERS");
+
+            LoseTheRun(ride);
+            WaitFor(game, "DOUBLE_EMBERS");
+            game.Wait(1f);
+            game.Tap("m_WatchAdButton");
+            game.Wait(0.2f);
+            game.AnswerAgeGate(true);
+            WaitFor(game, "FAILED_RUN_MENU");
+
+            Assert.Equal(40, EmberManager.Instance.CurrentEmbers);
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
         }
     }
 
@@ -248,6 +272,7 @@ public class PayoffTests
     {
         using (GameSession game = new GameSession())
         {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             SaveManager.Instance.HasCompletedNewFtux = true;
             ReachThePetalGoal(OpenRide(game));
             WaitFor(game, "DAILY_BONUS");

@@ -29,15 +29,16 @@ public class StartTests
         {
             first.Wait(0.1f);
             dataPath = first.DataPath;
+            // A tier the benchmark never stores, so a benchmark run again would overwrite it.
+            UserPreferences.Save("ANDROID_QUALITY", (int)Benchmark.BenchmarkQuality.MID);
         }
 
         using (GameSession second = new GameSession(dataPath))
         {
-            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
             second.Wait(0.1f);
 
             Assert.Equal("SPLASH", second.CurrentViewKey);
-            Assert.True(clock.ElapsedMilliseconds < 900, "the one-second benchmark ran again");
+            Assert.Equal((int)Benchmark.BenchmarkQuality.MID, UserPreferences.Load("ANDROID_QUALITY", -1));
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using JalriZa.Extensions;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class StoreTests
@@ -34,6 +35,52 @@ public class StoreTests
 
             Assert.False(eCharacterId.CRIMSON.IsItemLocked());
             Assert.Equal(500, EmberManager.Instance.CurrentEmbers);
+        }
+    }
+
+    [Fact]
+    public void J16_ACharacterPaidForWithRealMoneyIsUnlocked()
+    {
+        using (GameSession game = AtTheMainMenuWith(0))
+        {
+            OpenTheStore(game, eCharacterId.CRIMSON);
+            game.Tap("BuyButton");
+            game.Wait(0.2f);
+            game.AnswerAgeGate(true);
+            game.Wait(0.2f);
+            game.Tap("m_ConfirmButton");
+            game.Wait(0.5f);
+            Assert.True(eCharacterId.CRIMSON.IsItemLocked());
+
+            AppStore.MarkBought("CRIMSON");
+            game.Wait(1f);
+
+            Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+            Assert.Equal(new[] { "Crimson" }, UnlockedPacks(game.Flow.CurrentView));
+            Assert.False(eCharacterId.CRIMSON.IsItemLocked());
+        }
+    }
+
+    [Fact]
+    public void J17_AnEmberPackPaidForAddsItsEmbers()
+    {
+        using (GameSession game = AtTheMainMenuWith(200))
+        {
+            game.Tap("m_EmberStoreButton");
+            game.Wait(0.5f);
+            game.Tap("SmallBuyButton");
+            game.Wait(0.2f);
+            game.AnswerAgeGate(true);
+            game.Wait(0.2f);
+            Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);
+
+            AppStore.MarkBought("EMBER_PACK_SMALL");
+            game.Tap("m_ConfirmButton");
+            game.Wait(5f);
+
+            Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+            Assert.Equal(700, EmberManager.Instance.CurrentEmbers);
+            Assert.Contains("m_CounterText: 700", game.Screen());
         }
     }
 
@@ -93,16 +140,30 @@ public class StoreTests
     }
 
     [Fact]
-    public void WithNoAdToShowTheEmberStoreOffersNoAdPack()
+    public void J17_TheEmberStoresAdPackIsOfferedWithAnAdLoadedAndGivesItsEmbersForTheAd()
     {
         using (GameSession game = AtTheMainMenuWith(0))
         {
             game.Tap("m_EmberStoreButton");
             game.Wait(0.5f);
-
-            Assert.Equal("EMBER_STORE_POPUP", game.CurrentViewKey);
             Assert.DoesNotContain("AdEmbers", game.Screen());
-            Assert.Equal(0, EmberManager.Instance.CurrentEmbers);
+            game.Tap("CloseButton");
+            game.Wait(1f);
+
+            AdNetwork.Load("Reward");
+            AdNetwork.Load("EMBER_STORE");
+            game.Tap("m_EmberStoreButton");
+            game.Wait(0.5f);
+            Assert.Contains("AdEmbers: x 25", game.Screen());
+
+            game.Tap("AdButton");
+            game.Wait(0.2f);
+            game.AnswerAgeGate(true);
+            game.Wait(3f);
+
+            Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+            Assert.Equal(25, EmberManager.Instance.CurrentEmbers);
+            Assert.Contains("m_CounterText: 25", game.Screen());
         }
     }
 

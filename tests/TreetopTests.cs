@@ -30,6 +30,7 @@ public class TreetopTests
         using (GameSession game = new GameSession())
         {
             save = game.DataPath;
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             SaveManager.Instance.HasCompletedNewFtux = true;
             game.Wait(5f);
             Assert.Equal("DAILY_BONUS", game.CurrentViewKey);
@@ -45,9 +46,44 @@ public class TreetopTests
 
         using (GameSession game = new GameSession(save))
         {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             game.Wait(5f);
             Assert.Equal("TREETOP", game.CurrentViewKey);
             Assert.DoesNotContain(game.Log, line => line.Contains("DAILY_BONUS"));
+        }
+    }
+
+    [Fact]
+    public void J20_OnlyWithAnAdLoadedTheBonusOffersItsAdBoxWhoseAdGivesMoreEmbers()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            SaveManager.Instance.HasCompletedNewFtux = true;
+            game.Wait(5f);
+
+            Assert.Equal("DAILY_BONUS", game.CurrentViewKey);
+            Assert.Contains("m_TitleText: 10 Embers", game.Screen());
+            Assert.DoesNotContain("30 Embers", game.Screen());
+        }
+
+        using (GameSession game = new GameSession())
+        {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            SaveManager.Instance.HasCompletedNewFtux = true;
+            AdNetwork.Load("Reward");
+            AdNetwork.Load("DAILY_BONUS");
+            game.Wait(5f);
+            Assert.Contains("m_TitleText: 30 Embers", game.Screen());
+
+            game.Tap("AdRewardButton");
+            game.Wait(0.2f);
+            game.AnswerAgeGate(true);
+            game.Wait(4f);
+
+            Assert.Equal("TREETOP", game.CurrentViewKey);
+            Assert.Equal(30, EmberManager.Instance.CurrentEmbers);
+            Assert.InRange(SaveManager.Instance.NextDailyRewardTime, DateTime.UtcNow.AddMinutes(1439), DateTime.UtcNow.AddMinutes(1440));
         }
     }
 
@@ -109,6 +145,7 @@ public class TreetopTests
     {
         using (GameSession game = new GameSession())
         {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             SaveManager.Instance.HasCompletedNewFtux = true;
             game.Wait(5f);
 

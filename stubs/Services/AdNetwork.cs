@@ -1,10 +1,11 @@
-// Stand-in for the ad networks behind the game's ads (Chartboost, MoPub, Vungle): there is never an ad to show; requests are only recorded and logged.
+// Stand-in for the ad networks behind the game's ads (Chartboost, MoPub, Vungle): no ad is ever loaded unless a test's own Load call loads one for a location; shown, that ad plays to the end and is used up. Requests are recorded and logged.
 using System;
 using System.Collections.Generic;
 
 public static class AdNetwork
 {
     private static readonly List<string> s_Requests = new List<string>();
+    private static readonly HashSet<string> s_Loaded = new HashSet<string>();
 
     /// <summary>
     /// Every request, oldest first: "CACHE location" or "SHOW location".
@@ -15,11 +16,11 @@ public static class AdNetwork
     }
 
     /// <summary>
-    /// Whether an ad is loaded for the location: never here.
+    /// Whether an ad is loaded for the location: only after a test's Load.
     /// </summary>
     public static bool HasAd(string location)
     {
-        return false;
+        return s_Loaded.Contains(location);
     }
 
     /// <summary>
@@ -31,18 +32,38 @@ public static class AdNetwork
     }
 
     /// <summary>
-    /// Shows the location's ad; onClosed(watchedToEnd) would run when it closes. False when there
-    /// is no ad, which is always the case here.
+    /// Shows the location's ad: a loaded one plays to the end and is used up, and onClosed(true)
+    /// runs. False when there is no ad.
     /// </summary>
     public static bool Show(string location, Action<bool> onClosed)
     {
         s_Requests.Add("SHOW " + location);
-        UnityEngine.Debug.Log("Ad network: no ad to show for " + location);
-        return false;
+
+        if (!s_Loaded.Remove(location))
+        {
+            UnityEngine.Debug.Log("Ad network: no ad to show for " + location);
+            return false;
+        }
+
+        UnityEngine.Debug.Log("Ad network: the ad for " + location + " was watched to the end");
+        onClosed(true);
+        return true;
     }
 
+    /// <summary>
+    /// For tests: loads an ad for the location, as the network would once one is served.
+    /// </summary>
+    public static void Load(string location)
+    {
+        s_Loaded.Add(location);
+    }
+
+    /// <summary>
+    /// For tests: forgets the requests and the loaded ads.
+    /// </summary>
     public static void Reset()
     {
         s_Requests.Clear();
+        s_Loaded.Clear();
     }
 }

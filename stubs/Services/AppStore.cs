@@ -56,11 +56,12 @@ namespace UnityEngine.Purchasing
         }
 
         /// <summary>
-        /// For tests: forgets every bought product.
+        /// For tests: forgets every bought product and every listener, as a new process has it.
         /// </summary>
         public static void Reset()
         {
             s_Owned.Clear();
+            ProductBought = null;
         }
     }
 }

@@ -13,7 +13,7 @@
 //              enum name; an object (a child named after the field, whose component of the field's
 //              type is set; for a [Serializable] class or struct field, its fields by name);
 //              "@Child/Path" or "@Child/Path:Type" (that object under the root, or its component of
-//              the field's type or of Type; "@" is the root; in a list field, not an array); an
+//              the field's type or of Type; "@" is the root; also in a list or array field); an
 //              array of values for a list or array field, or of the components of an engine vector
 //              or colour ([x, y, z]).
 //   An engine component's fields go by the names Unity serializes them under ("m_IsTrigger").
@@ -268,21 +268,19 @@ namespace UnityEngine.StandIn
             if (value.ValueKind == JsonValueKind.Array)
             {
                 Type elementType = ElementType(type);
-                IList items = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+                // An array is made first, so that "@" references are set in it once found.
+                IList items = type.IsArray ? Array.CreateInstance(elementType, value.GetArrayLength()) : (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
                 int i = 0;
 
                 foreach (JsonElement element in value.EnumerateArray())
                 {
-                    items.Add(elementType.IsValueType ? Activator.CreateInstance(elementType) : null);
+                    if (!type.IsArray)
+                    {
+                        items.Add(elementType.IsValueType ? Activator.CreateInstance(elementType) : null);
+                    }
+
                     items[i] = Convert(element, elementType, name + i, owner, scope, references, built, empty, target, field, items, i);
                     i++;
-                }
-
-                if (type.IsArray)
-                {
-                    Array array = Array.CreateInstance(elementType, items.Count);
-                    items.CopyTo(array, 0);
-                    return array;
                 }
 
                 return items;
