@@ -78,6 +78,29 @@ public class PayoffTests
     }
 
     [Fact]
+    public void J43_WithAnAdLoadedTheOfferAfterAFailedRunDoublesTheRunsEmbersForTheAd()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            GameSceneView ride = OpenRide(game);
+            CollectEmbers(ride, 20);
+            AdNetwork.Load("Reward");
+            AdNetwork.Load("DOUBLE_EMBERS");
+
+            LoseTheRun(ride);
+            WaitFor(game, "DOUBLE_EMBERS");
+            game.Wait(1f);
+            game.Tap("m_WatchAdButton");
+            game.Wait(0.2f);
+            game.AnswerAgeGate(true);
+            WaitFor(game, "FAILED_RUN_MENU");
+
+            Assert.Equal(40, EmberManager.Instance.CurrentEmbers);
+            Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
+        }
+    }
+
+    [Fact]
     public void J44_AFailedRunOpensTheFailedRunPopupWhoseButtonsGoWhereTheySay()
     {
         using (GameSession game = ReturningPlayer())
@@ -282,6 +305,7 @@ public class PayoffTests
     {
         using (GameSession game = new GameSession())
         {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             SaveManager.Instance.HasCompletedNewFtux = true;
             ReachThePetalGoal(OpenRide(game));
             WaitFor(game, "DAILY_BONUS");
