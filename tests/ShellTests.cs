@@ -245,7 +245,7 @@ public class ShellTests
     {
         using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(26f))
         {
-            Assert.Equal(new[] { "TREE_EXIT", "TREE_EXIT" }, VoiceoverManager.Instance.PlayLog);
+            Assert.Equal(new[] { "Log: Voiceover: TREE_EXIT", "Log: Voiceover: TREE_EXIT" }, game.Log.Where(line => line.StartsWith("Log: Voiceover: ")));
         }
     }
 

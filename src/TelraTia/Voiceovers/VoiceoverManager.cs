@@ -13,8 +13,6 @@ namespace TelraTia.Voiceovers
     /// </summary>
     public class VoiceoverManager : SingletonComponent<VoiceoverManager>
     {
-        private const int MAX_LOG_ENTRIES = 200;
-
         private enum ePhase
         {
             DELAY,
@@ -35,7 +33,6 @@ namespace TelraTia.Voiceovers
         private float m_PhaseTime;
         private readonly List<Request> m_Queue = new List<Request>();
         private readonly Dictionary<string, float> m_DisabledUntil = new Dictionary<string, float>();
-        private readonly List<string> m_PlayLog = new List<string>();
 
         /// <summary>
         /// The voiceover being played (or waiting out its delays), null when none.
@@ -43,14 +40,6 @@ namespace TelraTia.Voiceovers
         public VoiceoverResource CurrentVoiceover
         {
             get { return m_Current != null ? m_Current.Voiceover : null; }
-        }
-
-        /// <summary>
-        /// Names of the voiceovers whose audio started, oldest first.
-        /// </summary>
-        public IList<string> PlayLog
-        {
-            get { return m_PlayLog.AsReadOnly(); }
         }
 
         private bool IsPaused
@@ -240,12 +229,6 @@ namespace TelraTia.Voiceovers
 
         private void Log(string voiceoverName)
         {
-            if (m_PlayLog.Count >= MAX_LOG_ENTRIES)
-            {
-                m_PlayLog.RemoveAt(0);
-            }
-
-            m_PlayLog.Add(voiceoverName);
             Debug.Log("Voiceover: " + voiceoverName);
         }
     }
