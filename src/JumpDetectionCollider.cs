@@ -46,9 +46,12 @@ public class JumpDetectionCollider : MonoBehaviour
         if (collider.CompareTag(PathItem.GAMEOBJECT_TAG))
         {
             PathItemCollision collision = collider.GetComponent<PathItemCollision>();
-            if (collision != null && collision.PathItem is Obstacle)
+            Obstacle obstacle = collision != null ? collision.PathItem as Obstacle : null;
+
+            // Event triggers (a side stretch's start and end) are not jumped over.
+            if (obstacle != null && !obstacle.Data.IsEventTrigger)
             {
-                collision.PathItem.OnJumped(m_CharacterId);
+                obstacle.OnJumped(m_CharacterId);
             }
         }
     }

@@ -335,6 +335,7 @@ public class PlayerContext : Context
                 m_HealthUI.OnHeartCollected((Heart)pathItem);
             }
             pathItem.OnHit();
+            GameEvents.Fire(GameEvent.OnItemCollected, this, TrophySystem.eCollectibleId.HEART, m_RideDefinition.CharacterId, 1);
         }
         else if (pathItem is PowerupItem)
         {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// First ride: lays the teaching segments and, a little before each of their obstacles that stands
-/// in the rider's lane, nearly stops the ride and shows the swipe that gets past it (up over an
+/// in the rider's lane, holds the ride and shows the swipe that gets past it (up over an
 /// obstacle to jump, left or right around one to avoid). The ride goes on when the player makes
 /// that swipe, which is passed on to the rider. Other rides skip this state.
 /// </summary>
@@ -20,7 +20,7 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
     [Header("FTUX")]
     [SerializeField] private List<string> m_SegmentIds = new List<string>();
     [SerializeField] private float m_WaitDistance = 6f;
-    [SerializeField] private float m_WaitTimeScale = 0.05f;
+    [SerializeField] private float m_WaitTimeScale = 0f;
 
     [Header("Hint")]
     [SerializeField] private SinglePathHint m_SwipeHint;
@@ -138,6 +138,11 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
         if (!m_IsWaiting)
         {
             ReleaseInput();
+        }
+        else if (!PauseManager.Instance.IsPaused)
+        {
+            // The resume from a pause sets the time scale back to 1: the lesson holds the ride again.
+            Time.timeScale = m_WaitTimeScale;
         }
 
         while (!m_IsWaiting && m_Waits.Count > 0 && FrameUpdateVariables.CenteredPosition.z >= m_Waits[0].Depth)

@@ -49,6 +49,7 @@ public class RideControlTests
             Assert.True(EmberUI(ride).EmberCount >= 1);
             Assert.True(events.Count(GameEvent.OnObstacleHit) >= 1);
             Assert.Equal(3, ride.PlayerContext.PlayerHealth);
+            Assert.Equal(1, TrophySystem.GameStatistics.Instance.Collectibles_Run[TrophySystem.eCollectibleId.HEART][eCharacterId.LILY].Counter);
             Assert.Contains("m_PetalText: " + PetalUI(ride).PetalsCollected, game.Screen());
             Assert.Contains("m_CounterText: " + EmberUI(ride).EmberCount, game.Screen());
             Assert.DoesNotContain(game.Log, IsFault);
@@ -77,21 +78,26 @@ public class RideControlTests
     }
 
     [Fact]
-    public void J35_APowerupItemStartsItsPowerupAndItEndsAfterItsDuration()
+    public void J35_APowerupItemOfAnOpeningSegmentStartsTheShieldWhichBreaksTheRockAhead()
     {
         using (GameSession game = ReturningPlayer())
+        using (Events events = new Events(GameEvent.OnObstacleHit, GameEvent.OnObstacleDestroyed))
         {
             Configure("ShieldDuration", 2.0);
             Configure("MinPowerupItemSpawnProbability", 1.0);
-            GameSceneView ride = OpenRide(game, Ride("HARD_BOULDER_01"));
+            GameSceneView ride = OpenRide(game, Ride("EASY_ROCKS_01"));
             TimeBasedPowerupContext powerup = ride.PlayerContext.PowerupContext;
+            Assert.Equal(eBiomeId.EVERBLOOM_WOODS, ride.Biome.Id);
             Assert.IsType<PowerupShieldContext>(powerup);
 
-            // The powerup item lies in the right lane.
-            Touches.Swipe("right");
+            // The powerup item lies in the left lane, a little before a rock.
+            Touches.Swipe("left");
             WaitFor(game, () => ride.PlayerContext.IsPowerupActive, 6f);
             game.Wait(0.6f);
             Assert.Equal((string)ePowerupStateId.LOOP_STATE, powerup.CurrentState.StateId);
+
+            WaitFor(game, () => events.Count(GameEvent.OnObstacleDestroyed) == 1, 2f);
+            Assert.Equal(0, events.Count(GameEvent.OnObstacleHit));
 
             game.Wait(2.5f);
             Assert.False(ride.PlayerContext.IsPowerupActive);
@@ -101,35 +107,58 @@ public class RideControlTests
     }
 
     [Fact]
-    public void J39_TheFirstRideWaitsForTheTaughtSwipe()
+    public void J39_TheFirstRideHoldsAtEachLessonUntilTheTaughtSwipe()
     {
         using (GameSession game = new GameSession())
         {
             WaitFor(game, () => game.CurrentViewKey == "GAME_SCENE", 8f);
             GameSceneView ride = (GameSceneView)game.Flow.CurrentView;
-            SegmentFTUXWaitForInputState teaching = ride.SegmentSequencer.GetComponentInChildren<SegmentFTUXWaitForInputState>();
+            game.Wait(2f);
 
-            // A tree stands in the middle lane: a swipe to the side is taught, not a jump.
-            WaitFor(game, () => teaching.IsWaiting, 16f);
+            // A tree stands in the middle lane: left alone, or swiped up at, the ride holds there.
+            WaitFor(game, () => IsHeld(game), 16f);
             float depth = FrameUpdateVariables.CenteredPosition.z;
+            game.Wait(20f);
+            Touches.Swipe("up");
             game.Wait(1f);
-            Assert.True(FrameUpdateVariables.CenteredPosition.z - depth < 1f);
-            Touches.Swipe("up");
-            Assert.True(teaching.IsWaiting);
+            Assert.Equal(depth, FrameUpdateVariables.CenteredPosition.z);
             Assert.False(ride.Player.IsJumping);
+            Assert.Equal(0f, ride.Player.LanePositionOffset);
 
+            // A swipe to the side gets past it.
             Touches.Swipe("left");
-            Assert.False(teaching.IsWaiting);
-            Assert.Equal(1f, Time.timeScale);
+            game.Wait(1f);
             Assert.Equal(-FrameUpdateVariables.LaneWidth, ride.Player.LanePositionOffset);
+            Assert.True(FrameUpdateVariables.CenteredPosition.z - depth > 5f);
 
-            // Then a log across the lanes: the jump.
-            WaitFor(game, () => teaching.IsWaiting, 6f);
-            Assert.Equal(new[] { SwipeDetector.eSwipeDirection.UP }, teaching.TaughtSwipes);
+            // Then a log across the lanes, held until the jump.
+            WaitFor(game, () => IsHeld(game), 6f);
             Touches.Swipe("up");
+            game.Wait(0.2f);
+            Assert.True(ride.Player.IsJumping);
             game.Wait(2f);
             Assert.Equal(3, ride.PlayerContext.PlayerHealth);
+            Assert.DoesNotContain(game.Log, line => line.Contains("HEART_LOST"));
             Assert.DoesNotContain(game.Log, IsFault);
+        }
+    }
+
+    [Fact]
+    public void APauseAtALessonResumesIntoTheHeldRide()
+    {
+        using (GameSession game = new GameSession())
+        {
+            WaitFor(game, () => game.CurrentViewKey == "GAME_SCENE", 8f);
+            game.Wait(2f);
+            WaitFor(game, () => IsHeld(game), 16f);
+            float depth = FrameUpdateVariables.CenteredPosition.z;
+
+            PressBack();
+            game.Tap("ResumeButton");
+            game.Wait(10f);
+
+            Assert.True(FrameUpdateVariables.CenteredPosition.z - depth < 1f);
+            Assert.DoesNotContain(game.Log, line => line.Contains("HEART_LOST"));
         }
     }
 
@@ -257,6 +286,7 @@ public class RideControlTests
     public void ASideScrollingStretchKeepsTheRiderInItsLaneUntilItEnds()
     {
         using (GameSession game = ReturningPlayer())
+        using (Events events = new Events(GameEvent.OnObstacleJumped))
         {
             GameSceneView ride = OpenRide(game, Ride("SIDE_SCROLL_01"));
 
@@ -269,6 +299,10 @@ public class RideControlTests
             Touches.Swipe("left");
             game.Wait(0.5f);
             Assert.Equal(-FrameUpdateVariables.LaneWidth, ride.Player.LanePositionOffset);
+
+            // Its start and end triggers, passed behind the rider, are not jumped obstacles.
+            game.Wait(2f);
+            Assert.Equal(0, events.Count(GameEvent.OnObstacleJumped));
         }
     }
 
@@ -326,6 +360,16 @@ public class RideControlTests
             Assert.True(waited < seconds, "not within " + seconds + " s");
             game.Wait(Program.FRAME);
         }
+    }
+
+    /// <summary>
+    /// Whether the ride stands still over a frame.
+    /// </summary>
+    private static bool IsHeld(GameSession game)
+    {
+        float depth = FrameUpdateVariables.CenteredPosition.z;
+        game.Wait(Program.FRAME);
+        return FrameUpdateVariables.CenteredPosition.z == depth;
     }
 
     private static void PressBack()

@@ -57,7 +57,7 @@ public class RideTests
             Assert.NotEmpty(ride.Biome.GetComponentsInChildren<PropBatchController>());
             Assert.Equal(DayCycleController.eTimeOfDay.SUNRISE, ride.Weather.TimeOfDay);
             Assert.Equal(eWeatherId.FINE, ride.Weather.CurrentWeatherId);
-            Assert.Equal(new[] { "FINE", "LIGHT_RAIN", "MIST" }, ride.Weather.PossibleWeather.OrderBy(id => id));
+            Assert.Equal(new[] { "FINE", "MIST", "LIGHT_RAIN" }, ride.Weather.PossibleWeather);
             Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception") || line.StartsWith("Error"));
         }
     }
@@ -92,7 +92,7 @@ public class RideTests
     }
 
     [Fact]
-    public void ASpotlessRiderStartsWithASpeedBurstBeforeTheRunVoiceover()
+    public void J37_ASpotlessRiderStartsWithASpeedBurstThenTheCameraFollowsAsBefore()
     {
         using (GameSession game = ReturningPlayer())
         {
@@ -102,14 +102,22 @@ public class RideTests
             }
             GameSceneView ride = OpenRide(game, RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null));
             ViewNotices notices = new ViewNotices(ride);
+            RideCamera camera = ride.GetComponentInChildren<RideCamera>();
 
             Assert.Equal(FrameUpdateVariables.MaxSpeed, FrameUpdateVariables.Speed);
+            Assert.Equal((string)eCameraStateId.SPEED_BURST_STATE, camera.CurrentState.StateId);
             game.Wait(4f);
             Assert.False(notices.Contains(GameSceneView.EVENT_RUN_START));
             Assert.False(HudPanel(ride).IsHidden);
 
+            // After the burst the base camera follows the rider, as the show command tells.
+            Assert.Equal((string)eCameraStateId.BASE_STATE, camera.CurrentState.StateId);
+            float depth = camera.transform.position.z;
             game.Wait(1.5f);
             Assert.True(notices.Contains(GameSceneView.EVENT_RUN_START));
+            Assert.True(camera.transform.position.z - depth > 10f);
+            Assert.True(Mathf.Abs(camera.transform.position.z - FrameUpdateVariables.CenteredPosition.z) < 15f);
+            Assert.Contains("camera at " + camera.transform.position, game.Screen());
         }
     }
 

@@ -9,7 +9,8 @@ using System.Text.Json;
 namespace TelraTia.JsonUtilities
 {
     /// <summary>
-    /// JSON codec over untyped values: objects are Hashtables, arrays ArrayLists, numbers doubles.
+    /// JSON codec over untyped values: objects are Hashtables (in the text's key order), arrays
+    /// ArrayLists, numbers doubles.
     /// </summary>
     public static class SolnoLin
     {
@@ -58,7 +59,7 @@ namespace TelraTia.JsonUtilities
             switch (element.ValueKind)
             {
                 case JsonValueKind.Object:
-                    Hashtable table = new Hashtable();
+                    Hashtable table = new OrderedHashtable();
                     foreach (JsonProperty property in element.EnumerateObject())
                     {
                         table[property.Name] = ToValue(property.Value);

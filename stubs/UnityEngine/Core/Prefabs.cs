@@ -7,7 +7,7 @@
 //              an instance of that prefab first, whose own "@" references start at the instance;
 //              "Name" names the object, as the scene does, instead of its key or file;
 //              "Layer": "UI" puts it and all under it on that layer (an object without it takes
-//              its parent's layer);
+//              its parent's layer); "Tag": "MainCamera" tags it;
 //              "Active": false leaves it inactive in the scene)
 //   value:     null (left empty in the scene: no placeholder either); a number, string, bool or
 //              enum name; an object (a child named after the field, whose component of the field's
@@ -166,6 +166,13 @@ namespace UnityEngine.StandIn
             if (description.TryGetProperty("Layer", out layer))
             {
                 SetLayer(go.transform, LayerMask.NameToLayer(layer.GetString()));
+            }
+
+            JsonElement tag;
+
+            if (description.TryGetProperty("Tag", out tag))
+            {
+                go.tag = tag.GetString();
             }
 
             JsonElement position;

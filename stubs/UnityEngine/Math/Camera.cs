@@ -12,19 +12,16 @@ namespace UnityEngine
         bool m_AspectSet;
         RenderTexture m_TargetTexture;
 
-        // First active and enabled camera tagged "MainCamera", else the first active and enabled camera.
+        // First active and enabled camera tagged "MainCamera", else null (as in Unity).
         public static Camera main
         {
             get
             {
-                Camera first = null;
                 foreach (Camera c in Object.FindObjectsOfType<Camera>())
                 {
-                    if (c == null || !c.isActiveAndEnabled) continue;
-                    if (c.CompareTag("MainCamera")) return c;
-                    if (first == null) first = c;
+                    if (c != null && c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
                 }
-                return first;
+                return null;
             }
         }
 
