@@ -37,19 +37,6 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
     private bool m_IsInputHeld;
     private PlayerController m_Player;
 
-    /// <summary>
-    /// The swipes that end the current wait; none while the ride is not waiting.
-    /// </summary>
-    public IList<SwipeDetector.eSwipeDirection> TaughtSwipes
-    {
-        get { return m_TaughtSwipes.AsReadOnly(); }
-    }
-
-    public bool IsWaiting
-    {
-        get { return m_IsWaiting; }
-    }
-
     private bool IsFtuxRide
     {
         get { return m_SegmentSequencerContext.Ride != null && m_SegmentSequencerContext.Ride.IsFTUX; }

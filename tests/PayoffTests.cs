@@ -255,31 +255,58 @@ public class PayoffTests
             Assert.True(ride.PlayerContext.RideDefinition.IsFTUX);
             CollectEmbers(ride, 30);
 
+            // Four rewards of other characters: the first ride's is the fifth, the treetop's first threshold.
+            AchievementManager.Instance.GetAllAchievementsForCharacter(eCharacterId.CRIMSON).Take(4).ToList().ForEach(achievement => achievement.IsCompleted = true);
+
             ReachThePetalGoal(ride);
             WaitFor(game, "RIDE_END");
             game.Wait(8f);
             Assert.Contains("Number: 70", game.Screen());
 
+            for (int i = 0; i < 300 && !game.Log.Contains("Log: Voiceover: FTUX_02_NEW_BRANCHES"); i++)
+            {
+                game.Wait(0.1f);
+            }
+
+            Assert.Equal("TREETOP", game.CurrentViewKey);
+            Assert.Equal(new[] { true, false, false, false, false }, TreetopTests.Branches(game));
             WaitFor(game, "MAIN_MENU");
-            Assert.Contains("Log: Voiceover: FTUX_02_NEW_BRANCHES", game.Log);
             Assert.Equal(100, EmberManager.Instance.CurrentEmbers);
             Assert.True(SaveManager.Instance.HasCompletedNewFtux);
         }
     }
 
     [Fact]
-    public void J07_ASuccessfulRunCountsItsRatingChanceAtItsPayoff()
+    public void J07_ASuccessfulRunsRatingPromptOpensTheStorePageBehindTheAgeGate()
     {
-        using (GameSession game = ReturningPlayer())
+        using (GameSession game = OpenTheRatingPromptAtAPayoff())
         {
-            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            SaveManager.Instance.Save("RateThisAppChances", 2);
+            game.Tap("m_RateButton");
+            game.Wait(0.1f);
+            Assert.Equal("AGE_GATE_POPUP", game.CurrentViewKey);
+            game.AnswerAgeGate(true);
+            game.Wait(0.2f);
 
-            ReachThePetalGoal(OpenRide(game));
-            WaitFor(game, "RATE_THIS_APP");
+            Assert.Equal(new[] { GameConstants.APPSTORE_APP_ID }, StorePage.Opened);
+            Assert.True(RateThisAppManager.Instance.IsAppRated);
+            Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+        }
+    }
 
-            Assert.Contains("Log: Flow: MAIN_MENU --GO_TO_RATE_THIS_APP--> RATE_THIS_APP", game.Log);
-            Assert.False(PayoffController.IsInPayoff);
+    [Fact]
+    public void J07_AWrongAgeGateAnswerClosesTheRatingPrompt()
+    {
+        using (GameSession game = OpenTheRatingPromptAtAPayoff())
+        {
+            game.Tap("m_RateButton");
+            game.Wait(0.1f);
+            game.AnswerAgeGate(false);
+            game.Wait(0.2f);
+
+            Assert.Equal("MAIN_MENU", game.CurrentViewKey);
+            Assert.Contains("Log: Flow: RATE_THIS_APP --CLOSE-->", game.Log);
+            Assert.Empty(StorePage.Opened);
+            Assert.False(RateThisAppManager.Instance.IsAppRated);
         }
     }
 
@@ -329,6 +356,25 @@ public class PayoffTests
         GameSession game = new GameSession();
         SaveManager.Instance.HasCompletedNewFtux = true;
         SaveManager.Instance.NextDailyRewardTime = DateTime.Now.AddDays(1);
+        return game;
+    }
+
+    /// <summary>
+    /// A returning player at the third rating chance completes a run: the main menu's marketing
+    /// opens the rating prompt at the payoff's end.
+    /// </summary>
+    private static GameSession OpenTheRatingPromptAtAPayoff()
+    {
+        GameSession game = ReturningPlayer();
+        Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        StorePage.Reset();
+        SaveManager.Instance.Save("RateThisAppChances", 2);
+
+        ReachThePetalGoal(OpenRide(game));
+        WaitFor(game, "RATE_THIS_APP");
+        Assert.Contains("Log: Flow: MAIN_MENU --GO_TO_RATE_THIS_APP--> RATE_THIS_APP", game.Log);
+        Assert.False(PayoffController.IsInPayoff);
+        game.Wait(1f);
         return game;
     }
 

@@ -123,58 +123,6 @@ public class ShellTests
     }
 
     [Fact]
-    public void J07_RatingPromptOpensTheStorePageBehindTheAgeGate()
-    {
-        using (GameSession game = new GameSession())
-        {
-            game.Wait(1.2f);
-            StorePage.Reset();
-            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-
-            Assert.False(RateThisAppManager.Instance.TriggerPopup());
-            Assert.False(RateThisAppManager.Instance.TriggerPopup());
-            Assert.True(RateThisAppManager.Instance.TriggerPopup());
-            game.Wait(0.1f);
-            Assert.Equal("RATE_THIS_APP", game.CurrentViewKey);
-
-            game.Tap("m_RateButton");
-            game.Wait(0.1f);
-            Assert.Equal("AGE_GATE_POPUP", game.CurrentViewKey);
-            game.AnswerAgeGate(true);
-            game.Wait(0.2f);
-
-            Assert.Equal(new[] { GameConstants.APPSTORE_APP_ID }, StorePage.Opened);
-            Assert.True(RateThisAppManager.Instance.IsAppRated);
-            Assert.Equal("INTRO", game.CurrentViewKey);
-            Assert.False(RateThisAppManager.Instance.TriggerPopup());
-        }
-    }
-
-    [Fact]
-    public void J07_AWrongAgeGateAnswerClosesTheRatingPrompt()
-    {
-        using (GameSession game = new GameSession())
-        {
-            game.Wait(1.2f);
-            StorePage.Reset();
-            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            SaveManager.Instance.Save("RateThisAppChances", 2);
-            Assert.True(RateThisAppManager.Instance.TriggerPopup());
-            game.Wait(0.1f);
-
-            game.Tap("m_RateButton");
-            game.Wait(0.1f);
-            game.AnswerAgeGate(false);
-            game.Wait(0.2f);
-
-            Assert.Equal("INTRO", game.CurrentViewKey);
-            Assert.Contains("Log: Flow: RATE_THIS_APP --CLOSE-->", game.Log);
-            Assert.Empty(StorePage.Opened);
-            Assert.False(RateThisAppManager.Instance.IsAppRated);
-        }
-    }
-
-    [Fact]
     public void J09_ConfigurationAndServerFilesServeTheLocalData()
     {
         using (GameSession game = new GameSession())

@@ -127,20 +127,6 @@ public class TreetopTests
     }
 
     [Fact]
-    public void BranchesReachedWhileTheTreetopIsOpenAreRevealed()
-    {
-        using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))
-        {
-            Assert.Equal(new[] { false, false, false, false, false }, Branches(game));
-
-            EarnRewards(5);
-            ((TreetopView)game.Flow.CurrentView).TreetopController.ShowBranches();
-
-            Assert.Equal(new[] { true, false, false, false, false }, Branches(game));
-        }
-    }
-
-    [Fact]
     public void TheBackButtonDoesNotLeaveTheTreetopUnderTheBonus()
     {
         using (GameSession game = new GameSession())
@@ -225,7 +211,7 @@ public class TreetopTests
         }
     }
 
-    private static bool[] Branches(GameSession game)
+    internal static bool[] Branches(GameSession game)
     {
         Transform treetop = ((TreetopView)game.Flow.CurrentView).TreetopController.transform;
         return Enumerable.Range(0, 5).Select(i => treetop.Find("m_Branches" + i).gameObject.activeSelf).ToArray();
