@@ -43,12 +43,13 @@ namespace UnityEngine
 
         public static int Range(int minInclusive, int maxExclusive)
         {
-            if (minInclusive < maxExclusive)
+            // A range of one value needs no draw.
+            if (minInclusive + 1 < maxExclusive)
             {
                 return (int)(minInclusive + Next() % (uint)((long)maxExclusive - minInclusive));
             }
 
-            if (minInclusive > maxExclusive)
+            if (minInclusive > maxExclusive + 1)
             {
                 return (int)(minInclusive - Next() % (uint)((long)minInclusive - maxExclusive));
             }
