@@ -33,19 +33,9 @@ namespace UnityEngine
             return StandIn.Keys.IsDown(key);
         }
 
-        public static int touchCount
-        {
-            get { return StandIn.Touchscreen.Current().Length; }
-        }
-
         public static Touch[] touches
         {
             get { return (Touch[])StandIn.Touchscreen.Current().Clone(); }
-        }
-
-        public static Touch GetTouch(int index)
-        {
-            return StandIn.Touchscreen.Current()[index];
         }
     }
 }

@@ -11,12 +11,5 @@ namespace ChartboostSDK
 
     public sealed class CBLocation
     {
-        private readonly string m_Name;
-
-        private CBLocation(string name) { m_Name = name; }
-
-        public static CBLocation locationFromName(string name) { return new CBLocation(name); }
-
-        public override string ToString() { return m_Name; }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -16,39 +15,17 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        Android = 11
     }
 
     public enum SystemLanguage
     {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
-        Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
-        Greek = 16, Hebrew = 17, Hungarian = 18, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22,
-        Korean = 23, Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29,
-        Russian = 30, SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36,
-        Turkish = 37, Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42,
-        Hugarian = 18
-    }
-
-    public enum DeviceType
-    {
-        Unknown = 0,
-        Handheld = 1,
-        Console = 2,
-        Desktop = 3
+        English = 10
     }
 
     public static class Application
@@ -67,16 +44,6 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static bool isMobilePlatform
-        {
-            get { return true; }
-        }
-
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.Android; }
@@ -85,11 +52,6 @@ namespace UnityEngine
         public static string version
         {
             get { return StandIn.Player.BundleVersion; }
-        }
-
-        public static string identifier
-        {
-            get { return "com.standin.game"; }
         }
 
         public static SystemLanguage systemLanguage
@@ -109,29 +71,6 @@ namespace UnityEngine
                 Directory.CreateDirectory(Player.DataPath);
                 return Player.DataPath;
             }
-        }
-
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string path = Path.Combine(Player.DataPath, "cache");
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
-        public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
-
-        public static void Quit()
-        {
-            Player.Quit();
-        }
-
-        public static void OpenURL(string url)
-        {
         }
     }
 
@@ -154,12 +93,6 @@ namespace UnityEngine
         {
             get { return 320f; }
         }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_Width = width;
-            s_Height = height;
-        }
     }
 
     public static class SystemInfo
@@ -167,31 +100,6 @@ namespace UnityEngine
         public static bool supportsImageEffects
         {
             get { return true; }
-        }
-
-        public static DeviceType deviceType
-        {
-            get { return DeviceType.Handheld; }
-        }
-
-        public static string deviceModel
-        {
-            get { return "StandIn Phone"; }
-        }
-
-        public static string deviceUniqueIdentifier
-        {
-            get { return "00000000-0000-0000-0000-000000000000"; }
-        }
-
-        public static string operatingSystem
-        {
-            get { return "Android OS 10 / API-29"; }
-        }
-
-        public static int systemMemorySize
-        {
-            get { return 4096; }
         }
     }
 }

@@ -6,24 +6,9 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
         public static void Log(object message)
         {
             Send(message, LogType.Log);
-        }
-
-        public static void Log(object message, Object context)
-        {
-            Send(message, LogType.Log);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Send(string.Format(format, args), LogType.Log);
         }
 
         public static void LogWarning(object message)
@@ -31,29 +16,9 @@ namespace UnityEngine
             Send(message, LogType.Warning);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Send(message, LogType.Warning);
-        }
-
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Send(string.Format(format, args), LogType.Warning);
-        }
-
         public static void LogError(object message)
         {
             Send(message, LogType.Error);
-        }
-
-        public static void LogError(object message, Object context)
-        {
-            Send(message, LogType.Error);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Send(string.Format(format, args), LogType.Error);
         }
 
         public static void LogException(Exception exception)

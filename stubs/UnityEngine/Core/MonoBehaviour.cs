@@ -1,7 +1,6 @@
-// Stand-in for Unity's MonoBehaviour and ScriptableObject (the engine is not rebuilt): coroutines, Invoke, script lifecycle state.
+// Stand-in for Unity's MonoBehaviour and ScriptableObject (the engine is not rebuilt): coroutines, script lifecycle state.
 using System;
 using System.Collections;
-using System.Reflection;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -15,31 +14,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Player.StartCoroutine(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo method = Messages.Find(GetType(), methodName, value);
-
-            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-
-            IEnumerator routine = (IEnumerator)method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : new[] { value }, null);
-            return Player.StartCoroutine(this, routine, methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Player.StopCoroutines(this, c => ReferenceEquals(c.m_Routine, routine));
+            return Player.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -47,55 +22,9 @@ namespace UnityEngine
             Player.StopCoroutines(this, c => ReferenceEquals(c, routine));
         }
 
-        public void StopCoroutine(string methodName)
-        {
-            Player.StopCoroutines(this, c => c.m_MethodName == methodName);
-        }
-
         public void StopAllCoroutines()
         {
             Player.StopCoroutines(this, c => true);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Player.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            if (repeatRate <= 0f)
-            {
-                Debug.LogError("InvokeRepeating: repeat rate must be greater than zero.");
-                return;
-            }
-
-            Player.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Player.CancelInvoke(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Player.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Player.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Player.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 

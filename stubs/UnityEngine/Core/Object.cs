@@ -5,20 +5,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
-    }
-
     public enum SendMessageOptions
     {
         RequireReceiver = 0,
@@ -73,13 +59,6 @@ namespace UnityEngine
                     m_Name = value;
                 }
             }
-        }
-
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID()
-        {
-            return m_InstanceID;
         }
 
         public override string ToString()
@@ -142,26 +121,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, null, false, null, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Instantiate(original, null, false, null, null);
@@ -175,16 +134,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, true, position, rotation);
         }
 
         // --- Destroy ---
@@ -209,14 +158,9 @@ namespace UnityEngine
             Player.DestroyNow(obj, allowDestroyingAssets);
         }
 
+        // No scene is ever unloaded here, so every object stays.
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.m_GameObject;
-
-            if (go != null)
-            {
-                go.m_Transform.root.m_GameObject.m_DontDestroyOnLoad = true;
-            }
         }
 
         // --- Find ---
@@ -242,11 +186,6 @@ namespace UnityEngine
         {
             List<Object> all = Player.FindObjects(type);
             return all.Count > 0 ? all[0] : null;
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Player.FindObjects(type).ToArray();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop (the engine is not rebuilt): frames, script lifecycle, coroutines, Invoke, deferred Destroy.
+// Stand-in for Unity's player loop (the engine is not rebuilt): frames, script lifecycle, coroutines, deferred Destroy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,19 +14,10 @@ namespace UnityEngine.StandIn
             Start,
             Update,
             Coroutines,
-            Invokes,
             LateUpdate,
             GUI,
             EndOfFrame,
             Destroy
-        }
-
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour Target;
-            public string Method;
-            public double Time;
-            public float Repeat;
         }
 
         private struct PendingDestroy
@@ -49,7 +40,6 @@ namespace UnityEngine.StandIn
         private static readonly List<ScriptableObject> s_ScriptableObjects = new List<ScriptableObject>();
         private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly List<PendingDestroy> s_PendingDestroys = new List<PendingDestroy>();
         private static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
 
@@ -165,7 +155,6 @@ namespace UnityEngine.StandIn
             s_ScriptableObjects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_PendingDestroys.Clear();
             s_Operations.Clear();
             s_AssetMode = false;
@@ -205,9 +194,6 @@ namespace UnityEngine.StandIn
                 s_Phase = Phase.Coroutines;
                 ResumeCoroutines(false);
 
-                s_Phase = Phase.Invokes;
-                RunInvokes();
-
                 s_Phase = Phase.LateUpdate;
                 RunMessage("LateUpdate");
 
@@ -244,41 +230,10 @@ namespace UnityEngine.StandIn
             }
         }
 
-        public static void ApplicationPause(bool paused)
-        {
-            Broadcast("OnApplicationPause", paused);
-        }
-
-        public static void ApplicationFocus(bool focus)
-        {
-            Broadcast("OnApplicationFocus", focus);
-        }
-
         public static void Quit()
         {
             QuitRequested = true;
             Broadcast("OnApplicationQuit", null);
-        }
-
-        public static T Create<T>(string name) where T : Component
-        {
-            return (T)Create(typeof(T), name);
-        }
-
-        // A scene object as Unity would deserialise it: serialized fields filled before Awake.
-        public static Component Create(Type componentType, string name)
-        {
-            if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-            {
-                throw new ArgumentException("Create needs a concrete Component type, not " + componentType);
-            }
-
-            GameObject go = new GameObject(name);
-            go.m_ActiveSelf = false;
-            Component component = componentType == typeof(Transform) ? go.m_Transform : go.AddComponent(componentType);
-            Placeholders.FillComponents(go, 0);
-            go.SetActive(true);
-            return component;
         }
 
         // --- Registries ---
@@ -390,12 +345,11 @@ namespace UnityEngine.StandIn
 
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
+                Type t = required.m_Type0;
+
+                if (t != null && !t.IsAbstract && go.GetComponent(t) == null)
                 {
-                    if (t != null && !t.IsAbstract && go.GetComponent(t) == null)
-                    {
-                        AddComponent(go, t);
-                    }
+                    AddComponent(go, t);
                 }
             }
 
@@ -610,48 +564,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        private static void RunInvokes()
-        {
-            foreach (InvokeEntry entry in s_Invokes.ToArray())
-            {
-                if (!s_Invokes.Contains(entry))
-                {
-                    continue;
-                }
-
-                if (entry.Target.m_Destroyed)
-                {
-                    s_Invokes.Remove(entry);
-                    continue;
-                }
-
-                if (Time.s_Time < entry.Time - TimeEpsilon)
-                {
-                    continue;
-                }
-
-                if (entry.Repeat > 0f)
-                {
-                    entry.Time += entry.Repeat;
-                }
-                else
-                {
-                    s_Invokes.Remove(entry);
-                }
-
-                System.Reflection.MethodInfo method = Messages.Find0(entry.Target.GetType(), entry.Method);
-
-                if (method == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + entry.Target.GetType().Name + "." + entry.Method + " couldn't be called.");
-                }
-                else
-                {
-                    Messages.Call(entry.Target, method);
-                }
-            }
-        }
-
         private static void RunDestroys()
         {
             while (true)
@@ -834,13 +746,12 @@ namespace UnityEngine.StandIn
             {
                 s_Behaviours.Remove(mb);
                 StopCoroutines(mb, co => true);
-                s_Invokes.RemoveAll(e => ReferenceEquals(e.Target, mb));
             }
         }
 
         // --- Coroutines ---
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -855,8 +766,6 @@ namespace UnityEngine.StandIn
 
             Coroutine co = new Coroutine();
             co.m_Owner = owner;
-            co.m_Routine = routine;
-            co.m_MethodName = methodName;
             co.m_Stack.Add(routine);
             s_Coroutines.Add(co);
             Step(co);
@@ -937,10 +846,6 @@ namespace UnityEngine.StandIn
                         co.m_Wait = WaitKind.ScaledTime;
                         co.m_WaitUntil = Time.s_Time + seconds.m_Seconds;
                         return;
-                    case WaitForSecondsRealtime realtime:
-                        co.m_Wait = WaitKind.RealTime;
-                        co.m_WaitUntil = Time.s_UnscaledTime + realtime.waitTime;
-                        return;
                     case WaitForEndOfFrame _:
                         co.m_Wait = WaitKind.EndOfFrame;
 
@@ -1010,9 +915,6 @@ namespace UnityEngine.StandIn
                         case WaitKind.ScaledTime:
                             ready = frame > co.m_WaitFrame && Time.s_Time >= co.m_WaitUntil - TimeEpsilon;
                             break;
-                        case WaitKind.RealTime:
-                            ready = frame > co.m_WaitFrame && Time.s_UnscaledTime >= co.m_WaitUntil - TimeEpsilon;
-                            break;
                         case WaitKind.Operation:
                             ready = ((AsyncOperation)co.m_WaitTarget).isDone;
                             break;
@@ -1027,23 +929,6 @@ namespace UnityEngine.StandIn
                     Step(co);
                 }
             }
-        }
-
-        // --- Invoke ---
-
-        internal static void AddInvoke(MonoBehaviour target, string methodName, float delay, float repeat)
-        {
-            s_Invokes.Add(new InvokeEntry { Target = target, Method = methodName, Time = Time.s_Time + Math.Max(0f, delay), Repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string methodName)
-        {
-            s_Invokes.RemoveAll(e => ReferenceEquals(e.Target, target) && (methodName == null || e.Method == methodName));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string methodName)
-        {
-            return s_Invokes.Exists(e => ReferenceEquals(e.Target, target) && (methodName == null || e.Method == methodName));
         }
     }
 }

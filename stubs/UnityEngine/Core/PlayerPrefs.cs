@@ -1,6 +1,5 @@
-// Stand-in for Unity's PlayerPrefs (the engine is not rebuilt): typed key/value store written through to a file under Player.DataPath.
+// Stand-in for Unity's PlayerPrefs (the engine is not rebuilt): string key/value store written through to a file under Player.DataPath.
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using UnityEngine.StandIn;
@@ -9,7 +8,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        // Each value is stored as "i:", "f:" or "s:" followed by its text.
+        // Each value is stored as "s:" (a string) followed by its text.
         private static Dictionary<string, string> s_Values;
 
         internal static string FilePath
@@ -70,31 +69,9 @@ namespace UnityEngine
             return Values.TryGetValue(key, out value) && value.StartsWith(prefix) ? value.Substring(2) : null;
         }
 
-        public static void SetInt(string key, int value)
-        {
-            Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, "s:" + (value ?? ""));
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            string text = Get(key, "i:");
-            return text == null ? defaultValue : int.Parse(text, CultureInfo.InvariantCulture);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string text = Get(key, "f:");
-            return text == null ? defaultValue : float.Parse(text, CultureInfo.InvariantCulture);
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -113,12 +90,6 @@ namespace UnityEngine
             {
                 Write();
             }
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Write();
         }
 
         public static void Save()

@@ -373,7 +373,6 @@ namespace UnityEngine.StandIn
             clone.m_ActiveSelf = source.m_ActiveSelf;
             clone.tag = source.tag;
             clone.layer = source.layer;
-            clone.hideFlags = source.hideFlags;
             map[source] = clone;
             sources.Add(source);
 
@@ -401,7 +400,6 @@ namespace UnityEngine.StandIn
                 }
 
                 copy.m_GameObject = clone;
-                copy.hideFlags = c.hideFlags;
                 clone.m_Components.Add(copy);
                 map[c] = copy;
             }
@@ -455,7 +453,6 @@ namespace UnityEngine.StandIn
             Object clone = (Object)Activator.CreateInstance(original.GetType(), true);
             CopyFields(original, clone, null);
             clone.m_Name = original.m_Name + "(Clone)";
-            clone.hideFlags = original.hideFlags;
 
             if (clone is ScriptableObject so)
             {
@@ -586,7 +583,7 @@ namespace UnityEngine.StandIn
 
             if (type.Assembly == SerializedFields.Engine)
             {
-                // Engine data types (Vector3, AnimationCurve, Gradient...): a copy of their own fields.
+                // Engine data types (Vector3, Gradient...): a copy of their own fields.
                 object copy = type.IsValueType ? value : s_MemberwiseClone(value);
 
                 if (!type.IsValueType)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's TextAsset (the engine is not rebuilt): text and bytes of a file under Resources.
+// Stand-in for Unity's TextAsset (the engine is not rebuilt): the text of a file under Resources.
 using System.Text;
 
 namespace UnityEngine
@@ -6,21 +6,13 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private string m_Text = "";
-        private byte[] m_Bytes = new byte[0];
 
         public TextAsset()
         {
         }
 
-        public TextAsset(string text)
-        {
-            m_Text = text ?? "";
-            m_Bytes = Encoding.UTF8.GetBytes(m_Text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
-            m_Bytes = bytes;
             m_Text = new UTF8Encoding(false).GetString(bytes);
 
             if (m_Text.Length > 0 && m_Text[0] == '\uFEFF')
@@ -32,11 +24,6 @@ namespace UnityEngine
         public string text
         {
             get { return m_Text; }
-        }
-
-        public byte[] bytes
-        {
-            get { return m_Bytes; }
         }
 
         public override string ToString()

@@ -31,21 +31,6 @@ namespace UnityEngine
             get { return s_UnscaledDeltaTime; }
         }
 
-        public static float realtimeSinceStartup
-        {
-            get { return (float)s_UnscaledTime; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)s_Time; }
-        }
-
-        public static float smoothDeltaTime
-        {
-            get { return s_DeltaTime; }
-        }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static int frameCount

@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-        public static Color32 Lerp(Color32 a, Color32 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
         public static Color32 LerpUnclamped(Color32 a, Color32 b, float t)
         {
             return new Color32(Channel(a.r + (b.r - a.r) * t), Channel(a.g + (b.g - a.g) * t),

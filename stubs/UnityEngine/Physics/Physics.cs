@@ -8,16 +8,8 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         static HashSet<Pair> s_Touching = new HashSet<Pair>();
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
-            hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
-            return hits.Length > 0;
-        }
 
         // Every enabled collider on an active object whose bounds the ray enters within maxDistance, nearest first.
         // As with Unity's convex colliders, a ray starting inside a collider does not hit it.
@@ -30,9 +22,7 @@ namespace UnityEngine
                 float near, far;
                 int axis;
                 if (!c.bounds.Slabs(ray, out near, out far, out axis) || axis < 0 || near > maxDistance) continue;
-                Vector3 normal = Vector3.zero;
-                normal[axis] = ray.direction[axis] > 0f ? -1f : 1f;
-                hits.Add(new RaycastHit(c, ray.GetPoint(near), normal, near));
+                hits.Add(new RaycastHit(c, near));
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();

@@ -3,20 +3,16 @@ namespace UnityEngine
 {
     public struct RaycastHit
     {
-        Vector3 m_Point;
-        Vector3 m_Normal;
         float m_Distance;
         Collider m_Collider;
 
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider collider, float distance)
         {
-            m_Collider = collider; m_Point = point; m_Normal = normal; m_Distance = distance;
+            m_Collider = collider; m_Distance = distance;
         }
 
         public Collider collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
     }
 }

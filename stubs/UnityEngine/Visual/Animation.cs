@@ -1,11 +1,11 @@
-// Stand-in for Unity's legacy Animation (the engine is not rebuilt): Play/PlayQueued/Stop tracked; a clip plays for its length in game time.
+// Stand-in for Unity's legacy Animation (the engine is not rebuilt): Play/PlayQueued tracked; a clip plays for its length in game time.
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum PlayMode { StopSameLayer = 0 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
     public class Motion : Object
@@ -23,44 +23,18 @@ namespace UnityEngine
 
         // The clip's length is the time of its last key (set through SetCurve).
         public float length { get; private set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
-
-        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
-        {
-            if (curve == null) return;
-            foreach (Keyframe key in curve.keys)
-            {
-                length = Mathf.Max(length, key.time);
-            }
-        }
-
-        public void ClearCurves()
-        {
-            length = 0f;
-        }
     }
 
     // A view of one named clip of an Animation.
     public sealed class AnimationState
     {
-        private readonly Animation m_Animation;
-
-        internal AnimationState(Animation animation, string name)
+        internal AnimationState(string name)
         {
-            m_Animation = animation;
             this.name = name;
         }
 
         public string name { get; set; }
-        public AnimationClip clip { get { return m_Animation.GetClip(name); } }
-        public float length { get { AnimationClip c = clip; return c != null ? c.length : 0f; } }
-        public float speed { get { return m_Animation.GetSpeed(name); } set { m_Animation.SetSpeed(name, value); } }
-        public float weight { get; set; } = 1f;
-        public bool enabled { get { return m_Animation.IsPlaying(name); } set { if (value) m_Animation.Play(name); else m_Animation.Stop(name); } }
-        public float time { get { return m_Animation.StateTime(name); } set { m_Animation.SetStateTime(name, value); } }
-        public float normalizedTime { get { float l = length; return l > 0f ? time / l : 0f; } set { time = value * length; } }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
@@ -80,17 +54,10 @@ namespace UnityEngine
         private bool m_Playing;
         private AnimationClip m_Clip;
 
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; if (value != null && Find(value.name) < 0) AddClip(value, value.name); } }
 
-        public AnimationState this[string name] { get { return Find(name) >= 0 ? new AnimationState(this, name) : null; } }
-
-        public bool isPlaying { get { Advance(); return m_Playing; } }
-
         public bool Play() { return m_Clip != null && Play(m_Clip.name); }
-        public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string animation, PlayMode mode) { return Play(animation); }
 
         public bool Play(string animation)
         {
@@ -98,11 +65,6 @@ namespace UnityEngine
             m_Queue = new string[0];
             Begin(animation, Time.time);
             return true;
-        }
-
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer)
-        {
-            Play(animation);
         }
 
         // Starts after what is playing (and already queued) has finished; starts at once when nothing plays.
@@ -122,35 +84,7 @@ namespace UnityEngine
                 longer[m_Queue.Length] = animation;
                 m_Queue = longer;
             }
-            return new AnimationState(this, animation);
-        }
-
-        public void Stop()
-        {
-            m_Playing = false;
-            m_Queue = new string[0];
-        }
-
-        public void Stop(string name)
-        {
-            Advance();
-            if (m_Current == name) m_Playing = false;
-            m_Queue = System.Array.FindAll(m_Queue, queued => queued != name);
-        }
-
-        public bool IsPlaying(string name)
-        {
-            Advance();
-            return m_Playing && m_Current == name;
-        }
-
-        public void Rewind()
-        {
-            if (m_Playing) m_Start = Time.time;
-        }
-
-        public void Sample()
-        {
+            return new AnimationState(animation);
         }
 
         public AnimationClip GetClip(string name)
@@ -168,53 +102,11 @@ namespace UnityEngine
             m_Entries = entries.ToArray();
         }
 
-        public void RemoveClip(string clipName)
-        {
-            m_Entries = System.Array.FindAll(m_Entries, e => e.Name != clipName);
-            if (m_Current == clipName) m_Playing = false;
-        }
-
-        public int GetClipCount()
-        {
-            return m_Entries.Length;
-        }
-
         public IEnumerator GetEnumerator()
         {
             List<AnimationState> states = new List<AnimationState>();
-            foreach (Entry e in m_Entries) states.Add(new AnimationState(this, e.Name));
+            foreach (Entry e in m_Entries) states.Add(new AnimationState(e.Name));
             return states.GetEnumerator();
-        }
-
-        internal float GetSpeed(string name)
-        {
-            int index = Find(name);
-            return index >= 0 ? m_Entries[index].Speed : 1f;
-        }
-
-        internal void SetSpeed(string name, float value)
-        {
-            int index = Find(name);
-            if (index < 0) return;
-            float elapsed = StateTime(name);
-            Entry[] copy = (Entry[])m_Entries.Clone();
-            copy[index].Speed = value;
-            m_Entries = copy;
-            if (m_Playing && m_Current == name) SetStateTime(name, elapsed);
-        }
-
-        internal float StateTime(string name)
-        {
-            Advance();
-            return m_Playing && m_Current == name ? (Time.time - m_Start) * GetSpeed(name) : 0f;
-        }
-
-        internal void SetStateTime(string name, float value)
-        {
-            Advance();
-            if (!m_Playing || m_Current != name) return;
-            float s = GetSpeed(name);
-            m_Start = Time.time - (s != 0f ? value / s : 0f);
         }
 
         private int Find(string name)

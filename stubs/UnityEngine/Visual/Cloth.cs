@@ -9,11 +9,6 @@ namespace UnityEngine
 
     public struct ClothSphereColliderPair
     {
-        public ClothSphereColliderPair(SphereCollider a) : this()
-        {
-            first = a;
-        }
-
         public ClothSphereColliderPair(SphereCollider a, SphereCollider b) : this()
         {
             first = a;
@@ -56,15 +51,6 @@ namespace UnityEngine
 
         // Unsimulated cloth rests on the skinned mesh: its vertices are the mesh's vertices.
         public Vector3[] vertices { get { return SkinnedVertices(); } }
-
-        public Vector3[] normals
-        {
-            get
-            {
-                SkinnedMeshRenderer skin = GetComponent<SkinnedMeshRenderer>();
-                return skin != null && skin.sharedMesh != null ? skin.sharedMesh.normals : new Vector3[0];
-            }
-        }
 
         public void ClearTransformMotion()
         {

@@ -7,10 +7,6 @@ namespace UnityEngine
         {
         }
 
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
-        {
-        }
-
         public static void BlitMultiTap(Texture source, RenderTexture dest, Material mat, params Vector2[] offsets)
         {
         }
@@ -18,16 +14,10 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static Color color { get; set; } = Color.white;
-
         // Drawn during the frame's OnGUI pass; true once, when the host pressed it (see StandIn.GuiButtons).
         public static bool Button(Rect position, string text)
         {
             return StandIn.GuiButtons.Draw(text);
-        }
-
-        public static void Label(Rect position, string text)
-        {
         }
     }
 
@@ -40,11 +30,6 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options)
-        {
-            return false;
-        }
-
         public static void Label(string text, params GUILayoutOption[] options)
         {
         }
@@ -56,20 +41,12 @@ namespace UnityEngine
 
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
     public sealed class Font : Object
     {
         public Font()
         {
-        }
-
-        public Font(string name)
-        {
-            this.name = name;
         }
     }
 
@@ -81,7 +58,6 @@ namespace UnityEngine
         public int fontSize { get; set; }
         public float characterSize { get; set; } = 1f;
         public float lineSpacing { get; set; } = 1f;
-        public bool richText { get; set; } = true;
     }
 }
 

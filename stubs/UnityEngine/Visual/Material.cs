@@ -11,7 +11,6 @@ namespace UnityEngine
 
         // Immutable, so a MemberwiseClone made by Instantiate never shares later writes.
         private ImmutableDictionary<string, object> m_Properties = ImmutableDictionary<string, object>.Empty;
-        private ImmutableHashSet<string> m_Keywords = ImmutableHashSet<string>.Empty;
 
         private Material()
         {
@@ -33,9 +32,6 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public string[] shaderKeywords { get { return new List<string>(m_Keywords).ToArray(); } set { m_Keywords = ImmutableHashSet.CreateRange(value ?? new string[0]); } }
 
         public bool HasProperty(string name)
         {
@@ -44,8 +40,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { m_Properties = m_Properties.SetItem(name, value); }
         public float GetFloat(string name) { object v; return m_Properties.TryGetValue(name, out v) && v is float f ? f : 0f; }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
 
         public void SetColor(string name, Color value) { m_Properties = m_Properties.SetItem(name, value); }
 
@@ -62,12 +56,6 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) { m_Properties = m_Properties.SetItem(name, value); }
 
-        public Vector4 GetVector(string name)
-        {
-            Color c = GetColor(name);
-            return new Vector4(c.r, c.g, c.b, c.a);
-        }
-
         public void SetTexture(string name, Texture value) { m_Properties = m_Properties.SetItem(name, value); }
         public Texture GetTexture(string name) { object v; return m_Properties.TryGetValue(name, out v) ? v as Texture : null; }
 
@@ -83,16 +71,11 @@ namespace UnityEngine
             return m_Properties.TryGetValue(name + "_ST", out v) && v is Vector4 st ? st : new Vector4(1f, 1f, 0f, 0f);
         }
 
-        public void EnableKeyword(string keyword) { m_Keywords = m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords = m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-
         public void CopyPropertiesFromMaterial(Material mat)
         {
             shader = mat.shader;
             renderQueue = mat.renderQueue;
             m_Properties = mat.m_Properties;
-            m_Keywords = mat.m_Keywords;
         }
     }
 
@@ -105,7 +88,6 @@ namespace UnityEngine
         }
 
         public bool isSupported { get { return true; } }
-        public int maximumLOD { get; set; } = -1;
 
         // Every shader name resolves (the game's shaders are not here); the same name gives the same shader.
         public static Shader Find(string name)

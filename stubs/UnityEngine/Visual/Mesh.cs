@@ -4,14 +4,13 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Quad = 5 }
 
     public sealed class Mesh : Object
     {
         // Arrays are never changed in place (getters and setters copy, as Unity's do), so clones never share writes.
         private Vector3[] m_Vertices = new Vector3[0];
         private Vector3[] m_Normals = new Vector3[0];
-        private Vector4[] m_Tangents = new Vector4[0];
         private Vector2[] m_Uv = new Vector2[0];
         private Vector2[] m_Uv2 = new Vector2[0];
         private Color[] m_Colors = new Color[0];
@@ -23,11 +22,8 @@ namespace UnityEngine
         }
 
         public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); } }
-        public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
-        public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
         public Vector2[] uv { get { return Copy(m_Uv); } set { m_Uv = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_Uv2); } set { m_Uv2 = Copy(value); } }
-        public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
 
         public Color32[] colors32
         {
@@ -49,23 +45,15 @@ namespace UnityEngine
         public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); RecalculateBounds(); } }
 
         public int vertexCount { get { return m_Vertices.Length; } }
-        public int subMeshCount { get { return 1; } set { } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
         public bool isReadable { get; private set; } = true;
 
-        public void SetVertices(List<Vector3> inVertices) { m_Vertices = inVertices.ToArray(); }
-        public void SetNormals(List<Vector3> inNormals) { m_Normals = inNormals.ToArray(); }
         public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) m_Uv = uvs.ToArray(); else if (channel == 1) m_Uv2 = uvs.ToArray(); }
-        public void SetTriangles(int[] triangles, int submesh) { this.triangles = triangles; }
-        public void SetTriangles(List<int> triangles, int submesh) { this.triangles = triangles.ToArray(); }
-        public int[] GetTriangles(int submesh) { return Copy(m_Triangles); }
 
         public void Clear(bool keepVertexLayout = true)
         {
             m_Vertices = new Vector3[0];
             m_Normals = new Vector3[0];
-            m_Tangents = new Vector4[0];
             m_Uv = new Vector2[0];
             m_Uv2 = new Vector2[0];
             m_Colors = new Color[0];
@@ -106,10 +94,6 @@ namespace UnityEngine
             }
             for (int i = 0; i < normals.Length; i++) normals[i] = normals[i].normalized;
             m_Normals = normals;
-        }
-
-        public void RecalculateTangents()
-        {
         }
 
         public void MarkDynamic()
@@ -169,7 +153,6 @@ namespace UnityEngine
             copy.name = name + " Instance";
             copy.m_Vertices = m_Vertices;
             copy.m_Normals = m_Normals;
-            copy.m_Tangents = m_Tangents;
             copy.m_Uv = m_Uv;
             copy.m_Uv2 = m_Uv2;
             copy.m_Colors = m_Colors;
@@ -187,7 +170,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
     }
 

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
-    public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
-    public enum ParticleSystemTriggerEventType { Inside = 0, Outside = 1, Enter = 2, Exit = 3 }
+    public enum ParticleSystemGradientMode { Color = 0, TwoGradients = 3 }
+    public enum ParticleSystemTriggerEventType { Enter = 2 }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
 
     public sealed class ParticleSystem : Component
     {
@@ -17,25 +16,15 @@ namespace UnityEngine
         internal bool m_Prewarm;
         internal MinMaxCurve m_StartDelay = 0f;
         internal MinMaxCurve m_StartLifetime = 5f;
-        internal MinMaxCurve m_StartSpeed = 5f;
         internal MinMaxCurve m_StartSize = 1f;
-        internal MinMaxCurve m_StartRotation = 0f;
-        internal MinMaxCurve m_GravityModifier = 0f;
         internal MinMaxGradient m_StartColor = Color.white;
         internal float m_SimulationSpeed = 1f;
         internal int m_MaxParticles = 1000;
-        internal bool m_PlayOnAwake = true;
-        internal ParticleSystemSimulationSpace m_SimulationSpace;
-        internal bool m_EmissionEnabled = true;
         internal MinMaxCurve m_RateOverTime = 10f;
-        internal MinMaxCurve m_RateOverDistance = 0f;
-        internal bool m_ShapeEnabled = true;
         internal float m_ShapeRadius = 1f;
-        internal float m_ShapeAngle = 25f;
         internal bool m_CollisionEnabled;
         internal Transform[] m_CollisionPlanes = new Transform[0];
         internal bool m_InheritVelocityEnabled;
-        internal MinMaxCurve m_InheritVelocityCurve = 0f;
 
         private bool m_Playing;
         private bool m_Paused;
@@ -51,7 +40,6 @@ namespace UnityEngine
         public InheritVelocityModule inheritVelocity { get { return new InheritVelocityModule(this); } }
 
         public uint randomSeed { get; set; }
-        public bool useAutoRandomSeed { get; set; } = true;
 
         private float Elapsed { get { return m_Paused ? m_PausedElapsed : (Time.time - m_PlayStart) * m_SimulationSpeed; } }
         private float Lifetime { get { return Mathf.Max(m_StartLifetime.constantMin, m_StartLifetime.constantMax); } }
@@ -66,40 +54,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { Refresh(); return m_Playing && !m_Paused; } }
-        public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { Refresh(); return !m_Playing && !m_Paused; } }
-        public bool isEmitting { get { Refresh(); return m_Playing && !m_Paused && (m_Loop || Elapsed < m_StartDelay.constantMax + m_Duration); } }
-
-        public float time
-        {
-            get
-            {
-                if (!m_Playing && !m_Paused) return 0f;
-                float t = Mathf.Max(0f, Elapsed - m_StartDelay.constantMax);
-                return m_Loop && m_Duration > 0f ? t % m_Duration : Mathf.Min(t, m_Duration);
-            }
-            set
-            {
-                m_PlayStart = Time.time - value / Mathf.Max(m_SimulationSpeed, 0.0001f);
-                m_PausedElapsed = value;
-            }
-        }
-
-        // Particles alive from Emit calls (a particle lives startLifetime seconds), capped at maxParticles.
-        public int particleCount
-        {
-            get
-            {
-                int count = 0;
-                float now = Time.time;
-                float life = Lifetime;
-                for (int i = 0; i < m_EmitTimes.Length; i++)
-                {
-                    if ((now - m_EmitTimes[i]) * m_SimulationSpeed < life) count += m_EmitCounts[i];
-                }
-                return Mathf.Min(count, m_MaxParticles);
-            }
-        }
 
         public void Play(bool withChildren = true)
         {
@@ -147,15 +101,6 @@ namespace UnityEngine
             foreach (ParticleSystem system in Targets(withChildren)) system.ClearOwn();
         }
 
-        public bool IsAlive(bool withChildren = true)
-        {
-            foreach (ParticleSystem system in Targets(withChildren))
-            {
-                if (system.isPlaying || system.isPaused || system.particleCount > 0) return true;
-            }
-            return false;
-        }
-
         public void Emit(int count)
         {
             if (count <= 0) return;
@@ -183,10 +128,6 @@ namespace UnityEngine
             return 0;
         }
 
-        public void SetTriggerParticles(ParticleSystemTriggerEventType type, List<Particle> particles)
-        {
-        }
-
         private void ClearOwn()
         {
             m_EmitTimes = new float[0];
@@ -208,20 +149,12 @@ namespace UnityEngine
 
         public struct Particle
         {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float remainingLifetime { get; set; }
-            public float startLifetime { get; set; }
-            public float startSize { get; set; }
-            public Color32 startColor { get; set; }
         }
 
         public struct MinMaxCurve
         {
             private ParticleSystemCurveMode m_Mode;
             private float m_CurveMultiplier;
-            private AnimationCurve m_CurveMin;
-            private AnimationCurve m_CurveMax;
             private float m_ConstantMin;
             private float m_ConstantMax;
 
@@ -231,33 +164,8 @@ namespace UnityEngine
                 m_ConstantMax = constant;
             }
 
-            public MinMaxCurve(float min, float max) : this()
-            {
-                m_Mode = ParticleSystemCurveMode.TwoConstants;
-                m_ConstantMin = min;
-                m_ConstantMax = max;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve curve) : this()
-            {
-                m_Mode = ParticleSystemCurveMode.Curve;
-                m_CurveMultiplier = multiplier;
-                m_CurveMax = curve;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max) : this()
-            {
-                m_Mode = ParticleSystemCurveMode.TwoCurves;
-                m_CurveMultiplier = multiplier;
-                m_CurveMin = min;
-                m_CurveMax = max;
-            }
-
             public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
-            public AnimationCurve curveMin { get { return m_CurveMin; } set { m_CurveMin = value; } }
-            public AnimationCurve curveMax { get { return m_CurveMax; } set { m_CurveMax = value; } }
-            public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
             public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
             public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
@@ -273,51 +181,19 @@ namespace UnityEngine
             private ParticleSystemGradientMode m_Mode;
             private Gradient m_GradientMin;
             private Gradient m_GradientMax;
-            private Color m_ColorMin;
-            private Color m_ColorMax;
 
             public MinMaxGradient(Color color) : this()
             {
                 m_Mode = ParticleSystemGradientMode.Color;
-                m_ColorMax = color;
-            }
-
-            public MinMaxGradient(Color min, Color max) : this()
-            {
-                m_Mode = ParticleSystemGradientMode.TwoColors;
-                m_ColorMin = min;
-                m_ColorMax = max;
-            }
-
-            public MinMaxGradient(Gradient gradient) : this()
-            {
-                m_Mode = ParticleSystemGradientMode.Gradient;
-                m_GradientMax = gradient;
-            }
-
-            public MinMaxGradient(Gradient min, Gradient max) : this()
-            {
-                m_Mode = ParticleSystemGradientMode.TwoGradients;
-                m_GradientMin = min;
-                m_GradientMax = max;
             }
 
             public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public Gradient gradientMin { get { return m_GradientMin; } set { m_GradientMin = value; } }
             public Gradient gradientMax { get { return m_GradientMax; } set { m_GradientMax = value; } }
-            public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
-            public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
-            public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
-            public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
 
             public static implicit operator MinMaxGradient(Color color)
             {
                 return new MinMaxGradient(color);
-            }
-
-            public static implicit operator MinMaxGradient(Gradient gradient)
-            {
-                return new MinMaxGradient(gradient);
             }
         }
 
@@ -334,16 +210,10 @@ namespace UnityEngine
             public bool loop { get { return m_ParticleSystem.m_Loop; } set { m_ParticleSystem.m_Loop = value; } }
             public bool prewarm { get { return m_ParticleSystem.m_Prewarm; } set { m_ParticleSystem.m_Prewarm = value; } }
             public MinMaxCurve startDelay { get { return m_ParticleSystem.m_StartDelay; } set { m_ParticleSystem.m_StartDelay = value; } }
-            public MinMaxCurve startLifetime { get { return m_ParticleSystem.m_StartLifetime; } set { m_ParticleSystem.m_StartLifetime = value; } }
-            public MinMaxCurve startSpeed { get { return m_ParticleSystem.m_StartSpeed; } set { m_ParticleSystem.m_StartSpeed = value; } }
             public MinMaxCurve startSize { get { return m_ParticleSystem.m_StartSize; } set { m_ParticleSystem.m_StartSize = value; } }
-            public MinMaxCurve startRotation { get { return m_ParticleSystem.m_StartRotation; } set { m_ParticleSystem.m_StartRotation = value; } }
-            public MinMaxCurve gravityModifier { get { return m_ParticleSystem.m_GravityModifier; } set { m_ParticleSystem.m_GravityModifier = value; } }
             public MinMaxGradient startColor { get { return m_ParticleSystem.m_StartColor; } set { m_ParticleSystem.m_StartColor = value; } }
             public float simulationSpeed { get { return m_ParticleSystem.m_SimulationSpeed; } set { m_ParticleSystem.m_SimulationSpeed = value; } }
-            public ParticleSystemSimulationSpace simulationSpace { get { return m_ParticleSystem.m_SimulationSpace; } set { m_ParticleSystem.m_SimulationSpace = value; } }
             public int maxParticles { get { return m_ParticleSystem.m_MaxParticles; } set { m_ParticleSystem.m_MaxParticles = value; } }
-            public bool playOnAwake { get { return m_ParticleSystem.m_PlayOnAwake; } set { m_ParticleSystem.m_PlayOnAwake = value; } }
         }
 
         public struct EmissionModule
@@ -355,9 +225,7 @@ namespace UnityEngine
                 m_ParticleSystem = particleSystem;
             }
 
-            public bool enabled { get { return m_ParticleSystem.m_EmissionEnabled; } set { m_ParticleSystem.m_EmissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return m_ParticleSystem.m_RateOverTime; } set { m_ParticleSystem.m_RateOverTime = value; } }
-            public MinMaxCurve rateOverDistance { get { return m_ParticleSystem.m_RateOverDistance; } set { m_ParticleSystem.m_RateOverDistance = value; } }
         }
 
         public struct ShapeModule
@@ -369,9 +237,7 @@ namespace UnityEngine
                 m_ParticleSystem = particleSystem;
             }
 
-            public bool enabled { get { return m_ParticleSystem.m_ShapeEnabled; } set { m_ParticleSystem.m_ShapeEnabled = value; } }
             public float radius { get { return m_ParticleSystem.m_ShapeRadius; } set { m_ParticleSystem.m_ShapeRadius = value; } }
-            public float angle { get { return m_ParticleSystem.m_ShapeAngle; } set { m_ParticleSystem.m_ShapeAngle = value; } }
         }
 
         public struct CollisionModule
@@ -384,7 +250,6 @@ namespace UnityEngine
             }
 
             public bool enabled { get { return m_ParticleSystem.m_CollisionEnabled; } set { m_ParticleSystem.m_CollisionEnabled = value; } }
-            public int maxPlaneCount { get { return 6; } }
 
             public void SetPlane(int index, Transform transform)
             {
@@ -393,12 +258,6 @@ namespace UnityEngine
                 planes.CopyTo(copy, 0);
                 copy[index] = transform;
                 m_ParticleSystem.m_CollisionPlanes = copy;
-            }
-
-            public Transform GetPlane(int index)
-            {
-                Transform[] planes = m_ParticleSystem.m_CollisionPlanes;
-                return index < planes.Length ? planes[index] : null;
             }
         }
 
@@ -412,8 +271,6 @@ namespace UnityEngine
             }
 
             public bool enabled { get { return m_ParticleSystem.m_InheritVelocityEnabled; } set { m_ParticleSystem.m_InheritVelocityEnabled = value; } }
-            public MinMaxCurve curve { get { return m_ParticleSystem.m_InheritVelocityCurve; } set { m_ParticleSystem.m_InheritVelocityCurve = value; } }
-            public float curveMultiplier { get { return m_ParticleSystem.m_InheritVelocityCurve.curveMultiplier; } set { m_ParticleSystem.m_InheritVelocityCurve.curveMultiplier = value; } }
         }
     }
 }

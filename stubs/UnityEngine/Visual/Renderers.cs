@@ -13,9 +13,6 @@ namespace UnityEngine
         private bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool receiveShadows { get; set; } = true;
 
         // A renderer made in place of scene content gets one blank material, as its prefab would have.
         private Material[] Slots
@@ -60,16 +57,6 @@ namespace UnityEngine
                 for (int i = 1; own != null && i < own.Length && i < owned.Length; i++) owned[i] = own[i];
                 owned[0] = value;
                 s_OwnMaterials.AddOrUpdate(this, owned);
-            }
-        }
-
-        public Material[] materials
-        {
-            get { return (Material[])OwnSlots(int.MaxValue).Clone(); }
-            set
-            {
-                sharedMaterials = value;
-                s_OwnMaterials.AddOrUpdate(this, (Material[])m_Materials.Clone());
             }
         }
 
@@ -156,12 +143,8 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        private Transform[] m_Bones = new Transform[0];
-
         public Mesh sharedMesh { get; set; }
         public Transform rootBone { get; set; }
-        public Transform[] bones { get { return (Transform[])m_Bones.Clone(); } set { m_Bones = value == null ? new Transform[0] : (Transform[])value.Clone(); } }
-        public bool updateWhenOffscreen { get; set; }
 
         internal override Bounds LocalBounds()
         {
@@ -172,67 +155,5 @@ namespace UnityEngine
     public sealed class ParticleSystemRenderer : Renderer
     {
         public Material trailMaterial { get; set; }
-    }
-
-    public sealed class LineRenderer : Renderer
-    {
-        private Vector3[] m_Positions = new Vector3[0];
-
-        public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set
-            {
-                Vector3[] resized = new Vector3[Mathf.Max(0, value)];
-                for (int i = 0; i < resized.Length && i < m_Positions.Length; i++)
-                {
-                    resized[i] = m_Positions[i];
-                }
-                m_Positions = resized;
-            }
-        }
-
-        public void SetPosition(int index, Vector3 position)
-        {
-            Vector3[] copy = (Vector3[])m_Positions.Clone();
-            copy[index] = position;
-            m_Positions = copy;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return m_Positions[index];
-        }
-    }
-
-    public sealed class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public bool emitting { get; set; } = true;
-
-        public void Clear()
-        {
-        }
-    }
-
-    public sealed class SpriteRenderer : Renderer
-    {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-
-        internal override Bounds LocalBounds()
-        {
-            return sprite != null ? sprite.bounds : base.LocalBounds();
-        }
     }
 }
