@@ -46,7 +46,7 @@ public class AudioManager : MonoBehaviour
     [Header("Jingles")]
     [SerializeField] private AudioClip m_CharacterSelectedJingle;
 
-    private static AudioManager s_Instance;
+    private static AudioManager m_Instance;
 
     private AudioSource m_MusicSource;
     private AudioSource m_JingleSource;
@@ -64,26 +64,26 @@ public class AudioManager : MonoBehaviour
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = FindObjectOfType<AudioManager>();
+                m_Instance = FindObjectOfType<AudioManager>();
 
                 // Built from its prefab, which holds the music and jingle clips.
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
                     AudioManager prefab = Resources.Load<AudioManager>(PREFAB_PATH);
-                    s_Instance = prefab != null ? Instantiate(prefab) : new GameObject("AudioManager").AddComponent<AudioManager>();
-                    DontDestroyOnLoad(s_Instance.gameObject);
+                    m_Instance = prefab != null ? Instantiate(prefab) : new GameObject("AudioManager").AddComponent<AudioManager>();
+                    DontDestroyOnLoad(m_Instance.gameObject);
                 }
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 
     public static bool IsInstanceNull
     {
-        get { return s_Instance == null; }
+        get { return m_Instance == null; }
     }
 
     /// <summary>
@@ -95,19 +95,11 @@ public class AudioManager : MonoBehaviour
         get { return m_PlayLog.AsReadOnly(); }
     }
 
-    /// <summary>
-    /// The music clip on the music source, or null when no music plays.
-    /// </summary>
-    public AudioClip CurrentMusic
-    {
-        get { return m_MusicSource != null && m_MusicSource.isPlaying ? m_MusicSource.clip : null; }
-    }
-
     private void Awake()
     {
-        if (s_Instance == null)
+        if (m_Instance == null)
         {
-            s_Instance = this;
+            m_Instance = this;
         }
 
         m_MusicSource = CreateSource("Music", false);
@@ -117,9 +109,9 @@ public class AudioManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (s_Instance == this)
+        if (m_Instance == this)
         {
-            s_Instance = null;
+            m_Instance = null;
         }
     }
 

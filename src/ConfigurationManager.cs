@@ -12,7 +12,7 @@ public class ConfigurationManager
 {
     private const string CONFIGURATION_PATH = "Configuration/Configurations";
 
-    private static ConfigurationManager s_Instance;
+    private static ConfigurationManager m_Instance;
 
     private readonly Hashtable m_Values;
 
@@ -20,12 +20,12 @@ public class ConfigurationManager
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = new ConfigurationManager();
+                m_Instance = new ConfigurationManager();
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 

@@ -10,7 +10,7 @@ public static class EncryptedPlayerPrefs
 {
     private const string PASSPHRASE = "TelraTia.EncryptedPlayerPrefs";
 
-    private static readonly byte[] s_Key = SHA256.HashData(Encoding.UTF8.GetBytes(PASSPHRASE));
+    private static readonly byte[] m_Key = SHA256.HashData(Encoding.UTF8.GetBytes(PASSPHRASE));
 
     public static void SetValue(string key, string value)
     {
@@ -33,7 +33,7 @@ public static class EncryptedPlayerPrefs
     {
         using (Aes aes = Aes.Create())
         {
-            aes.Key = s_Key;
+            aes.Key = m_Key;
             aes.GenerateIV();
             byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV);
             byte[] data = new byte[aes.IV.Length + cipher.Length];
@@ -50,7 +50,7 @@ public static class EncryptedPlayerPrefs
             byte[] data = Convert.FromBase64String(encrypted);
             using (Aes aes = Aes.Create())
             {
-                aes.Key = s_Key;
+                aes.Key = m_Key;
                 byte[] iv = new byte[aes.BlockSize / 8];
                 Buffer.BlockCopy(data, 0, iv, 0, iv.Length);
                 byte[] plain = aes.DecryptCbc(new ReadOnlySpan<byte>(data, iv.Length, data.Length - iv.Length), iv);

@@ -18,12 +18,14 @@ public class FlowManager : MonoBehaviour
 {
     public delegate void OnViewDisplayed(View view);
 
+    #region Constants
     public const string CLOSE_ACTION = "CLOSE";
     private const string FLOW_DEFINITION_PATH = "Flow/FlowDefinition";
     private const string ANY_VIEW = "*";
     private const string LOADING_SCREEN_KEY = "LOADING_SCREEN";
     private const string VIEW_PREFAB_PATH = "Views/{0}/{1}";
     private const float POPUP_DEPTH = 10f;
+    #endregion
 
     private class ViewDefinition
     {
@@ -32,7 +34,8 @@ public class FlowManager : MonoBehaviour
         public Dictionary<string, string> Actions { get; set; } = new Dictionary<string, string>();
     }
 
-    private static FlowManager s_Instance;
+    #region Member Variables
+    private static FlowManager m_Instance;
 
     private Dictionary<string, ViewDefinition> m_Definitions;
     private readonly List<View> m_Views = new List<View>();
@@ -45,15 +48,17 @@ public class FlowManager : MonoBehaviour
     /// Called when the back button is pressed; views assign their own handler.
     /// </summary>
     public Action OnBackButtonPressed;
+    #endregion
 
+    #region Properties
     public static FlowManager Instance
     {
-        get { return s_Instance; }
+        get { return m_Instance; }
     }
 
     public static bool IsInstanceNull
     {
-        get { return s_Instance == null; }
+        get { return m_Instance == null; }
     }
 
     public View CurrentView
@@ -72,10 +77,12 @@ public class FlowManager : MonoBehaviour
     /// True while a view is opening or closing.
     /// </summary>
     public bool IsBusy { get; private set; }
+    #endregion
 
+    #region Unity Methods
     private void Awake()
     {
-        s_Instance = this;
+        m_Instance = this;
         TextAsset definition = Resources.Load<TextAsset>(FLOW_DEFINITION_PATH);
         m_Definitions = JsonSerializer.Deserialize<Dictionary<string, ViewDefinition>>(definition.text);
 
@@ -101,12 +108,14 @@ public class FlowManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (s_Instance == this)
+        if (m_Instance == this)
         {
-            s_Instance = null;
+            m_Instance = null;
         }
     }
+    #endregion
 
+    #region Public Methods
     public void TriggerAction(string actionKey, Dictionary<string, object> parameters = null, OnViewDisplayed onDisplayed = null, LoadSceneMode mode = LoadSceneMode.Additive)
     {
         parameters = parameters ?? new Dictionary<string, object>();
@@ -160,31 +169,6 @@ public class FlowManager : MonoBehaviour
         }
     }
 
-    private void ReplaceViews(string key, List<Type> components, Dictionary<string, object> parameters)
-    {
-        List<View> replaced = new List<View>(m_Views);
-        m_Views.Clear();
-
-        foreach (View view in replaced)
-        {
-            // The replaced view still runs its closing sequence (a view saves what it holds there).
-            view.Close();
-            Destroy(view.gameObject);
-        }
-
-        OpenView(key, components, parameters);
-    }
-
-    private void OpenView(string key, List<Type> components, Dictionary<string, object> parameters)
-    {
-        View opened = LoadView(key, components);
-        opened.Key = key;
-        // A popup's scene lies in front of the views beneath it, so it is the first to take touches.
-        opened.transform.position = Vector3.back * POPUP_DEPTH * m_Views.Count;
-        m_Views.Add(opened);
-        opened.OnViewLoaded(parameters);
-    }
-
     /// <summary>
     /// Called by a view once its opening sequence is done.
     /// </summary>
@@ -233,6 +217,33 @@ public class FlowManager : MonoBehaviour
         }
 
         m_CloseParameters = null;
+    }
+    #endregion
+
+    #region Private Methods
+    private void ReplaceViews(string key, List<Type> components, Dictionary<string, object> parameters)
+    {
+        List<View> replaced = new List<View>(m_Views);
+        m_Views.Clear();
+
+        foreach (View view in replaced)
+        {
+            // The replaced view still runs its closing sequence (a view saves what it holds there).
+            view.Close();
+            Destroy(view.gameObject);
+        }
+
+        OpenView(key, components, parameters);
+    }
+
+    private void OpenView(string key, List<Type> components, Dictionary<string, object> parameters)
+    {
+        View opened = LoadView(key, components);
+        opened.Key = key;
+        // A popup's scene lies in front of the views beneath it, so it is the first to take touches.
+        opened.transform.position = Vector3.back * POPUP_DEPTH * m_Views.Count;
+        m_Views.Add(opened);
+        opened.OnViewLoaded(parameters);
     }
 
     private string FindTarget(string viewKey, string actionKey)
@@ -285,4 +296,5 @@ public class FlowManager : MonoBehaviour
 
         return view;
     }
+    #endregion
 }

@@ -12,7 +12,7 @@ public static class GameEvents
     private const BindingFlags HANDLER_FLAGS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     private static readonly Type[] HANDLER_PARAMETERS = new Type[] { typeof(object), typeof(object[]) };
 
-    private static readonly Dictionary<GameEvent, List<KeyValuePair<object, MethodInfo>>> s_Listeners = new Dictionary<GameEvent, List<KeyValuePair<object, MethodInfo>>>();
+    private static readonly Dictionary<GameEvent, List<KeyValuePair<object, MethodInfo>>> m_Listeners = new Dictionary<GameEvent, List<KeyValuePair<object, MethodInfo>>>();
 
     /// <summary>
     /// Registers listener for gameEvent; registering twice has no further effect. A listener
@@ -28,10 +28,10 @@ public static class GameEvents
         }
 
         List<KeyValuePair<object, MethodInfo>> listeners;
-        if (!s_Listeners.TryGetValue(gameEvent, out listeners))
+        if (!m_Listeners.TryGetValue(gameEvent, out listeners))
         {
             listeners = new List<KeyValuePair<object, MethodInfo>>();
-            s_Listeners.Add(gameEvent, listeners);
+            m_Listeners.Add(gameEvent, listeners);
         }
 
         if (listeners.FindIndex(entry => ReferenceEquals(entry.Key, listener)) < 0)
@@ -43,7 +43,7 @@ public static class GameEvents
     public static void Unregister(GameEvent gameEvent, object listener)
     {
         List<KeyValuePair<object, MethodInfo>> listeners;
-        if (s_Listeners.TryGetValue(gameEvent, out listeners))
+        if (m_Listeners.TryGetValue(gameEvent, out listeners))
         {
             listeners.RemoveAll(entry => ReferenceEquals(entry.Key, listener));
         }
@@ -57,7 +57,7 @@ public static class GameEvents
     public static void Fire(GameEvent gameEvent, object sender, params object[] args)
     {
         List<KeyValuePair<object, MethodInfo>> listeners;
-        if (!s_Listeners.TryGetValue(gameEvent, out listeners))
+        if (!m_Listeners.TryGetValue(gameEvent, out listeners))
         {
             return;
         }

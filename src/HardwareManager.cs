@@ -10,11 +10,11 @@ public class HardwareManager
     /// </summary>
     private const float DEFAULT_SCREEN_SIZE = 9.7f;
 
-    private static HardwareManager s_Instance;
+    private static HardwareManager m_Instance;
 
     public static HardwareManager Instance
     {
-        get { return s_Instance ?? (s_Instance = new HardwareManager()); }
+        get { return m_Instance ?? (m_Instance = new HardwareManager()); }
     }
 
     /// <summary>

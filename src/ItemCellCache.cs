@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One item placed on a segment row: its cell, its lane (fractional between two lanes) and the
-/// height of what is stacked under it.
+/// One item placed on a segment row: its cell (none for an obstacle anchor), its lane (fractional
+/// between two lanes) and the height of what is stacked under it.
 /// </summary>
 public class ItemCellCache
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 /// A slot of a scroller that shows one entry's visual. A touch on it is a tap, a drag of the item out
 /// of the scroller (across the scroll axis, draggable items only) or, along the axis, a scroll.
 /// </summary>
-public class ItemContainer : MonoBehaviour, ITouchable
+public class ItemContainer : TouchableBehaviour
 {
     public enum eTouchState
     {
@@ -23,6 +23,7 @@ public class ItemContainer : MonoBehaviour, ITouchable
         SCROLLING
     }
 
+    #region Inspector Variables
     public string m_ItemId = string.Empty;
 
     [Header("Touch")]
@@ -31,15 +32,18 @@ public class ItemContainer : MonoBehaviour, ITouchable
 
     [SerializeField]
     protected TouchHandler.Priority m_TouchPriority = TouchHandler.Priority.Medium;
+    #endregion
 
+    #region Member Variables
     private ScrollDataItem m_ScrollDataItem;
     private GameObject m_Item;
     private ScrollItemController m_Controller;
-    private TouchableComponent m_TouchableComponent;
     private eMode m_Mode;
     private Vector2 m_TouchStart;
     private Vector3 m_CurrentTouchedPosition;
+    #endregion
 
+    #region Properties
     /// <summary>
     /// The entry shown; setting it also sets m_ItemId.
     /// </summary>
@@ -79,29 +83,23 @@ public class ItemContainer : MonoBehaviour, ITouchable
         set { m_Controller = value; }
     }
 
-    protected void Awake()
+    protected override TouchHandler.Priority TouchPriority
+    {
+        get { return m_TouchPriority; }
+    }
+    #endregion
+
+    #region Unity Methods
+    protected override void Awake()
     {
         // A copy made while this container was dragged starts without a touch.
+        base.Awake();
         m_Mode = eMode.NONE;
-        m_TouchableComponent = null;
     }
+    #endregion
 
-    protected void Start()
-    {
-        m_TouchableComponent = new TouchableComponent(this, true);
-        m_TouchableComponent.RegisterTouchComponent(m_TouchPriority);
-    }
-
-    protected void OnDestroy()
-    {
-        if (m_TouchableComponent != null)
-        {
-            m_TouchableComponent.UnregisterTouchComponent();
-            m_TouchableComponent = null;
-        }
-    }
-
-    public bool OnTouchBegan(TouchEvent evt)
+    #region Event Handlers
+    public override bool OnTouchBegan(TouchEvent evt)
     {
         if (m_ScrollDataItem == null || m_Controller == null)
         {
@@ -115,7 +113,7 @@ public class ItemContainer : MonoBehaviour, ITouchable
         return true;
     }
 
-    public void OnTouchMoved(TouchEvent evt)
+    public override void OnTouchMoved(TouchEvent evt)
     {
         if (m_Mode == eMode.NONE || m_Controller == null)
         {
@@ -160,7 +158,7 @@ public class ItemContainer : MonoBehaviour, ITouchable
         }
     }
 
-    public void OnTouchEnded(TouchEvent evt)
+    public override void OnTouchEnded(TouchEvent evt)
     {
         eMode mode = m_Mode;
         m_Mode = eMode.NONE;
@@ -186,7 +184,9 @@ public class ItemContainer : MonoBehaviour, ITouchable
                 break;
         }
     }
+    #endregion
 
+    #region Private Methods
     private void UpdateTouchedPosition(TouchEvent evt)
     {
         Camera touchCamera = m_Controller != null ? m_Controller.TouchCamera : null;
@@ -197,4 +197,5 @@ public class ItemContainer : MonoBehaviour, ITouchable
             m_CurrentTouchedPosition = touchCamera.ScreenToWorldPoint(new Vector3(evt.position.x, evt.position.y, depth));
         }
     }
+    #endregion
 }

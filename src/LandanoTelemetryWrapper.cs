@@ -10,18 +10,18 @@ public class LandanoTelemetryWrapper
 {
     private const string LOG_PREFIX = "Telemetry: ";
 
-    private static LandanoTelemetryWrapper s_Instance;
+    private static LandanoTelemetryWrapper m_Instance;
 
     public static LandanoTelemetryWrapper Instance
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = new LandanoTelemetryWrapper();
+                m_Instance = new LandanoTelemetryWrapper();
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 

@@ -8,19 +8,19 @@ public class LocalizationManager
 {
     private const string STRINGS_PATH = "Localization/Strings";
 
-    private static LocalizationManager s_Instance;
+    private static LocalizationManager m_Instance;
     private readonly Dictionary<string, string> m_Strings = new Dictionary<string, string>();
 
     public static LocalizationManager Instance
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = new LocalizationManager();
+                m_Instance = new LocalizationManager();
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 

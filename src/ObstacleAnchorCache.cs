@@ -1,26 +1,21 @@
-using UnityEngine;
-
 /// <summary>
 /// Where a lethal obstacle spawns: the row of its centre, the lane of its centre (between two
 /// lanes for an obstacle two lanes wide) and the height of what is stacked under it.
 /// </summary>
-public class ObstacleAnchorCache
+public class ObstacleAnchorCache : ItemCellCache
 {
     private string m_ObstacleId;
     private int m_RowIndex;
     private int m_FirstRowIndex;
     private int m_FirstLaneIndex;
-    private float m_LaneIndex;
-    private float m_HeightOffset;
 
     public ObstacleAnchorCache(ObstacleData obstacleData, int firstRowIndex, int firstLaneIndex, float heightOffset)
+        : base(null, firstLaneIndex + (obstacleData.NbLanes - 1) * 0.5f, heightOffset)
     {
         m_ObstacleId = obstacleData.ObstacleId;
         m_FirstRowIndex = firstRowIndex;
         m_FirstLaneIndex = firstLaneIndex;
         m_RowIndex = firstRowIndex + (obstacleData.NbRows - 1) / 2;
-        m_LaneIndex = firstLaneIndex + (obstacleData.NbLanes - 1) * 0.5f;
-        m_HeightOffset = heightOffset;
     }
 
     public string ObstacleId
@@ -49,23 +44,8 @@ public class ObstacleAnchorCache
         get { return m_FirstLaneIndex; }
     }
 
-    public float LaneIndex
-    {
-        get { return m_LaneIndex; }
-    }
-
-    public int LaneIndexFloored
-    {
-        get { return Mathf.FloorToInt(m_LaneIndex); }
-    }
-
-    public float HeightOffset
-    {
-        get { return m_HeightOffset; }
-    }
-
     public override string ToString()
     {
-        return m_ObstacleId + " (lane " + m_LaneIndex + ", height " + m_HeightOffset + ")";
+        return m_ObstacleId + " (lane " + LaneIndex + ", height " + HeightOffset + ")";
     }
 }

@@ -14,6 +14,7 @@ public static class PayoffController
         FAILED_RUN
     }
 
+    #region Constants
     private const string SUCCESS_PAYOFF_PATH = "Prefabs/Payoff/StoryModeSuccessPayoffContext";
     private const string FAIL_PAYOFF_PATH = "Prefabs/Payoff/StoryModeFailPayoffContext";
 
@@ -22,24 +23,30 @@ public static class PayoffController
     /// </summary>
     private const string CONFIG_KEY_FTUX_RUN_EMBER_TARGET = "FtuxRunEmberTarget";
     private const int DEFAULT_FTUX_RUN_EMBER_TARGET = 100;
+    #endregion
 
-    private static PayoffContext s_Payoff;
-    private static ePayoffType s_PayoffType = ePayoffType.COMPLETE_COLLECTIBLE;
-    private static bool s_IsRewardRevealed;
+    #region Member Variables
+    private static PayoffContext m_Payoff;
+    private static ePayoffType m_PayoffType = ePayoffType.COMPLETE_COLLECTIBLE;
+    private static bool m_IsRewardRevealed;
+    #endregion
 
+    #region Events
     /// <summary>
     /// Raised when the payoff ends, once it is no longer open (IsInPayoff is false).
     /// </summary>
     public static event Action OnPayoffComplete;
+    #endregion
 
+    #region Properties
     public static bool IsInPayoff
     {
-        get { return s_Payoff != null; }
+        get { return m_Payoff != null; }
     }
 
     public static ePayoffType CurrentPayoffType
     {
-        get { return s_PayoffType; }
+        get { return m_PayoffType; }
     }
 
     /// <summary>
@@ -47,63 +54,63 @@ public static class PayoffController
     /// </summary>
     public static bool IsRewardRevealed
     {
-        get { return s_IsRewardRevealed; }
-        set { s_IsRewardRevealed = value; }
+        get { return m_IsRewardRevealed; }
+        set { m_IsRewardRevealed = value; }
     }
 
     public static eCharacterId PayoffCharacter
     {
-        get { return IsInPayoff ? s_Payoff.CharacterId : null; }
+        get { return IsInPayoff ? m_Payoff.CharacterId : null; }
     }
 
     public static CharacterData PayoffCharacterData
     {
-        get { return IsInPayoff ? s_Payoff.CharacterData : null; }
+        get { return IsInPayoff ? m_Payoff.CharacterData : null; }
     }
 
     public static Achievement PayoffAchievement
     {
-        get { return IsInPayoff ? s_Payoff.Achievement : null; }
+        get { return IsInPayoff ? m_Payoff.Achievement : null; }
     }
 
     public static bool IsEndless
     {
-        get { return IsInPayoff && s_Payoff.IsEndless; }
+        get { return IsInPayoff && m_Payoff.IsEndless; }
     }
 
     public static bool IsFtuxPayoff
     {
-        get { return IsInPayoff && s_Payoff.IsFtuxPayoff; }
+        get { return IsInPayoff && m_Payoff.IsFtuxPayoff; }
     }
 
     public static int PreviousHighScore
     {
-        get { return IsInPayoff ? s_Payoff.PreviousHighScore : 0; }
+        get { return IsInPayoff ? m_Payoff.PreviousHighScore : 0; }
     }
 
     public static int RetryCounter
     {
-        get { return IsInPayoff ? s_Payoff.CurrentRide.RetryCounter : 0; }
+        get { return IsInPayoff ? m_Payoff.CurrentRide.RetryCounter : 0; }
     }
 
     public static int StartEmberAmount
     {
-        get { return IsInPayoff ? s_Payoff.StartEmberAmount : 0; }
+        get { return IsInPayoff ? m_Payoff.StartEmberAmount : 0; }
     }
 
     public static int EmbersCollected
     {
-        get { return IsInPayoff ? s_Payoff.EmbersCollected : 0; }
+        get { return IsInPayoff ? m_Payoff.EmbersCollected : 0; }
     }
 
     public static List<TrophySystem.Trophy> NewTrophies
     {
-        get { return IsInPayoff ? s_Payoff.NewTrophies : new List<TrophySystem.Trophy>(); }
+        get { return IsInPayoff ? m_Payoff.NewTrophies : new List<TrophySystem.Trophy>(); }
     }
 
     public static Dictionary<string, float> InitialTrophyCompletion
     {
-        get { return IsInPayoff ? s_Payoff.InitialTrophyCompletion : new Dictionary<string, float>(); }
+        get { return IsInPayoff ? m_Payoff.InitialTrophyCompletion : new Dictionary<string, float>(); }
     }
 
     /// <summary>
@@ -113,7 +120,9 @@ public static class PayoffController
     {
         get { return FtuxRunCompleteBonusAmount(EmbersCollected); }
     }
+    #endregion
 
+    #region Public Methods
     /// <summary>
     /// The bonus that brings the embers collected on the first ride up to the configured target.
     /// </summary>
@@ -143,17 +152,17 @@ public static class PayoffController
             return;
         }
 
-        s_Payoff = UnityEngine.Object.Instantiate(prefab);
+        m_Payoff = UnityEngine.Object.Instantiate(prefab);
         // The payoff goes on through the views it opens.
-        UnityEngine.Object.DontDestroyOnLoad(s_Payoff.gameObject);
+        UnityEngine.Object.DontDestroyOnLoad(m_Payoff.gameObject);
 
-        s_PayoffType = payoffType;
-        s_IsRewardRevealed = false;
+        m_PayoffType = payoffType;
+        m_IsRewardRevealed = false;
 
-        s_Payoff.Initialize(rideDefinition, lastBiomeEncountered, startEmberAmount, embersCollected, emberUI, newTrophies,
+        m_Payoff.Initialize(rideDefinition, lastBiomeEncountered, startEmberAmount, embersCollected, emberUI, newTrophies,
                             initialTrophyCompletion, rideDefinition.IsFTUX);
-        s_Payoff.OnPayoffComplete = RaisePayoffComplete;
-        s_Payoff.StartPayoff();
+        m_Payoff.OnPayoffComplete = RaisePayoffComplete;
+        m_Payoff.StartPayoff();
     }
 
     /// <summary>
@@ -163,7 +172,7 @@ public static class PayoffController
     {
         if (IsInPayoff)
         {
-            s_Payoff.ResumePayoff();
+            m_Payoff.ResumePayoff();
         }
     }
 
@@ -174,20 +183,22 @@ public static class PayoffController
     {
         if (IsInPayoff)
         {
-            s_Payoff.DoubleEmbers();
+            m_Payoff.DoubleEmbers();
         }
     }
 
     public static void DestroyPayoff()
     {
-        if (s_Payoff != null)
+        if (m_Payoff != null)
         {
-            UnityEngine.Object.Destroy(s_Payoff.gameObject);
+            UnityEngine.Object.Destroy(m_Payoff.gameObject);
         }
 
-        s_Payoff = null;
+        m_Payoff = null;
     }
+    #endregion
 
+    #region Private Methods
     private static void RaisePayoffComplete()
     {
         // The payoff is closed before its end is told: the main menu's marketing then asks for
@@ -199,4 +210,5 @@ public static class PayoffController
             OnPayoffComplete();
         }
     }
+    #endregion
 }

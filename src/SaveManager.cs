@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using TelraTia.Settings.Configurations;
 
@@ -9,6 +8,7 @@ using TelraTia.Settings.Configurations;
 /// </summary>
 public class SaveManager
 {
+    #region Constants
     private const string HAS_COMPLETED_NEW_FTUX_KEY = "HasCompletedNewFtux";
     private const string USER_TYPE_KEY = "UserType";
     private const string FTUX_CHARACTER_KEY = "FtuxCharacter";
@@ -45,50 +45,29 @@ public class SaveManager
         DOUBLE_EMBERS_ATTEMPTS_KEY, EMBER_STORE_VISIT_COUNT_KEY, CHARACTER_UPSELL_COUNT_KEY, CHARACTER_UPSELL_LAST_CHOSEN_KEY,
         DAILY_BONUS_VIEW_COUNT_KEY, NEXT_DAILY_REWARD_TIME_KEY
     };
+    #endregion
 
-    private static SaveManager s_Instance;
+    #region Member Variables
+    private static SaveManager m_Instance;
+    #endregion
 
-    private readonly Dictionary<string, bool> m_CloudKeys = new Dictionary<string, bool>();
-
+    #region Properties
     public static SaveManager Instance
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = new SaveManager();
+                m_Instance = new SaveManager();
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 
     public static bool IsInstanceNull
     {
-        get { return s_Instance == null; }
-    }
-
-    public void Save<T>(string key, T value)
-    {
-        UserPreferences.Save(key, value);
-    }
-
-    public T Load<T>(string key, T defaultValue)
-    {
-        return UserPreferences.Load(key, defaultValue);
-    }
-
-    public void Remove(string key)
-    {
-        UserPreferences.Remove(key);
-    }
-
-    /// <summary>
-    /// Marks a key as one that is backed up to the cloud.
-    /// </summary>
-    public void AddCloudKey(string key, bool isCloudKey)
-    {
-        m_CloudKeys[key] = isCloudKey;
+        get { return m_Instance == null; }
     }
 
     public bool HasCompletedNewFtux
@@ -238,6 +217,28 @@ public class SaveManager
     {
         get { return Load(HAS_RECEIVED_INTERNET_TIME_KEY, false); }
     }
+    #endregion
+
+    #region Public Methods
+    public void Save<T>(string key, T value)
+    {
+        UserPreferences.Save(key, value);
+    }
+
+    public T Load<T>(string key, T defaultValue)
+    {
+        return UserPreferences.Load(key, defaultValue);
+    }
+
+    public void Remove(string key)
+    {
+        UserPreferences.Remove(key);
+    }
+
+    public void AddCloudKey(string key, bool isCloudKey)
+    {
+        // No cloud backup: every key stays in PlayerPrefs.
+    }
 
     /// <summary>
     /// Clears the player's progress flags and counters, so the game starts over with the first-run
@@ -258,4 +259,5 @@ public class SaveManager
     {
         StableDataManager.Instance.Reset(false);
     }
+    #endregion
 }

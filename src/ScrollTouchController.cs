@@ -4,7 +4,7 @@ using UnityEngine;
 /// The touch area of a scroller: a finger dragged along it scrolls the entries, and a flick leaves
 /// them moving.
 /// </summary>
-public class ScrollTouchController : MonoBehaviour, ITouchable
+public class ScrollTouchController : TouchableBehaviour
 {
     public enum eTouchState
     {
@@ -24,7 +24,6 @@ public class ScrollTouchController : MonoBehaviour, ITouchable
     [SerializeField]
     protected bool m_SwallowsTouches = true;
 
-    private TouchableComponent m_TouchableComponent;
     private bool m_IsTouching;
     private Vector3 m_LastTouchPosition;
     private float m_Velocity;
@@ -34,27 +33,17 @@ public class ScrollTouchController : MonoBehaviour, ITouchable
         get { return m_ScrollItemController as ScrollItemController; }
     }
 
-    protected void Awake()
+    protected override TouchHandler.Priority TouchPriority
     {
-        m_TouchableComponent = null;
+        get { return m_TouchPriority; }
     }
 
-    protected void Start()
+    protected override bool SwallowsTouches
     {
-        m_TouchableComponent = new TouchableComponent(this, m_SwallowsTouches);
-        m_TouchableComponent.RegisterTouchComponent(m_TouchPriority);
+        get { return m_SwallowsTouches; }
     }
 
-    protected void OnDestroy()
-    {
-        if (m_TouchableComponent != null)
-        {
-            m_TouchableComponent.UnregisterTouchComponent();
-            m_TouchableComponent = null;
-        }
-    }
-
-    public bool OnTouchBegan(TouchEvent evt)
+    public override bool OnTouchBegan(TouchEvent evt)
     {
         if (Controller == null)
         {
@@ -68,7 +57,7 @@ public class ScrollTouchController : MonoBehaviour, ITouchable
         return true;
     }
 
-    public void OnTouchMoved(TouchEvent evt)
+    public override void OnTouchMoved(TouchEvent evt)
     {
         if (!m_IsTouching || Controller == null)
         {
@@ -89,7 +78,7 @@ public class ScrollTouchController : MonoBehaviour, ITouchable
         Controller.OnScrollTouch(this, eTouchState.MOVE);
     }
 
-    public void OnTouchEnded(TouchEvent evt)
+    public override void OnTouchEnded(TouchEvent evt)
     {
         if (!m_IsTouching || Controller == null)
         {

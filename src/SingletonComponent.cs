@@ -6,46 +6,46 @@ using UnityEngine;
 /// </summary>
 public class SingletonComponent<T> : MonoBehaviour where T : SingletonComponent<T>
 {
-    private static T s_Instance;
+    private static T m_Instance;
 
     public static T Instance
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = FindObjectOfType<T>();
+                m_Instance = FindObjectOfType<T>();
 
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
                     GameObject owner = new GameObject(typeof(T).Name);
                     DontDestroyOnLoad(owner);
-                    s_Instance = owner.AddComponent<T>();
+                    m_Instance = owner.AddComponent<T>();
                 }
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 
     public static bool IsInstanceNull
     {
-        get { return s_Instance == null; }
+        get { return m_Instance == null; }
     }
 
     protected virtual void Awake()
     {
-        if (s_Instance == null)
+        if (m_Instance == null)
         {
-            s_Instance = (T)this;
+            m_Instance = (T)this;
         }
     }
 
     protected virtual void OnDestroy()
     {
-        if (s_Instance == this)
+        if (m_Instance == this)
         {
-            s_Instance = null;
+            m_Instance = null;
         }
     }
 }

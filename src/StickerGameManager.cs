@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class StickerGameManager : MonoBehaviour
 {
-    private static StickerGameManager s_Instance;
+    private static StickerGameManager m_Instance;
 
     [SerializeField]
     protected Collider2D m_DeletionArea;
@@ -28,25 +28,25 @@ public class StickerGameManager : MonoBehaviour
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = FindObjectOfType<StickerGameManager>();
+                m_Instance = FindObjectOfType<StickerGameManager>();
 
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
-                    s_Instance = new GameObject(typeof(StickerGameManager).Name).AddComponent<StickerGameManager>();
+                    m_Instance = new GameObject(typeof(StickerGameManager).Name).AddComponent<StickerGameManager>();
                 }
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 
     protected void Awake()
     {
-        if (s_Instance == null)
+        if (m_Instance == null)
         {
-            s_Instance = this;
+            m_Instance = this;
         }
 
         ShowDeletionArea(false);
@@ -54,9 +54,9 @@ public class StickerGameManager : MonoBehaviour
 
     protected void OnDestroy()
     {
-        if (s_Instance == this)
+        if (m_Instance == this)
         {
-            s_Instance = null;
+            m_Instance = null;
         }
     }
 

@@ -15,7 +15,7 @@ public class StickerOnStageManager : SubjectObserver
     private const string XML_STICKER = "Sticker";
     private const string XML_PARAMETER = "Parameter";
 
-    private static StickerOnStageManager s_Instance;
+    private static StickerOnStageManager m_Instance;
 
     /// <summary>
     /// Called with the item id of each sticker taken off the stage.
@@ -36,31 +36,31 @@ public class StickerOnStageManager : SubjectObserver
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = FindObjectOfType<StickerOnStageManager>();
+                m_Instance = FindObjectOfType<StickerOnStageManager>();
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 
     public static bool IsInstanceNull
     {
-        get { return s_Instance == null; }
+        get { return m_Instance == null; }
     }
 
     protected override void Awake()
     {
         base.Awake();
-        s_Instance = this;
+        m_Instance = this;
     }
 
     protected override void OnDestroy()
     {
-        if (s_Instance == this)
+        if (m_Instance == this)
         {
-            s_Instance = null;
+            m_Instance = null;
         }
 
         base.OnDestroy();

@@ -18,8 +18,6 @@ public class TimeToReachObstacle : LethalObstacle
     private bool m_IsTriggered;
     private bool m_IsListening;
 
-    public bool IsTriggered { get { return m_IsTriggered; } }
-
     /// <summary>
     /// Seconds until the rider reaches the obstacle at its current speed.
     /// </summary>

@@ -9,7 +9,7 @@ using System.Reflection;
 /// </summary>
 public abstract class TypeSafeEnum
 {
-    private static readonly Dictionary<Type, List<TypeSafeEnum>> s_Values = new Dictionary<Type, List<TypeSafeEnum>>();
+    private static readonly Dictionary<Type, List<TypeSafeEnum>> m_Values = new Dictionary<Type, List<TypeSafeEnum>>();
 
     private string m_Value;
 
@@ -51,7 +51,7 @@ public abstract class TypeSafeEnum
     {
         List<TypeSafeEnum> values;
 
-        if (!s_Values.TryGetValue(type, out values))
+        if (!m_Values.TryGetValue(type, out values))
         {
             values = new List<TypeSafeEnum>();
 
@@ -66,7 +66,7 @@ public abstract class TypeSafeEnum
                 }
             }
 
-            s_Values[type] = values;
+            m_Values[type] = values;
         }
 
         return values;

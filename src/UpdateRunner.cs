@@ -7,42 +7,42 @@ using UnityEngine;
 /// </summary>
 public class UpdateRunner : MonoBehaviour
 {
-    private static UpdateRunner s_Instance;
-    private static Action s_UpdateCallback;
+    private static UpdateRunner m_Instance;
+    private static Action m_UpdateCallback;
 
     public static event Action UpdateCallback
     {
         add
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
                 GameObject owner = new GameObject(typeof(UpdateRunner).Name);
                 DontDestroyOnLoad(owner);
-                s_Instance = owner.AddComponent<UpdateRunner>();
+                m_Instance = owner.AddComponent<UpdateRunner>();
             }
 
-            s_UpdateCallback += value;
+            m_UpdateCallback += value;
         }
         remove
         {
-            s_UpdateCallback -= value;
+            m_UpdateCallback -= value;
         }
     }
 
     private void OnDestroy()
     {
-        if (s_Instance == this)
+        if (m_Instance == this)
         {
-            s_Instance = null;
-            s_UpdateCallback = null;
+            m_Instance = null;
+            m_UpdateCallback = null;
         }
     }
 
     private void Update()
     {
-        if (s_UpdateCallback != null)
+        if (m_UpdateCallback != null)
         {
-            s_UpdateCallback();
+            m_UpdateCallback();
         }
     }
 }

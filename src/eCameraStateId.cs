@@ -6,13 +6,7 @@ public class eCameraStateId : TypeSafeEnum
     public static readonly eCameraStateId BASE_STATE = new eCameraStateId();
     public static readonly eCameraStateId SIDE_STATE = new eCameraStateId();
     public static readonly eCameraStateId SLOWDOWN_STATE = new eCameraStateId();
-    public static readonly eCameraStateId JUMP_CHECK_STATE = new eCameraStateId();
     public static readonly eCameraStateId HILLSLIDE_CHECK_STATE = new eCameraStateId();
-    public static readonly eCameraStateId HILLSLIDE_SLIDING_STATE = new eCameraStateId();
-    public static readonly eCameraStateId HILLSLIDE_FLYING_STATE = new eCameraStateId();
-    public static readonly eCameraStateId HILLSLIDE_AIRBORNE_STATE = new eCameraStateId();
-    public static readonly eCameraStateId LEAP_OF_FAITH_STATE = new eCameraStateId();
-    public static readonly eCameraStateId LEAP_OF_FAITH_FALL_STATE = new eCameraStateId();
     public static readonly eCameraStateId LEAP_OF_FAITH_FALL_END_STATE = new eCameraStateId();
     public static readonly eCameraStateId SPEED_BURST_STATE = new eCameraStateId();
 

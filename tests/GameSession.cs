@@ -15,7 +15,7 @@ using Xunit;
 /// </summary>
 public sealed class GameSession : IDisposable
 {
-    private static Dictionary<FieldInfo, object[]> s_Statics;
+    private static Dictionary<FieldInfo, object[]> m_Statics;
 
     public readonly List<string> Log = new List<string>();
     public readonly string DataPath;
@@ -43,8 +43,8 @@ public sealed class GameSession : IDisposable
     /// </summary>
     private static void RestoreStatics()
     {
-        bool first = s_Statics == null;
-        s_Statics = s_Statics ?? new Dictionary<FieldInfo, object[]>();
+        bool first = m_Statics == null;
+        m_Statics = m_Statics ?? new Dictionary<FieldInfo, object[]>();
 
         foreach (Type type in typeof(AppStart).Assembly.GetTypes())
         {
@@ -60,9 +60,9 @@ public sealed class GameSession : IDisposable
                 if (first)
                 {
                     object value = field.GetValue(null);
-                    s_Statics[field] = initial = new object[] { value, value is IDictionary ? new Hashtable((IDictionary)value) : value is IList ? new ArrayList((IList)value) : null };
+                    m_Statics[field] = initial = new object[] { value, value is IDictionary ? new Hashtable((IDictionary)value) : value is IList ? new ArrayList((IList)value) : null };
                 }
-                else if (!s_Statics.TryGetValue(field, out initial))
+                else if (!m_Statics.TryGetValue(field, out initial))
                 {
                     continue;
                 }

@@ -8,7 +8,7 @@ namespace JalriZa.Extensions
     /// </summary>
     public static class ParticleSystemExtensions
     {
-        private static readonly List<ParticleSystem.Particle> s_TriggerParticles = new List<ParticleSystem.Particle>();
+        private static readonly List<ParticleSystem.Particle> m_TriggerParticles = new List<ParticleSystem.Particle>();
 
         /// <summary>
         /// How many particles meet the trigger condition now; 0 for a missing system.
@@ -20,7 +20,7 @@ namespace JalriZa.Extensions
                 return 0;
             }
 
-            return particleSystem.GetTriggerParticles(type, s_TriggerParticles);
+            return particleSystem.GetTriggerParticles(type, m_TriggerParticles);
         }
     }
 }

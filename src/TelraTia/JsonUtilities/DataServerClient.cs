@@ -1,26 +1,25 @@
-// Stand-in for the company's data server (no network here): it serves the default data files that ship in Resources.
 using System;
 
 namespace TelraTia.JsonUtilities
 {
     /// <summary>
     /// Hands out the data files by key. The file at hand is returned at once; the server's copy
-    /// then arrives through the callback. Here the server's copy is the shipped default file.
+    /// then arrives through the callback.
     /// </summary>
     public class DataServerClient
     {
-        private static DataServerClient s_Instance;
+        private static DataServerClient m_Instance;
 
         public static DataServerClient Instance
         {
             get
             {
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
-                    s_Instance = new DataServerClient();
+                    m_Instance = new DataServerClient();
                 }
 
-                return s_Instance;
+                return m_Instance;
             }
         }
 
@@ -32,8 +31,8 @@ namespace TelraTia.JsonUtilities
 
             if (onReceived != null)
             {
-                UnityEngine.TextAsset served = UnityEngine.Resources.Load<UnityEngine.TextAsset>(JSONFile.DefaultPathWithKey(key, true));
-                onReceived(new DataServerRequest(served != null ? served.text : null, served == null));
+                string served = DataServer.Fetch(JSONFile.DefaultPathWithKey(key, true));
+                onReceived(new DataServerRequest(served, served == null));
             }
 
             return file;

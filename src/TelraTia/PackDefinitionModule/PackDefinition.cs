@@ -11,7 +11,7 @@ namespace TelraTia.PackDefinitionModule
     {
         private const string PACKS_PATH = "Store/PackDefinition";
 
-        private static PackDefinition s_Instance;
+        private static PackDefinition m_Instance;
 
         private readonly List<Pack> m_Packs = new List<Pack>();
 
@@ -19,12 +19,12 @@ namespace TelraTia.PackDefinitionModule
         {
             get
             {
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
-                    s_Instance = new PackDefinition();
+                    m_Instance = new PackDefinition();
                 }
 
-                return s_Instance;
+                return m_Instance;
             }
         }
 

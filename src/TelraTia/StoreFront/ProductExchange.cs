@@ -31,7 +31,7 @@ namespace TelraTia.StoreFront
     {
         private const string EXCHANGE_PATH = "Store/ProductExchange";
 
-        private static Dictionary<string, Dictionary<string, float>> s_Values;
+        private static Dictionary<string, Dictionary<string, float>> m_Values;
 
         /// <summary>
         /// The amount of currency T the product gives; 0 for a product that gives none.
@@ -53,12 +53,12 @@ namespace TelraTia.StoreFront
         {
             get
             {
-                if (s_Values == null)
+                if (m_Values == null)
                 {
-                    s_Values = Load();
+                    m_Values = Load();
                 }
 
-                return s_Values;
+                return m_Values;
             }
         }
 

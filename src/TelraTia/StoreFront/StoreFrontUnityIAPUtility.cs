@@ -9,7 +9,7 @@ namespace TelraTia.StoreFront
     /// </summary>
     public class StoreFrontUnityIAPUtility
     {
-        private static StoreFrontUnityIAPUtility s_Instance;
+        private static StoreFrontUnityIAPUtility m_Instance;
 
         private Action<string> m_PurchaseSucceeded;
 
@@ -17,12 +17,12 @@ namespace TelraTia.StoreFront
         {
             get
             {
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
-                    s_Instance = new StoreFrontUnityIAPUtility();
+                    m_Instance = new StoreFrontUnityIAPUtility();
                 }
 
-                return s_Instance;
+                return m_Instance;
             }
         }
 

@@ -9,9 +9,6 @@ namespace TelraTia.VideoResources
     public class StreamingAssetsVideoResource : MonoBehaviour
     {
         [SerializeField]
-        protected string m_FileName = "Intro.mp4";
-
-        [SerializeField]
         protected float m_Length = 1.5f;
 
         protected string m_OnSkipOrCompleteAction;

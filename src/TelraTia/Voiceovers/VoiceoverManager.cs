@@ -27,26 +27,23 @@ namespace TelraTia.Voiceovers
             public Action<VoiceoverResource> OnEnd;
         }
 
+        #region Member Variables
         private AudioSource m_Source;
         private Request m_Current;
         private ePhase m_Phase;
         private float m_PhaseTime;
         private readonly List<Request> m_Queue = new List<Request>();
         private readonly Dictionary<string, float> m_DisabledUntil = new Dictionary<string, float>();
+        #endregion
 
-        /// <summary>
-        /// The voiceover being played (or waiting out its delays), null when none.
-        /// </summary>
-        public VoiceoverResource CurrentVoiceover
-        {
-            get { return m_Current != null ? m_Current.Voiceover : null; }
-        }
-
+        #region Properties
         private bool IsPaused
         {
             get { return !PauseManager.IsInstanceNull && PauseManager.Instance.IsPaused && PauseManager.Instance.VOPausable; }
         }
+        #endregion
 
+        #region Unity Methods
         protected override void Awake()
         {
             base.Awake();
@@ -54,6 +51,55 @@ namespace TelraTia.Voiceovers
             m_Source.playOnAwake = false;
         }
 
+        private void Update()
+        {
+            if (m_Current == null)
+            {
+                return;
+            }
+
+            if (IsPaused)
+            {
+                m_Source.Pause();
+                return;
+            }
+
+            m_Source.UnPause();
+            m_PhaseTime += Time.unscaledDeltaTime;
+
+            if (m_Phase == ePhase.DELAY)
+            {
+                if (m_PhaseTime >= m_Current.Voiceover.DelayDuration)
+                {
+                    StartAudio();
+                }
+
+                return;
+            }
+
+            if (m_Phase == ePhase.PLAYING)
+            {
+                if (m_Source.isPlaying)
+                {
+                    return;
+                }
+
+                m_Phase = ePhase.POST_DELAY;
+                m_PhaseTime = 0f;
+            }
+
+            if (m_PhaseTime >= m_Current.Voiceover.PostPlaybackDelayDuration)
+            {
+                Request done = m_Current;
+                m_Current = null;
+                m_DisabledUntil[done.Voiceover.name] = Time.unscaledTime + done.Voiceover.DisableDuration;
+                Finish(done);
+                PlayNext();
+            }
+        }
+        #endregion
+
+        #region Public Methods
         public void Play(VoiceoverResource voiceover, Action<VoiceoverResource> onStart = null, Action<VoiceoverResource> onEnd = null)
         {
             Request request = new Request();
@@ -113,54 +159,9 @@ namespace TelraTia.Voiceovers
                 PlayNext();
             }
         }
+        #endregion
 
-        private void Update()
-        {
-            if (m_Current == null)
-            {
-                return;
-            }
-
-            if (IsPaused)
-            {
-                m_Source.Pause();
-                return;
-            }
-
-            m_Source.UnPause();
-            m_PhaseTime += Time.unscaledDeltaTime;
-
-            if (m_Phase == ePhase.DELAY)
-            {
-                if (m_PhaseTime >= m_Current.Voiceover.DelayDuration)
-                {
-                    StartAudio();
-                }
-
-                return;
-            }
-
-            if (m_Phase == ePhase.PLAYING)
-            {
-                if (m_Source.isPlaying)
-                {
-                    return;
-                }
-
-                m_Phase = ePhase.POST_DELAY;
-                m_PhaseTime = 0f;
-            }
-
-            if (m_PhaseTime >= m_Current.Voiceover.PostPlaybackDelayDuration)
-            {
-                Request done = m_Current;
-                m_Current = null;
-                m_DisabledUntil[done.Voiceover.name] = Time.unscaledTime + done.Voiceover.DisableDuration;
-                Finish(done);
-                PlayNext();
-            }
-        }
-
+        #region Private Methods
         private void Begin(Request request)
         {
             m_Current = request;
@@ -231,5 +232,6 @@ namespace TelraTia.Voiceovers
         {
             Debug.Log("Voiceover: " + voiceoverName);
         }
+        #endregion
     }
 }
