@@ -8,12 +8,17 @@ using System.Collections.Generic;
 /// </summary>
 public abstract class ActivityData
 {
+    #region Constants
     private const string PURCHASED_KEY = "Purchased";
     private const string SELECTED_KEY = "Selected";
+    #endregion
 
+    #region Variables
     protected readonly Dictionary<string, int> m_Purchased = new Dictionary<string, int>();
     protected readonly Dictionary<string, List<string>> m_Selected = new Dictionary<string, List<string>>();
+    #endregion
 
+    #region Methods
     public bool IsPurchased(string itemId)
     {
         return QuantityOwned(itemId) > 0;
@@ -188,4 +193,5 @@ public abstract class ActivityData
 
         return selection;
     }
+    #endregion
 }

@@ -8,16 +8,21 @@ using TelraTia.Math;
 /// </summary>
 public class BezierPath : MonoBehaviour
 {
+    #region Serialized Variables
     [SerializeField]
     protected List<Vector3> m_Points = new List<Vector3>() { Vector3.zero, Vector3.forward, Vector3.forward * 2f, Vector3.forward * 3f };
 
     [SerializeField]
     protected int m_SegmentCount = 20;
+    #endregion
 
+    #region Private Variables
     protected List<Vector3> m_PathPoints = new List<Vector3>();
 
     private float m_Length;
+    #endregion
 
+    #region Properties
     public List<Vector3> Points
     {
         get { return m_Points; }
@@ -45,12 +50,16 @@ public class BezierPath : MonoBehaviour
             return worldPoints;
         }
     }
+    #endregion
 
+    #region Unity Methods
     protected virtual void Awake()
     {
         UpdateLength();
     }
+    #endregion
 
+    #region Public Methods
     /// <summary>
     /// Samples every curve m_SegmentCount times; call again after changing the points.
     /// </summary>
@@ -145,9 +154,12 @@ public class BezierPath : MonoBehaviour
             OnPathUpdated();
         }
     }
+    #endregion
 
+    #region Protected Methods
     protected virtual void OnPathUpdated()
     {
         UpdateLength();
     }
+    #endregion
 }

@@ -7,8 +7,11 @@ using UnityEngine;
 /// </summary>
 public class BiomeSegmentManager
 {
+    #region Constants
     private static readonly ObstacleData.eType[] OBSTACLE_TYPES = { ObstacleData.eType.STATIC, ObstacleData.eType.DYNAMIC, ObstacleData.eType.SIDE_SCROLLING };
+    #endregion
 
+    #region Variables
     private WeatherController m_Weather;
     private Biome m_Biome;
     private SegmentFrequencies m_SegmentFrequencies;
@@ -18,12 +21,16 @@ public class BiomeSegmentManager
     private List<string> m_BiomeObstacleIds = new List<string>();
     private List<string> m_WeatherBoundObstacleIds = new List<string>();
     private List<Segment> m_BiomeSegments = new List<Segment>();
+    #endregion
 
+    #region Constructors
     public BiomeSegmentManager(WeatherController weather)
     {
         m_Weather = weather;
     }
+    #endregion
 
+    #region Properties
     /// <summary>
     /// Every obstacle that can appear in the biome, whatever the weather.
     /// </summary>
@@ -31,7 +38,9 @@ public class BiomeSegmentManager
     {
         get { return m_BiomeObstacleIds.AsReadOnly(); }
     }
+    #endregion
 
+    #region Methods
     public void Initialize(Biome biome, SegmentFrequencies segmentFrequencies, ExtraGuardianSpawner extraGuardianSpawner)
     {
         m_Biome = biome;
@@ -226,4 +235,5 @@ public class BiomeSegmentManager
 
         return segments.Count > 0 ? segments[Random.Range(0, segments.Count)] : null;
     }
+    #endregion
 }

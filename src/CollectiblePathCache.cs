@@ -25,11 +25,14 @@ public abstract class CollectiblePathCache<T> : SegmentComponentCache where T : 
     private Dictionary<string, List<sPathCell>> m_PathArcs = new Dictionary<string, List<sPathCell>>();
     private float m_AccumulatedHeight;
 
+    #region Properties
     /// <summary>
     /// Name used in warnings, e.g. "Petal".
     /// </summary>
     protected abstract string ItemName { get; }
+    #endregion
 
+    #region Protected Methods
     protected abstract bool IsSingleCell(SegmentLaneCell cell);
 
     protected abstract bool IsWaypointCell(SegmentLaneCell cell);
@@ -42,7 +45,9 @@ public abstract class CollectiblePathCache<T> : SegmentComponentCache where T : 
     protected abstract string GetPathId(SegmentLaneCell cell);
 
     protected abstract T CreateCellCache(SegmentLaneCell cell, float laneIndex, float heightOffset);
+    #endregion
 
+    #region SegmentComponentCache
     public override void OnSegmentLaneStarted(int laneIndex)
     {
         base.OnSegmentLaneStarted(laneIndex);
@@ -122,7 +127,9 @@ public abstract class CollectiblePathCache<T> : SegmentComponentCache where T : 
         m_PathWaypoints.Clear();
         m_PathArcs.Clear();
     }
+    #endregion
 
+    #region Private Methods
     private void AddRowCell(int rowIndex, T cellCache)
     {
         if (!m_RowCells.ContainsKey(rowIndex))
@@ -236,4 +243,5 @@ public abstract class CollectiblePathCache<T> : SegmentComponentCache where T : 
         height = last.HeightOffset;
         cell = last.Cell;
     }
+    #endregion
 }

@@ -9,6 +9,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerContext : Context
 {
+    #region Constants
     private const string CONFIG_KEY_MAX_SPEED = "MaxSpeed";
     private const float DEFAULT_MAX_SPEED = 15f;
     private const string CONFIG_KEY_START_SPEED = "StartSpeed";
@@ -29,7 +30,9 @@ public class PlayerContext : Context
     /// After a hit the rider cannot be hit again for this long (the length of the blink).
     /// </summary>
     private const float HIT_RECOVERY_TIME = 1f;
+    #endregion
 
+    #region Serialized Variables
     [Header("HUD")]
     [SerializeField] private HealthUIController m_HealthUI;
     [SerializeField] private PetalUIController m_PetalUI;
@@ -47,7 +50,9 @@ public class PlayerContext : Context
     /// Where pickup effects play; the rider's transform when not set.
     /// </summary>
     [SerializeField] private Transform m_EffectAnchor;
+    #endregion
 
+    #region Private Variables
     private RideDefinition m_RideDefinition;
     private InGameCharacterBehaviour m_CharacterBehaviour;
     private TimeBasedPowerupContext m_PowerupContext;
@@ -64,7 +69,9 @@ public class PlayerContext : Context
     private bool m_IsInvincible;
     private float m_HitRecoveryTime;
     private bool m_FailedDuringHillslide;
+    #endregion
 
+    #region Properties/Accessors
     public RideDefinition RideDefinition { get { return m_RideDefinition; } }
     public InGameCharacterBehaviour CharacterBehaviour { get { return m_CharacterBehaviour; } }
     public PlayerSFXController PlayerSFXController { get { return m_PlayerSFXController; } }
@@ -131,7 +138,9 @@ public class PlayerContext : Context
                 || m_CurrentState is PlayerSuccessfulRunState || m_CurrentState is PlayerInsertCoinsState;
         }
     }
+    #endregion
 
+    #region Base Class Overrides
     protected override void Awake()
     {
         // The rider's states are its own: they are added here when none are placed under it.
@@ -155,6 +164,21 @@ public class PlayerContext : Context
     {
     }
 
+    /// <summary>
+    /// A state already running is kept (the petal goal, for one, is reported on every petal past it).
+    /// </summary>
+    public override void SetCurrentState(string stateId)
+    {
+        if (m_CurrentState != null && m_CurrentState.StateId == stateId)
+        {
+            return;
+        }
+
+        base.SetCurrentState(stateId);
+    }
+    #endregion
+
+    #region Public Methods
     public void Initialize(RideDefinition rideDefinition, InGameCharacterBehaviour characterBehaviour)
     {
         m_RideDefinition = rideDefinition;
@@ -237,19 +261,6 @@ public class PlayerContext : Context
                 m_PowerupUI.RefreshDisplay(m_PowerupContext.PowerupRatioLeft);
             }
         }
-    }
-
-    /// <summary>
-    /// A state already running is kept (the petal goal, for one, is reported on every petal past it).
-    /// </summary>
-    public override void SetCurrentState(string stateId)
-    {
-        if (m_CurrentState != null && m_CurrentState.StateId == stateId)
-        {
-            return;
-        }
-
-        base.SetCurrentState(stateId);
     }
 
     /// <summary>
@@ -404,7 +415,9 @@ public class PlayerContext : Context
                                          newTrophies, initialTrophyCompletion);
         }
     }
+    #endregion
 
+    #region Protected/Private Methods
     private void OnPowerupItemHit(PowerupItem item)
     {
         item.OnHit();
@@ -488,4 +501,5 @@ public class PlayerContext : Context
             m_FailedDuringHillslide = player != null && player.IsSliding;
         }
     }
+    #endregion
 }

@@ -8,15 +8,20 @@ using UnityEngine;
 /// </summary>
 public class ScrollableView : MonoBehaviour, ITouchable
 {
+    #region Public Enums
     public enum eScrollDirection
     {
         VERTICAL,
         HORIZONTAL
     }
+    #endregion
 
+    #region Constants
     private const string SHADER_PROPERTY_TOP = "_PositionTop";
     private const string SHADER_PROPERTY_BOTTOM = "_PositionBottom";
+    #endregion
 
+    #region Inspector Variables
     public GameObject m_ScrollingObject;
 
     [SerializeField] protected eScrollDirection m_ScrollDirection = eScrollDirection.VERTICAL;
@@ -26,7 +31,9 @@ public class ScrollableView : MonoBehaviour, ITouchable
     [SerializeField] protected TouchHandler.Priority m_TouchPriority = TouchHandler.Priority.Interface6;
     [SerializeField] protected float m_Deceleration = 4f;
     [SerializeField] protected float m_DragThreshold = 10f;
+    #endregion
 
+    #region Member Variables
     private TouchableComponent m_TouchableComponent;
     private float m_ObjectTopOrLeftOffset;
     private float m_ObjectBottomOrRightOffset;
@@ -38,7 +45,9 @@ public class ScrollableView : MonoBehaviour, ITouchable
     private bool m_IsDragging;
     private Vector2 m_TouchStart;
     private Vector3 m_LastTouchPosition;
+    #endregion
 
+    #region Properties
     private bool IsVertical
     {
         get { return m_ScrollDirection == eScrollDirection.VERTICAL; }
@@ -49,6 +58,21 @@ public class ScrollableView : MonoBehaviour, ITouchable
         get { return Mathf.Max(0f, Mathf.Abs(m_ObjectTopOrLeftOffset - m_ObjectBottomOrRightOffset) - Mathf.Abs(m_ViewTopOrLeft - m_ViewBottomOrRight)); }
     }
 
+    private float ObjectPosition
+    {
+        get { return IsVertical ? m_ScrollingObject.transform.position.y : m_ScrollingObject.transform.position.x; }
+    }
+
+    /// <summary>
+    /// Where the object sits when its top (or left) meets the window's.
+    /// </summary>
+    private float TopOrLeftPosition
+    {
+        get { return m_ViewTopOrLeft - m_ObjectTopOrLeftOffset; }
+    }
+    #endregion
+
+    #region MonoBehaviour Functions
     protected virtual void Start()
     {
         m_TouchableComponent = new TouchableComponent(this, false);
@@ -76,7 +100,9 @@ public class ScrollableView : MonoBehaviour, ITouchable
         MoveWithDelta(m_Velocity * Time.deltaTime);
         m_Velocity = Mathf.Approximately(scroll, m_Scroll) ? 0f : m_Velocity * Mathf.Max(0f, 1f - m_Deceleration * Time.deltaTime);
     }
+    #endregion
 
+    #region Public Functions
     /// <summary>
     /// Measures the object and the window again, keeps the object within the window, and clips
     /// its renderers to the window.
@@ -145,7 +171,9 @@ public class ScrollableView : MonoBehaviour, ITouchable
     {
         return m_ViewBottomOrRight;
     }
+    #endregion
 
+    #region Protected Functions
     /// <summary>
     /// Measures the object's renderers, relative to the object, and the window.
     /// </summary>
@@ -194,7 +222,9 @@ public class ScrollableView : MonoBehaviour, ITouchable
             renderer.material.SetFloat(SHADER_PROPERTY_BOTTOM, clipPosBottomOrRight);
         }
     }
+    #endregion
 
+    #region ITouchable implementation
     public bool OnTouchBegan(TouchEvent evt)
     {
         m_IsTouching = true;
@@ -242,23 +272,13 @@ public class ScrollableView : MonoBehaviour, ITouchable
             m_Velocity = 0f;
         }
     }
+    #endregion
 
-    private float ObjectPosition
-    {
-        get { return IsVertical ? m_ScrollingObject.transform.position.y : m_ScrollingObject.transform.position.x; }
-    }
-
-    /// <summary>
-    /// Where the object sits when its top (or left) meets the window's.
-    /// </summary>
-    private float TopOrLeftPosition
-    {
-        get { return m_ViewTopOrLeft - m_ObjectTopOrLeftOffset; }
-    }
-
+    #region Private Functions
     private Vector3 TouchToWorld(Vector2 screenPosition)
     {
         Camera camera = TouchManager.GetCameraForLayer(gameObject.layer);
         return camera != null ? camera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, 0f)) : new Vector3(screenPosition.x, screenPosition.y, 0f);
     }
+    #endregion
 }

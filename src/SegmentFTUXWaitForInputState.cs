@@ -9,6 +9,7 @@ using UnityEngine;
 /// </summary>
 public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
 {
+    #region Structs
     private struct sWait
     {
         public float Depth;
@@ -16,7 +17,9 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
         public int LastLane;
         public bool IsJump;
     }
+    #endregion
 
+    #region Serialized Variables
     [Header("FTUX")]
     [SerializeField] private List<string> m_SegmentIds = new List<string>();
     [SerializeField] private float m_WaitDistance = 6f;
@@ -28,7 +31,9 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
     /// Length of the hint's stroke on the screen.
     /// </summary>
     [SerializeField] private float m_HintLength = 200f;
+    #endregion
 
+    #region Private Variables
     private List<Segment> m_Segments = new List<Segment>();
     private List<sWait> m_Waits = new List<sWait>();
     private List<SwipeDetector.eSwipeDirection> m_TaughtSwipes = new List<SwipeDetector.eSwipeDirection>();
@@ -36,12 +41,16 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
     private bool m_IsWaiting;
     private bool m_IsInputHeld;
     private PlayerController m_Player;
+    #endregion
 
+    #region Properties/Accessors
     private bool IsFtuxRide
     {
         get { return m_SegmentSequencerContext.Ride != null && m_SegmentSequencerContext.Ride.IsFTUX; }
     }
+    #endregion
 
+    #region Base Class Overrides
     public override void OnBegin()
     {
         base.OnBegin();
@@ -174,7 +183,9 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
 
         return m_Segments[m_SegmentIndex++];
     }
+    #endregion
 
+    #region Private Methods
     /// <summary>
     /// Waits for the swipe that gets past an obstacle in the rider's lane; an obstacle in
     /// another lane is passed by.
@@ -276,4 +287,5 @@ public class SegmentFTUXWaitForInputState : PathItemGeneratorSequencerState
         parameters.Add(SinglePathHint.PARAM_IMMEDIATE, true);
         m_SwipeHint.StartHint(parameters);
     }
+    #endregion
 }

@@ -8,16 +8,21 @@ using UnityEngine;
 /// </summary>
 public class SegmentSequencerContext : Context
 {
+    #region Constants
     public const int DEFAULT_EMPTY_ROWS = 10;
     private const int PORTAL_EMPTY_ROWS_BEFORE = 4;
     private const int PORTAL_EMPTY_ROWS_AFTER = 20;
+    #endregion
 
+    #region Structs
     private struct sLaidSegment
     {
         public Segment Segment;
         public float EndDepth;
     }
+    #endregion
 
+    #region Serialized Variables
     [Header("Generators")]
     [SerializeField] private PetalGenerator m_PetalGenerator;
     [SerializeField] private EmberGenerator m_EmberGenerator;
@@ -26,7 +31,9 @@ public class SegmentSequencerContext : Context
     [SerializeField] private HeartGenerator m_HeartGenerator;
     [SerializeField] private PowerupItemGenerator m_PowerupItemGenerator;
     [SerializeField] private PortalGenerator m_PortalGenerator;
+    #endregion
 
+    #region Private Variables
     private RideDefinition m_Ride;
     private PathGenerator m_Path;
     private PlayerContext m_PlayerContext;
@@ -44,7 +51,9 @@ public class SegmentSequencerContext : Context
     private float m_PortalDepth = float.MaxValue;
     private bool m_HasPassedPortal;
     private List<sLaidSegment> m_SegmentsAhead = new List<sLaidSegment>();
+    #endregion
 
+    #region Properties/Accessors
     public RideDefinition Ride
     {
         get { return m_Ride; }
@@ -65,6 +74,22 @@ public class SegmentSequencerContext : Context
         get { return m_PlayerContext; }
     }
 
+    private IEnumerable<PathItemGenerator> Generators
+    {
+        get
+        {
+            yield return m_PortalGenerator;
+            yield return m_ObstacleGenerator;
+            yield return m_NonLethalObstacleGenerator;
+            yield return m_PetalGenerator;
+            yield return m_EmberGenerator;
+            yield return m_HeartGenerator;
+            yield return m_PowerupItemGenerator;
+        }
+    }
+    #endregion
+
+    #region Public Methods
     /// <summary>
     /// Starts laying a biome: the generators are readied for it and hooked to the path, and the
     /// states start over from the first.
@@ -148,28 +173,18 @@ public class SegmentSequencerContext : Context
 
         return null;
     }
+    #endregion
 
+    #region Base Class Overrides
     protected override void OnDestroy()
     {
         FrameUpdateVariables.OnMovementUpdated -= OnMovementUpdated;
 
         base.OnDestroy();
     }
+    #endregion
 
-    private IEnumerable<PathItemGenerator> Generators
-    {
-        get
-        {
-            yield return m_PortalGenerator;
-            yield return m_ObstacleGenerator;
-            yield return m_NonLethalObstacleGenerator;
-            yield return m_PetalGenerator;
-            yield return m_EmberGenerator;
-            yield return m_HeartGenerator;
-            yield return m_PowerupItemGenerator;
-        }
-    }
-
+    #region Protected/Private Methods
     private void InitializeGenerators()
     {
         // Items of the previous biome are put away before the new path starts at the origin.
@@ -452,4 +467,5 @@ public class SegmentSequencerContext : Context
 
         m_SegmentManager.HoldWeather(isHeld);
     }
+    #endregion
 }

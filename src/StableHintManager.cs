@@ -9,19 +9,26 @@ using UnityEngine;
 /// </summary>
 public class StableHintManager : SubjectObserver
 {
+    #region Consts
     private const string USER_ACTIVE = "User_Active";
     private const string USER_INACTIVE = "User_Inactive";
+    #endregion
 
+    #region Inspector Variables
     [SerializeField]
     protected List<ActivityHintManager> m_ActivityHintManagers = new List<ActivityHintManager>();
 
     [SerializeField]
     protected StableBubbleHintManager m_BubbleHintManager;
+    #endregion
 
+    #region Member Variables
     private readonly Timer m_InactivityTimer = new Timer(0f);
     private ActivityScrollableObject.eActivity m_CurrentActivity = ActivityScrollableObject.eActivity.NONE;
     private bool m_IsActive;
+    #endregion
 
+    #region Properties
     /// <summary>
     /// While false no hint plays.
     /// </summary>
@@ -39,6 +46,13 @@ public class StableHintManager : SubjectObserver
         }
     }
 
+    private ActivityHintManager CurrentHintManager
+    {
+        get { return m_ActivityHintManagers.Find(hint => hint != null && hint.ActivityName == m_CurrentActivity); }
+    }
+    #endregion
+
+    #region Unity Methods
     protected override void Awake()
     {
         base.Awake();
@@ -76,7 +90,9 @@ public class StableHintManager : SubjectObserver
     {
         m_InactivityTimer.Update();
     }
+    #endregion
 
+    #region Main
     /// <summary>
     /// Turns the hints on for the stable's character (the hints are the same for every character).
     /// </summary>
@@ -85,7 +101,9 @@ public class StableHintManager : SubjectObserver
         IsActive = true;
         RestartTimer();
     }
+    #endregion
 
+    #region Events
     public override void OnNotify(ISubject aSubject, object aArgs)
     {
         base.OnNotify(aSubject, aArgs);
@@ -113,12 +131,9 @@ public class StableHintManager : SubjectObserver
             OnPlayerActive();
         }
     }
+    #endregion
 
-    private ActivityHintManager CurrentHintManager
-    {
-        get { return m_ActivityHintManagers.Find(hint => hint != null && hint.ActivityName == m_CurrentActivity); }
-    }
-
+    #region Helpers
     /// <summary>
     /// The player acts: a hint on show is taken away and the wait starts again.
     /// </summary>
@@ -157,4 +172,5 @@ public class StableHintManager : SubjectObserver
             hint.PlayCorrectHint();
         }
     }
+    #endregion
 }

@@ -8,15 +8,20 @@ using UnityEngine;
 /// </summary>
 public class StableScrollData : ScrollData
 {
+    #region Inspector Variables
     [SerializeField]
     protected ActivityScrollableObject.eActivity m_Activity = ActivityScrollableObject.eActivity.NONE;
 
     [SerializeField]
     protected StableBaseTrayItem m_ItemTemplate;
+    #endregion
 
+    #region Member Variables
     private readonly List<GameObject> m_BuiltItems = new List<GameObject>();
     private eCharacterId m_Character;
+    #endregion
 
+    #region Properties
     public ActivityScrollableObject.eActivity Activity
     {
         get { return m_Activity; }
@@ -31,6 +36,23 @@ public class StableScrollData : ScrollData
         set { m_Character = value; }
     }
 
+    private IEnumerable<StableBaseTrayItem> TrayItems
+    {
+        get
+        {
+            foreach (ScrollDataItem item in ComponentList)
+            {
+                StableBaseTrayItem trayItem = item as StableBaseTrayItem;
+                if (trayItem != null)
+                {
+                    yield return trayItem;
+                }
+            }
+        }
+    }
+    #endregion
+
+    #region Public Functions
     /// <summary>
     /// Builds the character's items (for a tray with a template), gathers them and sets each up for the
     /// activity and character.
@@ -109,22 +131,9 @@ public class StableScrollData : ScrollData
 
         return false;
     }
+    #endregion
 
-    private IEnumerable<StableBaseTrayItem> TrayItems
-    {
-        get
-        {
-            foreach (ScrollDataItem item in ComponentList)
-            {
-                StableBaseTrayItem trayItem = item as StableBaseTrayItem;
-                if (trayItem != null)
-                {
-                    yield return trayItem;
-                }
-            }
-        }
-    }
-
+    #region Private Functions
     private void BuildItems()
     {
         foreach (GameObject builtItem in m_BuiltItems)
@@ -182,4 +191,5 @@ public class StableScrollData : ScrollData
         m_BuiltItems.Add(item.gameObject);
         return item;
     }
+    #endregion
 }

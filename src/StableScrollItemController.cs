@@ -9,10 +9,13 @@ using UnityEngine;
 /// </summary>
 public class StableScrollItemController : ScrollItemController
 {
+    #region Constants
     private const string ACTIVITY_CHANGED = "OnActivityChanged";
     private const string REMOVE_GAME_ITEMS = "RemoveGameItems";
     private const string UNLOCKED_TRAY_ITEM = "UnlockedTrayItem";
+    #endregion
 
+    #region Structs
     [Serializable]
     public struct sActivityTray
     {
@@ -20,7 +23,9 @@ public class StableScrollItemController : ScrollItemController
         public StableScrollData m_ScrollData;
         public StableItemManager m_ItemManager;
     }
+    #endregion
 
+    #region Inspector Variables
     [Header("Activities")]
     [SerializeField]
     protected List<sActivityTray> m_ActivityTrays = new List<sActivityTray>();
@@ -30,9 +35,13 @@ public class StableScrollItemController : ScrollItemController
 
     [SerializeField]
     protected StableZoomController m_ZoomController;
+    #endregion
 
+    #region Member Variables
     private ActivityScrollableObject.eActivity m_CurrentActivity = ActivityScrollableObject.eActivity.NONE;
+    #endregion
 
+    #region Properties
     public ActivityScrollableObject.eActivity CurrentActivity
     {
         get { return m_CurrentActivity; }
@@ -42,7 +51,9 @@ public class StableScrollItemController : ScrollItemController
     {
         get { return m_ZoomController; }
     }
+    #endregion
 
+    #region Public Functions
     /// <summary>
     /// Sets up every activity's tray for the character; the activity games get the ember mini-game.
     /// </summary>
@@ -94,7 +105,9 @@ public class StableScrollItemController : ScrollItemController
             ChangeActivity((ActivityScrollableObject.eActivity)args);
         }
     }
+    #endregion
 
+    #region MonoBehaviour Functions
     protected override void OnDestroy()
     {
         foreach (sActivityTray tray in m_ActivityTrays)
@@ -107,14 +120,18 @@ public class StableScrollItemController : ScrollItemController
 
         base.OnDestroy();
     }
+    #endregion
 
+    #region Protected Functions
     /// <summary>
     /// The trays are set up in Initialize, once the character is known.
     /// </summary>
     protected override void InitializeScrollData()
     {
     }
+    #endregion
 
+    #region Private Functions
     private void ChangeActivity(ActivityScrollableObject.eActivity activity)
     {
         if (activity == m_CurrentActivity)
@@ -160,4 +177,5 @@ public class StableScrollItemController : ScrollItemController
     {
         NotifyObservers(new Dictionary<string, object> { { UNLOCKED_TRAY_ITEM, itemId } });
     }
+    #endregion
 }

@@ -7,8 +7,11 @@ using UnityEngine;
 /// </summary>
 public class StableTouchableGameController : Subject, ITouchable
 {
+    #region Constants
     private const float RETURN_TIME = 0.3f;
+    #endregion
 
+    #region Inspector Variables
     [Header("Scene")]
     [SerializeField]
     protected Camera m_CharacterCamera;
@@ -37,7 +40,9 @@ public class StableTouchableGameController : Subject, ITouchable
     [Header("Touch")]
     [SerializeField]
     protected TouchHandler.Priority m_TouchPriority = TouchHandler.Priority.High;
+    #endregion
 
+    #region Member Variables
     protected eCharacterId m_CharacterId;
     protected GameObject m_CurrentItem;
     protected StableBaseTrayItem m_StableBaseTrayItem;
@@ -50,7 +55,9 @@ public class StableTouchableGameController : Subject, ITouchable
     protected TouchableComponent m_TouchableComponent;
 
     private Vector3 m_LastTouchPosition;
+    #endregion
 
+    #region Properties
     public bool HasItem
     {
         get { return m_CurrentItem != null; }
@@ -78,6 +85,13 @@ public class StableTouchableGameController : Subject, ITouchable
         }
     }
 
+    private Vector3 ItemHome
+    {
+        get { return m_ItemAnchor != null ? m_ItemAnchor.position : transform.position; }
+    }
+    #endregion
+
+    #region MonoBehaviour Functions
     protected override void Awake()
     {
         base.Awake();
@@ -94,7 +108,9 @@ public class StableTouchableGameController : Subject, ITouchable
 
         base.OnDestroy();
     }
+    #endregion
 
+    #region Public Functions
     public virtual void Initialize(eCharacterId character)
     {
         m_CharacterId = character;
@@ -211,7 +227,9 @@ public class StableTouchableGameController : Subject, ITouchable
             iTween.MoveTo(m_CurrentItem, iTween.Hash("position", ItemHome, "time", RETURN_TIME, "easetype", iTween.EaseType.easeOutQuad));
         }
     }
+    #endregion
 
+    #region ITouchable implementation
     public bool OnTouchBegan(TouchEvent evt)
     {
         return evt.IsOver(m_CurrentItem) && OnItemTouchBegin(evt.position);
@@ -226,7 +244,9 @@ public class StableTouchableGameController : Subject, ITouchable
     {
         OnItemTouchEnded(evt.position);
     }
+    #endregion
 
+    #region Protected Functions
     /// <summary>
     /// Tells the observers the player is busy with the activity (hints and bubbles wait).
     /// </summary>
@@ -243,12 +263,9 @@ public class StableTouchableGameController : Subject, ITouchable
     {
         return new object[] { activity, isActive, m_CharacterId };
     }
+    #endregion
 
-    private Vector3 ItemHome
-    {
-        get { return m_ItemAnchor != null ? m_ItemAnchor.position : transform.position; }
-    }
-
+    #region Private Functions
     private void MoveItemTo(Vector3 screenPosition)
     {
         Camera touchCamera = TouchManager.GetCameraForLayer(m_CurrentItem.layer);
@@ -263,4 +280,5 @@ public class StableTouchableGameController : Subject, ITouchable
         Vector3 world = touchCamera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, depth));
         m_CurrentItem.transform.position = new Vector3(world.x, world.y, itemPosition.z);
     }
+    #endregion
 }

@@ -6,6 +6,7 @@ using TelraTia.Extensions.CustomTelemetry;
 /// </summary>
 public static class Telemetry
 {
+    #region Public Methods
     public static void Run_Started()
     {
         Send("RUN.STARTED");
@@ -159,7 +160,9 @@ public static class Telemetry
     {
         Send("ROOM_DECORATION.PLACED", "item", itemId);
     }
+    #endregion
 
+    #region Private Methods
     private static void Send(string eventName)
     {
         LandanoTelemetryWrapper.Instance.LogEvent(new TelemetryEvent(eventName), false);
@@ -180,4 +183,5 @@ public static class Telemetry
         telemetryEvent.AddParameter("ftux", isFtux);
         LandanoTelemetryWrapper.Instance.LogEvent(telemetryEvent, false);
     }
+    #endregion
 }

@@ -7,21 +7,28 @@ using UnityEngine;
 /// </summary>
 public class TerrainGenerator : ExtendedMeshGenerator
 {
+    #region Serialized Variables
     [Header("Monument Spawn Points")]
     [SerializeField] private Transform m_LeftSpawnPoint;
     [SerializeField] private Transform m_RightSpawnPoint;
+    #endregion
 
+    #region Private Variables
     private Topography m_Topography = new Topography();
     private float[] m_BaseHeights = new float[0];
     private Vector2 m_NoiseOffset = Vector2.zero;
     private bool m_IsInitialized;
+    #endregion
 
+    #region Events
     /// <summary>
     /// Raised after the terrain moved or the path changed (the argument), before the mesh is
     /// uploaded, so the sculptor can shape it.
     /// </summary>
     internal event Action<bool> OnTerrainUpdated;
+    #endregion
 
+    #region Properties
     public float MeshUnitLength
     {
         get { return m_Topography.UnitLength; }
@@ -46,7 +53,9 @@ public class TerrainGenerator : ExtendedMeshGenerator
     {
         get { return m_RightSpawnPoint; }
     }
+    #endregion
 
+    #region Public Methods
     /// <summary>
     /// Builds the grid for a biome at the origin, centred on its middle vertex, with a copy of the
     /// biome's material.
@@ -168,6 +177,16 @@ public class TerrainGenerator : ExtendedMeshGenerator
         m_Colours[index] = GetHeightColour(height);
     }
 
+    /// <summary>
+    /// The height a vertex has before any sculpting.
+    /// </summary>
+    internal float GetBaseHeight(Coord2 vertex)
+    {
+        return IsOnMesh(vertex) ? m_BaseHeights[ToIndex(vertex)] : 0f;
+    }
+    #endregion
+
+    #region Base Class Overrides
     public override void CleanMaterial()
     {
         // Nothing is assigned before Initialize.
@@ -176,15 +195,9 @@ public class TerrainGenerator : ExtendedMeshGenerator
             base.CleanMaterial();
         }
     }
+    #endregion
 
-    /// <summary>
-    /// The height a vertex has before any sculpting.
-    /// </summary>
-    internal float GetBaseHeight(Coord2 vertex)
-    {
-        return IsOnMesh(vertex) ? m_BaseHeights[ToIndex(vertex)] : 0f;
-    }
-
+    #region Private Methods
     private void ApplyBaseHeights()
     {
         float unitLength = MeshUnitLength;
@@ -252,4 +265,5 @@ public class TerrainGenerator : ExtendedMeshGenerator
             return (hash & 0xFFFFFF) / 16777215f;
         }
     }
+    #endregion
 }

@@ -8,18 +8,25 @@ using UnityEngine;
 /// </summary>
 public class TerrainSculptor : MonoBehaviour
 {
+    #region Constants
     /// <summary>
     /// Terrain columns on each side of the path vertex that are flattened to the path.
     /// </summary>
     protected const int PATH_HALF_WIDTH = 4;
+    #endregion
 
+    #region Serialized Variables
     [SerializeField]
     protected PathMeshGenerator m_PathMesh;
+    #endregion
 
+    #region Private Variables
     protected TerrainGenerator m_Terrain;
 
     private Action<List<Coord2>, Dictionary<Coord2, sPathPointInfo>> m_OnTerrainSculptingComplete;
+    #endregion
 
+    #region Properties
     public event Action<List<Coord2>, Dictionary<Coord2, sPathPointInfo>> OnTerrainSculptingComplete
     {
         add { m_OnTerrainSculptingComplete += value; }
@@ -30,7 +37,9 @@ public class TerrainSculptor : MonoBehaviour
     {
         get { return m_PathMesh; }
     }
+    #endregion
 
+    #region Public Methods
     public void Initialize(TerrainGenerator terrain)
     {
         if (m_Terrain != null)
@@ -61,12 +70,16 @@ public class TerrainSculptor : MonoBehaviour
 
         m_OnTerrainSculptingComplete = null;
     }
+    #endregion
 
+    #region Unity Methods
     protected virtual void OnDestroy()
     {
         Kill();
     }
+    #endregion
 
+    #region Protected Methods
     /// <summary>
     /// Flattens the path band and keeps the rest of the row at the same height relative to the
     /// path as it has relative to the path vertex's natural height.
@@ -100,7 +113,9 @@ public class TerrainSculptor : MonoBehaviour
             m_Terrain.SetMeshVertexToPathHeight(vertex, worldDepth);
         }
     }
+    #endregion
 
+    #region Private Methods
     private void Sculpt(bool isPathUpdated)
     {
         IList<Vector3> pathPoints = FrameUpdateVariables.PathPoints;
@@ -173,4 +188,5 @@ public class TerrainSculptor : MonoBehaviour
 
         return offsets;
     }
+    #endregion
 }

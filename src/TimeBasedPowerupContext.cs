@@ -12,12 +12,15 @@ using UnityEngine;
 /// </summary>
 public class TimeBasedPowerupContext : Context, ITieredOptimization
 {
+    #region Constants
     private const string CONFIG_KEY_DURATION = "Duration";
     private const float DEFAULT_DURATION = 10f;
     private const string CONFIG_KEY_ENHANCEMENT_MULTIPLIERS = "PowerupEnhancementMultipliers";
     private const string LOOPING_SFX_TAG = "POWERUP_LOOP_SFX";
     private const float OUTLINE_FADE_TIME = 0.5f;
+    #endregion
 
+    #region Serialized Variables
     /// <summary>
     /// Prefix of this powerup's configuration keys ("Duration" is read as prefix + "Duration").
     /// </summary>
@@ -33,18 +36,24 @@ public class TimeBasedPowerupContext : Context, ITieredOptimization
     [SerializeField] protected AudioClip m_LoopSFX;
     [SerializeField] protected AudioClip m_LoopEndSFX;
     [SerializeField] protected List<AudioClip> m_RandomSFXs = new List<AudioClip>();
+    #endregion
 
+    #region Protected Variables
     protected PlayerContext m_PlayerContext;
     protected InGameCharacterBehaviour m_CharacterBehaviour;
     protected PetalGenerator m_PetalGenerator;
     protected EmberGenerator m_EmberGenerator;
     protected ObstacleGenerator m_ObstacleGenerator;
+    #endregion
 
+    #region Private Variables
     private float m_EnhancementMultiplier = 1f;
     private float m_PowerupTimeLeft;
     private bool m_IsActive;
     private StoppableCoroutine m_OutlineFade;
+    #endregion
 
+    #region Properties/Accessors
     public PlayerContext PlayerContext { get { return m_PlayerContext; } }
     public PetalGenerator PetalGenerator { get { return m_PetalGenerator; } }
     public EmberGenerator EmberGenerator { get { return m_EmberGenerator; } }
@@ -77,14 +86,18 @@ public class TimeBasedPowerupContext : Context, ITieredOptimization
             return duration > 0f ? Mathf.Clamp01(m_PowerupTimeLeft / duration) : 0f;
         }
     }
+    #endregion
 
+    #region Base Class Overrides
     /// <summary>
     /// The player context advances the powerup in UpdatePowerup.
     /// </summary>
     protected override void Update()
     {
     }
+    #endregion
 
+    #region Public Methods
     public virtual void Initialize(PlayerContext playerContext, InGameCharacterBehaviour characterBehaviour, PetalGenerator petalGenerator, EmberGenerator emberGenerator, ObstacleGenerator obstacleGenerator)
     {
         m_PlayerContext = playerContext;
@@ -223,7 +236,9 @@ public class TimeBasedPowerupContext : Context, ITieredOptimization
             AudioManager.Instance.PlayRandomSFX(m_RandomSFXs.ToArray());
         }
     }
+    #endregion
 
+    #region Protected/Private Methods
     /// <summary>
     /// A configuration value of this powerup.
     /// </summary>
@@ -232,6 +247,19 @@ public class TimeBasedPowerupContext : Context, ITieredOptimization
         return ConfigurationManager.Instance.GetFloatValue(m_ConfigKeyPrefix + key, defaultValue);
     }
 
+    private void OnOutlineFaded(bool show, Action onDone)
+    {
+        m_OutlineFade = null;
+        m_OutlineQuad.enabled = show;
+
+        if (onDone != null)
+        {
+            onDone();
+        }
+    }
+    #endregion
+
+    #region TieredOptimization
     public virtual void HighEndOptimization()
     {
     }
@@ -248,15 +276,5 @@ public class TimeBasedPowerupContext : Context, ITieredOptimization
     {
         LowEndOptimization();
     }
-
-    private void OnOutlineFaded(bool show, Action onDone)
-    {
-        m_OutlineFade = null;
-        m_OutlineQuad.enabled = show;
-
-        if (onDone != null)
-        {
-            onDone();
-        }
-    }
+    #endregion
 }

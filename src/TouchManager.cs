@@ -11,23 +11,32 @@ using UnityEngine;
 /// </summary>
 public class TouchManager : SingletonComponent<TouchManager>
 {
+    #region Constants
     private static readonly string[] INTERFACE_LAYERS = { "UI", "GUI" };
+    #endregion
 
+    #region Private Classes
     private class ActiveTouch
     {
         public TouchEvent Event;
         public readonly List<ITouchHandler> Handlers = new List<ITouchHandler>();
         public GameObject TapTarget;
     }
+    #endregion
 
+    #region Private Variables
     private readonly List<ITouchHandler> m_Handlers = new List<ITouchHandler>();
     private readonly Dictionary<int, ActiveTouch> m_Touches = new Dictionary<int, ActiveTouch>();
+    #endregion
 
+    #region Properties
     /// <summary>
     /// While false, touches are ignored and those in progress are cancelled.
     /// </summary>
     public bool IsHandlingTouches { get; set; } = true;
+    #endregion
 
+    #region Public Methods
     public void RegisterTouchHandler(ITouchHandler handler)
     {
         if (handler != null && !m_Handlers.Contains(handler))
@@ -109,7 +118,9 @@ public class TouchManager : SingletonComponent<TouchManager>
         handlers.AddRange(m_Handlers.Where(handler => !(handler is TouchHandler)));
         return handlers;
     }
+    #endregion
 
+    #region Unity Methods
     private void Update()
     {
         Touch[] touches = Input.touches;
@@ -143,7 +154,9 @@ public class TouchManager : SingletonComponent<TouchManager>
             }
         }
     }
+    #endregion
 
+    #region Private Methods
     private void BeginTouch(Touch touch)
     {
         ActiveTouch active = new ActiveTouch();
@@ -325,4 +338,5 @@ public class TouchManager : SingletonComponent<TouchManager>
 
         hits.AddRange(found.OrderBy(pair => pair.Value).Select(pair => pair.Key));
     }
+    #endregion
 }

@@ -6,6 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TransformableController : Subject, ITouchable
 {
+    #region Inspector Variables
     [SerializeField]
     protected bool m_IsDraggable = true;
 
@@ -14,7 +15,9 @@ public class TransformableController : Subject, ITouchable
 
     [SerializeField]
     protected TouchHandler.Priority m_TouchPriority = TouchHandler.Priority.Medium;
+    #endregion
 
+    #region Member Variables
     protected bool m_IsEnabled = true;
     protected Camera m_Camera;
     protected Vector3 m_CurrentTouchedPosition;
@@ -22,7 +25,9 @@ public class TransformableController : Subject, ITouchable
     protected TouchableComponent m_TouchableComponent;
 
     private float m_CurrentScaleRatio = 1f;
+    #endregion
 
+    #region Properties
     /// <summary>
     /// The object's size as a ratio of its original size.
     /// </summary>
@@ -39,7 +44,9 @@ public class TransformableController : Subject, ITouchable
     {
         get { return m_CurrentTouchedPosition; }
     }
+    #endregion
 
+    #region MonoBehaviour Functions
     protected override void Awake()
     {
         base.Awake();
@@ -65,7 +72,9 @@ public class TransformableController : Subject, ITouchable
 
         base.OnDestroy();
     }
+    #endregion
 
+    #region Public Functions
     /// <summary>
     /// Turns touches on this object on or off.
     /// </summary>
@@ -83,7 +92,9 @@ public class TransformableController : Subject, ITouchable
     {
         return m_IsDraggable && m_IsEnabled;
     }
+    #endregion
 
+    #region ITouchable implementation
     public virtual bool OnTouchBegan(TouchEvent evt)
     {
         if (!m_IsEnabled)
@@ -140,7 +151,9 @@ public class TransformableController : Subject, ITouchable
 
         NotifyObservers(TouchStates.TouchEnded);
     }
+    #endregion
 
+    #region Private Functions
     private Vector3 ToWorld(Vector2 screenPosition)
     {
         if (m_Camera == null)
@@ -151,4 +164,5 @@ public class TransformableController : Subject, ITouchable
         float depth = m_Camera.WorldToScreenPoint(transform.position).z;
         return m_Camera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, depth));
     }
+    #endregion
 }

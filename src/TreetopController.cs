@@ -9,6 +9,7 @@ using UnityEngine;
 /// </summary>
 public class TreetopController : MonoBehaviour
 {
+    #region Inspector Variables
     [Header("Animation")]
     [SerializeField]
     private List<Animator> m_Animators = new List<Animator>();
@@ -31,10 +32,14 @@ public class TreetopController : MonoBehaviour
     [Header("Fairy")]
     [SerializeField]
     private Transform m_FairyPayoffAnchor;
+    #endregion
 
+    #region Member Variables
     private int m_ProgressionState;
     private bool m_IsPaused;
+    #endregion
 
+    #region Properties
     public int ProgressionState
     {
         get { return m_ProgressionState; }
@@ -44,7 +49,9 @@ public class TreetopController : MonoBehaviour
     {
         get { return m_IsPaused; }
     }
+    #endregion
 
+    #region Public Functions
     public void Initialize(int progressionState, bool isPaused)
     {
         m_ProgressionState = progressionState;
@@ -149,7 +156,9 @@ public class TreetopController : MonoBehaviour
             m_BranchCompleteVFX.StartPayoff(PayoffController.PayoffCharacter);
         }
     }
+    #endregion
 
+    #region Private Functions
     private void SetAnimationSpeed(float speed)
     {
         foreach (Animator animator in m_Animators)
@@ -160,4 +169,5 @@ public class TreetopController : MonoBehaviour
             }
         }
     }
+    #endregion
 }

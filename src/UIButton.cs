@@ -8,6 +8,7 @@ using UnityEngine;
 [RequireComponent(typeof(BoxCollider))]
 public class UIButton : Subject, IButton, ITouchable
 {
+    #region Public Enums
     public enum eButtonState
     {
         DOWN,
@@ -15,7 +16,9 @@ public class UIButton : Subject, IButton, ITouchable
         FIRED,
         CANCELLED
     }
+    #endregion
 
+    #region Inspector Variables
     /// <summary>
     /// Flow action of the button; what it means is up to the button's user.
     /// </summary>
@@ -28,16 +31,22 @@ public class UIButton : Subject, IButton, ITouchable
 
     [SerializeField] protected LandanoSprite m_IconSprite;
     [SerializeField] protected TouchHandler.Priority m_TouchPriority = TouchHandler.Priority.High;
+    #endregion
 
+    #region Events
     public event UIButtonResponse ButtonDownResponse;
     public event UIButtonResponse ButtonUpResponse;
     public event UIButtonResponse ButtonFiredResponse;
     public event UIButtonResponse ButtonCancelResponse;
+    #endregion
 
+    #region Member Variables
     private TouchableComponent m_TouchableComponent;
     private bool m_IsActive = true;
     private bool m_IsPressed;
+    #endregion
 
+    #region MonoBehaviour Functions
     protected override void Start()
     {
         base.Start();
@@ -63,7 +72,9 @@ public class UIButton : Subject, IButton, ITouchable
 
         m_IsPressed = false;
     }
+    #endregion
 
+    #region Public Functions
     /// <summary>
     /// Whether the button takes presses: set active, and its object and component enabled.
     /// </summary>
@@ -165,7 +176,9 @@ public class UIButton : Subject, IButton, ITouchable
 
         NotifyObservers(eButtonState.CANCELLED);
     }
+    #endregion
 
+    #region ITouchable implementation
     public bool OnTouchBegan(TouchEvent evt)
     {
         return OnButtonDown();
@@ -196,7 +209,9 @@ public class UIButton : Subject, IButton, ITouchable
             OnButtonCancel();
         }
     }
+    #endregion
 
+    #region Protected Functions
     protected void SwitchIconSprite(string spriteName)
     {
         if (m_IconSprite != null && !string.IsNullOrEmpty(spriteName))
@@ -204,4 +219,5 @@ public class UIButton : Subject, IButton, ITouchable
             m_IconSprite.SwitchSprite(spriteName);
         }
     }
+    #endregion
 }

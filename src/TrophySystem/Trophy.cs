@@ -12,13 +12,16 @@ namespace TrophySystem
     /// </summary>
     public class Trophy
     {
+        #region Public Enums
         public enum eTier
         {
             BRONZE,
             SILVER,
             GOLD
         }
+        #endregion
 
+        #region Constants
         private const string KEY_ID = "Id";
         private const string KEY_TIER = "Tier";
         private const string KEY_EMBER_VALUE = "EmberValue";
@@ -31,7 +34,9 @@ namespace TrophySystem
         private const string SAVE_KEY_EARNED = "Trophy_{0}_Earned";
         private const string SAVE_KEY_COLLECTED = "Trophy_{0}_Collected";
         private const string SAVE_KEY_REVEALED = "Trophy_{0}_Revealed";
+        #endregion
 
+        #region Variables
         private readonly string m_Id;
         private readonly int m_Index;
         private readonly eTier m_Tier;
@@ -45,7 +50,9 @@ namespace TrophySystem
         /// after the run's statistics are folded away, until it is earned.
         /// </summary>
         private bool m_IsCompleted;
+        #endregion
 
+        #region Constructors
         /// <summary>
         /// Builds the trophy from its definition; index is its place in the trophy file.
         /// </summary>
@@ -75,7 +82,9 @@ namespace TrophySystem
                 }
             }
         }
+        #endregion
 
+        #region Properties
         public string Id
         {
             get { return m_Id; }
@@ -181,7 +190,9 @@ namespace TrophySystem
             get { return SaveManager.Instance.Load(string.Format(SAVE_KEY_REVEALED, m_Id), false); }
             set { SaveManager.Instance.Save(string.Format(SAVE_KEY_REVEALED, m_Id), value); }
         }
+        #endregion
 
+        #region Main Methods
         public int GetEmberValue()
         {
             return m_EmberValue;
@@ -236,7 +247,9 @@ namespace TrophySystem
             m_IsCompleted = false;
             UpdateCurrentTotal();
         }
+        #endregion
 
+        #region Utility Methods
         private void AddRequirement(Hashtable definition)
         {
             if (definition == null || !definition.ContainsKey(KEY_REQUIREMENT_TYPE))
@@ -254,5 +267,6 @@ namespace TrophySystem
 
             m_Requirements.Add((BaseTrophyRequirement)Activator.CreateInstance(type, definition));
         }
+        #endregion
     }
 }

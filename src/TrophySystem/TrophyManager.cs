@@ -11,10 +11,13 @@ namespace TrophySystem
     /// </summary>
     public class TrophyManager
     {
+        #region Constants
         private const string TROPHIES_PATH = "Gameplay/Trophies";
         private const string KEY_TROPHIES = "Trophies";
+        #endregion
 
-        private static TrophyManager s_Instance;
+        #region Variables
+        private static TrophyManager m_Instance;
 
         private readonly List<Trophy> m_Trophies = new List<Trophy>();
 
@@ -23,25 +26,29 @@ namespace TrophySystem
         /// </summary>
         private readonly Dictionary<string, float> m_RatiosBeforeRun = new Dictionary<string, float>();
         private readonly List<Trophy> m_ProgressedTrophies = new List<Trophy>();
+        #endregion
 
+        #region Properties
         public static TrophyManager Instance
         {
             get
             {
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
-                    s_Instance = new TrophyManager();
+                    m_Instance = new TrophyManager();
                 }
 
-                return s_Instance;
+                return m_Instance;
             }
         }
 
         public static bool IsInstanceNull
         {
-            get { return s_Instance == null; }
+            get { return m_Instance == null; }
         }
+        #endregion
 
+        #region Constructors
         private TrophyManager()
         {
             TextAsset asset = Resources.Load<TextAsset>(TROPHIES_PATH);
@@ -69,7 +76,9 @@ namespace TrophySystem
             }
             RecordRatios();
         }
+        #endregion
 
+        #region Main Methods
         /// <summary>
         /// Adds the trophies to the lists, creating the ones that are null: not yet earned, earned
         /// but not collected, and collected.
@@ -187,7 +196,9 @@ namespace TrophySystem
             m_ProgressedTrophies.Clear();
             RecordRatios();
         }
+        #endregion
 
+        #region Utility Methods
         private void UpdateCompletionRatios()
         {
             foreach (Trophy trophy in m_Trophies)
@@ -204,5 +215,6 @@ namespace TrophySystem
                 m_RatiosBeforeRun[trophy.Id] = trophy.CompletionRatio;
             }
         }
+        #endregion
     }
 }

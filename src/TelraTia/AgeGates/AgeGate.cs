@@ -11,12 +11,15 @@ namespace TelraTia.AgeGates
     /// </summary>
     public class AgeGate : View
     {
+        #region Public Enums
         public enum eChallengeType
         {
             MATH,
             SHAPE
         }
+        #endregion
 
+        #region Constants
         /// <summary>
         /// View parameter: true when passing the gate leaves the game (a store page, settings).
         /// </summary>
@@ -30,7 +33,9 @@ namespace TelraTia.AgeGates
         private const int MAX_FACTOR = 10;
 
         private static readonly string[] SHAPE_KEYS = { "SHAPE_CIRCLE", "SHAPE_SQUARE", "SHAPE_TRIANGLE", "SHAPE_STAR" };
+        #endregion
 
+        #region Inspector Variables
         [SerializeField] private TextMesh m_TitleText;
         [SerializeField] private TextMesh m_QuestionText;
         [SerializeField] private UIButton m_AnswerButtonA;
@@ -40,13 +45,17 @@ namespace TelraTia.AgeGates
         [SerializeField] private UIButton m_AnswerButtonC;
         [SerializeField] private TextMesh m_AnswerTextC;
         [SerializeField] private UIButton m_CloseButton;
+        #endregion
 
+        #region Member Variables
         private readonly string[] m_Answers = new string[3];
         private int m_CorrectAnswer;
         private AgeGateView.eAgeGateResult m_Result = AgeGateView.eAgeGateResult.CANCELLED;
         private bool m_HasAnswered;
         private Action<AgeGateView.eAgeGateResult> m_OnClosed;
+        #endregion
 
+        #region Public Functions
         public override void OnViewLoaded(Dictionary<string, object> parameters)
         {
             object value;
@@ -83,7 +92,9 @@ namespace TelraTia.AgeGates
                 m_OnClosed(m_Result);
             }
         }
+        #endregion
 
+        #region Private Functions
         /// <summary>
         /// "What is a x b?" with the product and two near misses.
         /// </summary>
@@ -170,5 +181,6 @@ namespace TelraTia.AgeGates
         {
             return LocalizationManager.Instance.GetLocalizedString(key);
         }
+        #endregion
     }
 }

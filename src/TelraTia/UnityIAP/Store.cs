@@ -16,31 +16,36 @@ namespace TelraTia.UnityIAP
     /// </summary>
     public class Store : ISubject
     {
+        #region Constants
         private const string CATALOGUE_PATH = "Store/Catalogue";
+        #endregion
 
-        private static Store s_Instance;
+        #region Variables
+        private static Store m_Instance;
 
         private readonly Dictionary<string, StoreProduct> m_Products = new Dictionary<string, StoreProduct>();
         private readonly BaseSubject m_Subject;
         private Action<StoreProduct> m_PurchaseSucceeded;
         private Action m_PurchaseRestoreSucceeded;
+        #endregion
 
+        #region Properties
         public static Store Instance
         {
             get
             {
-                if (s_Instance == null)
+                if (m_Instance == null)
                 {
-                    s_Instance = new Store();
+                    m_Instance = new Store();
                 }
 
-                return s_Instance;
+                return m_Instance;
             }
         }
 
         public static bool IsInstanceNull
         {
-            get { return s_Instance == null; }
+            get { return m_Instance == null; }
         }
 
         public event Action<StoreProduct> PurchaseSucceeded
@@ -59,14 +64,18 @@ namespace TelraTia.UnityIAP
         {
             get { return m_Products.Values; }
         }
+        #endregion
 
+        #region Constructors
         private Store()
         {
             m_Subject = new BaseSubject(this);
             LoadCatalogue();
             AppStore.ProductBought += OnProductBought;
         }
+        #endregion
 
+        #region Methods
         /// <summary>
         /// The catalogue product with this id, or null.
         /// </summary>
@@ -193,5 +202,6 @@ namespace TelraTia.UnityIAP
                 m_Products[id] = new StoreProduct(id, type, price, originalPrice);
             }
         }
+        #endregion
     }
 }
