@@ -81,7 +81,7 @@ public class StartTests
             SaveManager.Instance.HasCompletedNewFtux = true;
             game.Wait(0.5f);
             // The save folder's file system is full (/proc has no free space); what was saved still reads.
-            FieldInfo dataPath = typeof(Player).GetField("s_DataPath", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo dataPath = typeof(Player).GetField("m_DataPath", BindingFlags.NonPublic | BindingFlags.Static);
             dataPath.SetValue(null, "/proc");
             game.Wait(1f);
             Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);

@@ -4,15 +4,15 @@ using System.Collections.Generic;
 
 public static class AdNetwork
 {
-    private static readonly List<string> s_Requests = new List<string>();
-    private static readonly HashSet<string> s_Loaded = new HashSet<string>();
+    private static readonly List<string> m_Requests = new List<string>();
+    private static readonly HashSet<string> m_Loaded = new HashSet<string>();
 
     /// <summary>
     /// Every request, oldest first: "CACHE location" or "SHOW location".
     /// </summary>
     public static IList<string> Requests
     {
-        get { return s_Requests.AsReadOnly(); }
+        get { return m_Requests.AsReadOnly(); }
     }
 
     /// <summary>
@@ -20,7 +20,7 @@ public static class AdNetwork
     /// </summary>
     public static bool HasAd(string location)
     {
-        return s_Loaded.Contains(location);
+        return m_Loaded.Contains(location);
     }
 
     /// <summary>
@@ -28,7 +28,7 @@ public static class AdNetwork
     /// </summary>
     public static void Cache(string location)
     {
-        s_Requests.Add("CACHE " + location);
+        m_Requests.Add("CACHE " + location);
     }
 
     /// <summary>
@@ -37,9 +37,9 @@ public static class AdNetwork
     /// </summary>
     public static bool Show(string location, Action<bool> onClosed)
     {
-        s_Requests.Add("SHOW " + location);
+        m_Requests.Add("SHOW " + location);
 
-        if (!s_Loaded.Remove(location))
+        if (!m_Loaded.Remove(location))
         {
             UnityEngine.Debug.Log("Ad network: no ad to show for " + location);
             return false;
@@ -55,7 +55,7 @@ public static class AdNetwork
     /// </summary>
     public static void Load(string location)
     {
-        s_Loaded.Add(location);
+        m_Loaded.Add(location);
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ public static class AdNetwork
     /// </summary>
     public static void Reset()
     {
-        s_Requests.Clear();
-        s_Loaded.Clear();
+        m_Requests.Clear();
+        m_Loaded.Clear();
     }
 }

@@ -6,7 +6,7 @@ namespace UnityEngine.Purchasing
 {
     public static class AppStore
     {
-        private static readonly HashSet<string> s_Owned = new HashSet<string>();
+        private static readonly HashSet<string> m_Owned = new HashSet<string>();
 
         /// <summary>
         /// Raised when a product is recorded as bought (only MarkBought does that).
@@ -31,7 +31,7 @@ namespace UnityEngine.Purchasing
 
         public static bool IsOwned(string productId)
         {
-            return productId != null && s_Owned.Contains(productId);
+            return productId != null && m_Owned.Contains(productId);
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace UnityEngine.Purchasing
         /// </summary>
         public static void Consume(string productId)
         {
-            s_Owned.Remove(productId);
+            m_Owned.Remove(productId);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace UnityEngine.Purchasing
         /// </summary>
         public static void MarkBought(string productId)
         {
-            s_Owned.Add(productId);
+            m_Owned.Add(productId);
 
             if (ProductBought != null)
             {
@@ -60,7 +60,7 @@ namespace UnityEngine.Purchasing
         /// </summary>
         public static void Reset()
         {
-            s_Owned.Clear();
+            m_Owned.Clear();
             ProductBought = null;
         }
     }

@@ -3,24 +3,24 @@ using System.Collections.Generic;
 
 public static class StorePage
 {
-    private static readonly List<string> s_Opened = new List<string>();
+    private static readonly List<string> m_Opened = new List<string>();
 
     /// <summary>
     /// The app ids whose store page was opened, oldest first.
     /// </summary>
     public static IList<string> Opened
     {
-        get { return s_Opened.AsReadOnly(); }
+        get { return m_Opened.AsReadOnly(); }
     }
 
     public static void Open(string appId)
     {
-        s_Opened.Add(appId);
+        m_Opened.Add(appId);
         UnityEngine.Debug.Log("Store page: " + appId);
     }
 
     public static void Reset()
     {
-        s_Opened.Clear();
+        m_Opened.Clear();
     }
 }

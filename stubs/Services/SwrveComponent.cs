@@ -5,7 +5,7 @@ using SwrveUnity;
 
 public class SwrveComponent
 {
-    private static SwrveComponent s_Instance;
+    private static SwrveComponent m_Instance;
 
     private readonly SwrveSDK m_SDK = new SwrveSDK();
 
@@ -18,12 +18,12 @@ public class SwrveComponent
     {
         get
         {
-            if (s_Instance == null)
+            if (m_Instance == null)
             {
-                s_Instance = new SwrveComponent();
+                m_Instance = new SwrveComponent();
             }
 
-            return s_Instance;
+            return m_Instance;
         }
     }
 

@@ -45,24 +45,24 @@ namespace UnityEngine.StandIn
     // The device keys the host presses: a press is down during the next frame only.
     public static class Keys
     {
-        private static KeyCode? s_Pressed;
-        private static int s_Frame = -1;
+        private static KeyCode? m_Pressed;
+        private static int m_Frame = -1;
 
         public static void Press(KeyCode key)
         {
-            s_Pressed = key;
-            s_Frame = Time.frameCount + 1;
+            m_Pressed = key;
+            m_Frame = Time.frameCount + 1;
         }
 
         internal static bool IsDown(KeyCode key)
         {
-            return s_Pressed == key && Time.frameCount == s_Frame;
+            return m_Pressed == key && Time.frameCount == m_Frame;
         }
 
         internal static void Reset()
         {
-            s_Pressed = null;
-            s_Frame = -1;
+            m_Pressed = null;
+            m_Frame = -1;
         }
     }
 
@@ -77,13 +77,13 @@ namespace UnityEngine.StandIn
             public int Frame;
         }
 
-        private static readonly Queue<Change> s_Changes = new Queue<Change>();
-        private static Touch[] s_Touches = new Touch[0];
-        private static int s_Frame = -1;
-        private static int s_LastScheduled = -1;
-        private static Vector2 s_Position;
-        private static bool s_Down;
-        private static int s_FingerId = -1;
+        private static readonly Queue<Change> m_Changes = new Queue<Change>();
+        private static Touch[] m_Touches = new Touch[0];
+        private static int m_Frame = -1;
+        private static int m_LastScheduled = -1;
+        private static Vector2 m_Position;
+        private static bool m_Down;
+        private static int m_FingerId = -1;
 
         public static void Begin(Vector2 screenPosition)
         {
@@ -103,16 +103,16 @@ namespace UnityEngine.StandIn
         private static void Schedule(TouchPhase phase, Vector2 position)
         {
             Sync();
-            int frame = Mathf.Max(Time.frameCount + 1, s_LastScheduled + 1);
-            s_LastScheduled = frame;
-            s_Changes.Enqueue(new Change { Phase = phase, Position = position, Frame = frame });
+            int frame = Mathf.Max(Time.frameCount + 1, m_LastScheduled + 1);
+            m_LastScheduled = frame;
+            m_Changes.Enqueue(new Change { Phase = phase, Position = position, Frame = frame });
         }
 
         // The touches of the current frame.
         internal static Touch[] Current()
         {
             Sync();
-            return s_Touches;
+            return m_Touches;
         }
 
         private static void Sync()
@@ -120,59 +120,59 @@ namespace UnityEngine.StandIn
             int frame = Time.frameCount;
 
             // Player.Reset puts the frame count back: the finger is lifted and forgotten.
-            if (frame < s_Frame)
+            if (frame < m_Frame)
             {
-                s_Changes.Clear();
-                s_Touches = new Touch[0];
-                s_Down = false;
-                s_LastScheduled = -1;
+                m_Changes.Clear();
+                m_Touches = new Touch[0];
+                m_Down = false;
+                m_LastScheduled = -1;
             }
 
-            while (s_Frame < frame)
+            while (m_Frame < frame)
             {
-                s_Frame++;
-                Step(s_Frame);
+                m_Frame++;
+                Step(m_Frame);
             }
 
-            s_Frame = frame;
+            m_Frame = frame;
         }
 
         private static void Step(int frame)
         {
-            if (s_Changes.Count > 0 && s_Changes.Peek().Frame <= frame)
+            if (m_Changes.Count > 0 && m_Changes.Peek().Frame <= frame)
             {
-                Change change = s_Changes.Dequeue();
+                Change change = m_Changes.Dequeue();
 
                 switch (change.Phase)
                 {
                     case TouchPhase.Began:
-                        s_FingerId++;
-                        s_Down = true;
-                        s_Position = change.Position;
-                        s_Touches = new[] { new Touch { fingerId = s_FingerId, position = s_Position, deltaPosition = Vector2.zero, phase = TouchPhase.Began } };
+                        m_FingerId++;
+                        m_Down = true;
+                        m_Position = change.Position;
+                        m_Touches = new[] { new Touch { fingerId = m_FingerId, position = m_Position, deltaPosition = Vector2.zero, phase = TouchPhase.Began } };
                         return;
                     case TouchPhase.Moved:
-                        if (s_Down)
+                        if (m_Down)
                         {
-                            Vector2 delta = change.Position - s_Position;
-                            s_Position = change.Position;
-                            s_Touches = new[] { new Touch { fingerId = s_FingerId, position = s_Position, deltaPosition = delta, phase = TouchPhase.Moved } };
+                            Vector2 delta = change.Position - m_Position;
+                            m_Position = change.Position;
+                            m_Touches = new[] { new Touch { fingerId = m_FingerId, position = m_Position, deltaPosition = delta, phase = TouchPhase.Moved } };
                             return;
                         }
                         break;
                     case TouchPhase.Ended:
-                        if (s_Down)
+                        if (m_Down)
                         {
-                            s_Down = false;
-                            s_Touches = new[] { new Touch { fingerId = s_FingerId, position = s_Position, deltaPosition = Vector2.zero, phase = TouchPhase.Ended } };
+                            m_Down = false;
+                            m_Touches = new[] { new Touch { fingerId = m_FingerId, position = m_Position, deltaPosition = Vector2.zero, phase = TouchPhase.Ended } };
                             return;
                         }
                         break;
                 }
             }
 
-            s_Touches = s_Down
-                ? new[] { new Touch { fingerId = s_FingerId, position = s_Position, deltaPosition = Vector2.zero, phase = TouchPhase.Stationary } }
+            m_Touches = m_Down
+                ? new[] { new Touch { fingerId = m_FingerId, position = m_Position, deltaPosition = Vector2.zero, phase = TouchPhase.Stationary } }
                 : new Touch[0];
         }
     }

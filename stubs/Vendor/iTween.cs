@@ -16,7 +16,7 @@ public class iTween : MonoBehaviour
     public enum LoopType { none, loop, pingPong }
 
     const EaseType DefaultEase = EaseType.easeOutExpo;
-    static readonly List<iTween> s_Tweens = new List<iTween>();
+    static readonly List<iTween> m_Tweens = new List<iTween>();
 
     Hashtable m_Args;
     string m_Type, m_Method;
@@ -131,7 +131,7 @@ public class iTween : MonoBehaviour
     {
         iTween tween = target.AddComponent<iTween>();
         tween.Setup(args, type, method);
-        if (!s_Tweens.Contains(tween)) s_Tweens.Add(tween);
+        if (!m_Tweens.Contains(tween)) m_Tweens.Add(tween);
     }
 
     // A private copy with lower-case keys and int/double values turned into floats (iTween does the same,
@@ -151,8 +151,8 @@ public class iTween : MonoBehaviour
 
     static List<iTween> Live()
     {
-        s_Tweens.RemoveAll(t => t == null);
-        return s_Tweens.FindAll(t => !t.m_Stopped);
+        m_Tweens.RemoveAll(t => t == null);
+        return m_Tweens.FindAll(t => !t.m_Stopped);
     }
 
     void Setup(Hashtable args, string type, string method)
@@ -183,7 +183,7 @@ public class iTween : MonoBehaviour
 
     void Awake()
     {
-        if (!s_Tweens.Contains(this)) s_Tweens.Add(this);
+        if (!m_Tweens.Contains(this)) m_Tweens.Add(this);
     }
 
     void Start()
@@ -215,7 +215,7 @@ public class iTween : MonoBehaviour
 
     void OnDestroy()
     {
-        s_Tweens.Remove(this);
+        m_Tweens.Remove(this);
     }
 
     void Begin()
@@ -249,7 +249,7 @@ public class iTween : MonoBehaviour
     {
         m_Stopped = true;
         m_Running = false;
-        s_Tweens.Remove(this);
+        m_Tweens.Remove(this);
         Destroy(this);
     }
 

@@ -76,17 +76,17 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static int s_Width = 1920;
-        internal static int s_Height = 1080;
+        internal static int m_Width = 1920;
+        internal static int m_Height = 1080;
 
         public static int width
         {
-            get { return s_Width; }
+            get { return m_Width; }
         }
 
         public static int height
         {
-            get { return s_Height; }
+            get { return m_Height; }
         }
 
         public static float dpi

@@ -9,15 +9,15 @@ namespace UnityEngine.StandIn
     internal static class Messages
     {
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<(Type, string), MethodInfo[]> s_Candidates = new Dictionary<(Type, string), MethodInfo[]>();
-        private static readonly Dictionary<(Type, string), MethodInfo> s_Parameterless = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo[]> m_Candidates = new Dictionary<(Type, string), MethodInfo[]>();
+        private static readonly Dictionary<(Type, string), MethodInfo> m_Parameterless = new Dictionary<(Type, string), MethodInfo>();
 
         // Every non-generic method with that name on the script classes, most derived first (engine bases excluded).
         private static MethodInfo[] Candidates(Type type, string name)
         {
             MethodInfo[] found;
 
-            if (!s_Candidates.TryGetValue((type, name), out found))
+            if (!m_Candidates.TryGetValue((type, name), out found))
             {
                 List<MethodInfo> list = new List<MethodInfo>();
 
@@ -33,7 +33,7 @@ namespace UnityEngine.StandIn
                 }
 
                 found = list.ToArray();
-                s_Candidates[(type, name)] = found;
+                m_Candidates[(type, name)] = found;
             }
 
             return found;
@@ -49,10 +49,10 @@ namespace UnityEngine.StandIn
         {
             MethodInfo found;
 
-            if (!s_Parameterless.TryGetValue((type, name), out found))
+            if (!m_Parameterless.TryGetValue((type, name), out found))
             {
                 found = Array.Find(Candidates(type, name), m => m.GetParameters().Length == 0);
-                s_Parameterless[(type, name)] = found;
+                m_Parameterless[(type, name)] = found;
             }
 
             return found;

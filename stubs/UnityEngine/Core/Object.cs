@@ -24,7 +24,7 @@ namespace UnityEngine
 
     public class Object
     {
-        private static int s_NextInstanceID;
+        private static int m_NextInstanceID;
 
         internal int m_InstanceID;
         internal string m_Name = "";
@@ -39,7 +39,7 @@ namespace UnityEngine
 
         internal static int NextID()
         {
-            return --s_NextInstanceID;
+            return --m_NextInstanceID;
         }
 
         public string name

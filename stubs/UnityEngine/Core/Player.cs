@@ -28,36 +28,36 @@ namespace UnityEngine.StandIn
 
         private const double TimeEpsilon = 1e-5;
 
-        private static string s_DataPath;
-        private static string s_ResourcesPath;
-        private static Phase s_Phase = Phase.Idle;
-        private static bool s_InFrame;
+        private static string m_DataPath;
+        private static string m_ResourcesPath;
+        private static Phase m_Phase = Phase.Idle;
+        private static bool m_InFrame;
 
         // When set, new GameObjects are prefab assets (Resources placeholders).
-        internal static bool s_AssetMode;
+        internal static bool m_AssetMode;
 
-        private static readonly List<GameObject> s_GameObjects = new List<GameObject>();
-        private static readonly List<ScriptableObject> s_ScriptableObjects = new List<ScriptableObject>();
-        private static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
-        private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        private static readonly List<PendingDestroy> s_PendingDestroys = new List<PendingDestroy>();
-        private static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
+        private static readonly List<GameObject> m_GameObjects = new List<GameObject>();
+        private static readonly List<ScriptableObject> m_ScriptableObjects = new List<ScriptableObject>();
+        private static readonly List<MonoBehaviour> m_Behaviours = new List<MonoBehaviour>();
+        private static readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
+        private static readonly List<PendingDestroy> m_PendingDestroys = new List<PendingDestroy>();
+        private static readonly List<AsyncOperation> m_Operations = new List<AsyncOperation>();
 
         public static string DataPath
         {
             get
             {
-                if (s_DataPath == null)
+                if (m_DataPath == null)
                 {
                     string fromEnvironment = Environment.GetEnvironmentVariable("UNITY_STANDIN_DATA");
-                    s_DataPath = string.IsNullOrEmpty(fromEnvironment) ? Path.Combine(Path.GetTempPath(), "unity-standin") : fromEnvironment;
+                    m_DataPath = string.IsNullOrEmpty(fromEnvironment) ? Path.Combine(Path.GetTempPath(), "unity-standin") : fromEnvironment;
                 }
 
-                return s_DataPath;
+                return m_DataPath;
             }
             set
             {
-                s_DataPath = value;
+                m_DataPath = value;
                 PlayerPrefs.Unload();
             }
         }
@@ -72,8 +72,8 @@ namespace UnityEngine.StandIn
 
         public static string ResourcesPath
         {
-            get { return s_ResourcesPath ?? (s_ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources")); }
-            set { s_ResourcesPath = value; }
+            get { return m_ResourcesPath ?? (m_ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources")); }
+            set { m_ResourcesPath = value; }
         }
 
         // Set by Quit (and Application.Quit); cleared by Reset.
@@ -85,7 +85,7 @@ namespace UnityEngine.StandIn
             {
                 List<GameObject> result = new List<GameObject>();
 
-                foreach (GameObject go in s_GameObjects)
+                foreach (GameObject go in m_GameObjects)
                 {
                     if (!go.m_IsAsset && !go.m_Destroyed)
                     {
@@ -101,18 +101,18 @@ namespace UnityEngine.StandIn
 
         public static void Reset()
         {
-            if (s_InFrame)
+            if (m_InFrame)
             {
                 throw new InvalidOperationException("Player.Reset cannot run inside a frame.");
             }
 
-            s_Phase = Phase.Idle;
+            m_Phase = Phase.Idle;
 
             for (int pass = 0; pass < 10; pass++)
             {
                 List<GameObject> roots = new List<GameObject>();
 
-                foreach (GameObject go in s_GameObjects)
+                foreach (GameObject go in m_GameObjects)
                 {
                     if (!go.m_IsAsset && !go.m_Destroyed && go.m_Transform.m_Parent == null)
                     {
@@ -131,12 +131,12 @@ namespace UnityEngine.StandIn
                 }
             }
 
-            foreach (ScriptableObject so in s_ScriptableObjects.ToArray())
+            foreach (ScriptableObject so in m_ScriptableObjects.ToArray())
             {
                 DestroyNow(so, true);
             }
 
-            foreach (GameObject go in s_GameObjects.ToArray())
+            foreach (GameObject go in m_GameObjects.ToArray())
             {
                 go.m_Destroyed = true;
 
@@ -146,23 +146,23 @@ namespace UnityEngine.StandIn
                 }
             }
 
-            foreach (Coroutine co in s_Coroutines)
+            foreach (Coroutine co in m_Coroutines)
             {
                 co.m_Done = true;
             }
 
-            s_GameObjects.Clear();
-            s_ScriptableObjects.Clear();
-            s_Behaviours.Clear();
-            s_Coroutines.Clear();
-            s_PendingDestroys.Clear();
-            s_Operations.Clear();
-            s_AssetMode = false;
+            m_GameObjects.Clear();
+            m_ScriptableObjects.Clear();
+            m_Behaviours.Clear();
+            m_Coroutines.Clear();
+            m_PendingDestroys.Clear();
+            m_Operations.Clear();
+            m_AssetMode = false;
             Resources.Clear();
             Time.Reset();
             Random.InitState(0);
-            Screen.s_Width = 1920;
-            Screen.s_Height = 1080;
+            Screen.m_Width = 1920;
+            Screen.m_Height = 1080;
             QuitRequested = false;
             InternetReachability = null;
             Keys.Reset();
@@ -172,46 +172,46 @@ namespace UnityEngine.StandIn
 
         public static void Frame(float deltaTime = 1f / 30f)
         {
-            if (s_InFrame)
+            if (m_InFrame)
             {
                 throw new InvalidOperationException("Player.Frame cannot run inside a frame.");
             }
 
-            s_InFrame = true;
+            m_InFrame = true;
 
             try
             {
                 Time.Advance(deltaTime);
                 CompleteOperations();
 
-                s_Phase = Phase.Start;
+                m_Phase = Phase.Start;
                 RunStarts();
 
-                s_Phase = Phase.Update;
+                m_Phase = Phase.Update;
                 RunPhysics();
                 RunMessage("Update");
 
-                s_Phase = Phase.Coroutines;
+                m_Phase = Phase.Coroutines;
                 ResumeCoroutines(false);
 
-                s_Phase = Phase.LateUpdate;
+                m_Phase = Phase.LateUpdate;
                 RunMessage("LateUpdate");
 
-                s_Phase = Phase.GUI;
+                m_Phase = Phase.GUI;
                 GuiButtons.BeginPass();
                 RunMessage("OnGUI");
                 GuiButtons.EndPass();
 
-                s_Phase = Phase.EndOfFrame;
+                m_Phase = Phase.EndOfFrame;
                 ResumeCoroutines(true);
 
-                s_Phase = Phase.Destroy;
+                m_Phase = Phase.Destroy;
                 RunDestroys();
             }
             finally
             {
-                s_Phase = Phase.Idle;
-                s_InFrame = false;
+                m_Phase = Phase.Idle;
+                m_InFrame = false;
             }
         }
 
@@ -222,9 +222,9 @@ namespace UnityEngine.StandIn
                 throw new ArgumentException("Player.Run needs a positive deltaTime.");
             }
 
-            double end = Time.s_UnscaledTime + seconds - TimeEpsilon;
+            double end = Time.m_UnscaledTime + seconds - TimeEpsilon;
 
-            while (Time.s_UnscaledTime < end)
+            while (Time.m_UnscaledTime < end)
             {
                 Frame(deltaTime);
             }
@@ -240,30 +240,30 @@ namespace UnityEngine.StandIn
 
         internal static void Register(GameObject go)
         {
-            s_GameObjects.Add(go);
+            m_GameObjects.Add(go);
         }
 
         internal static void Register(ScriptableObject so)
         {
-            s_ScriptableObjects.Add(so);
+            m_ScriptableObjects.Add(so);
         }
 
         internal static void RegisterClone(GameObject go)
         {
-            s_GameObjects.Add(go);
+            m_GameObjects.Add(go);
 
             foreach (Component c in go.m_Components)
             {
                 if (c is MonoBehaviour mb)
                 {
-                    s_Behaviours.Add(mb);
+                    m_Behaviours.Add(mb);
                 }
             }
         }
 
         internal static void AddOperation(AsyncOperation operation)
         {
-            s_Operations.Add(operation);
+            m_Operations.Add(operation);
         }
 
         internal static List<Object> FindObjects(Type type)
@@ -272,7 +272,7 @@ namespace UnityEngine.StandIn
 
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                foreach (ScriptableObject so in s_ScriptableObjects)
+                foreach (ScriptableObject so in m_ScriptableObjects)
                 {
                     if (type.IsInstanceOfType(so) && !so.m_Destroyed)
                     {
@@ -283,7 +283,7 @@ namespace UnityEngine.StandIn
                 return result;
             }
 
-            foreach (GameObject go in s_GameObjects)
+            foreach (GameObject go in m_GameObjects)
             {
                 if (go.m_IsAsset || go.m_Destroyed || !go.activeInHierarchy)
                 {
@@ -360,7 +360,7 @@ namespace UnityEngine.StandIn
 
             if (c is MonoBehaviour mb && !go.m_IsAsset)
             {
-                s_Behaviours.Add(mb);
+                m_Behaviours.Add(mb);
                 SyncBehaviour(mb);
             }
 
@@ -487,7 +487,7 @@ namespace UnityEngine.StandIn
 
         private static void Broadcast(string message, object value)
         {
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+            foreach (MonoBehaviour mb in m_Behaviours.ToArray())
             {
                 if (!mb.m_Destroyed && mb.m_Awoken && mb.m_GameObject.activeInHierarchy)
                 {
@@ -500,11 +500,11 @@ namespace UnityEngine.StandIn
 
         private static void CompleteOperations()
         {
-            foreach (AsyncOperation operation in s_Operations.ToArray())
+            foreach (AsyncOperation operation in m_Operations.ToArray())
             {
                 if (Time.frameCount >= operation.m_DoneFrame)
                 {
-                    s_Operations.Remove(operation);
+                    m_Operations.Remove(operation);
 
                     try
                     {
@@ -524,7 +524,7 @@ namespace UnityEngine.StandIn
             {
                 bool any = false;
 
-                foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+                foreach (MonoBehaviour mb in m_Behaviours.ToArray())
                 {
                     if (!mb.m_Started && mb.m_Awoken && mb.m_Enabled && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy)
                     {
@@ -555,7 +555,7 @@ namespace UnityEngine.StandIn
 
         private static void RunMessage(string message)
         {
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+            foreach (MonoBehaviour mb in m_Behaviours.ToArray())
             {
                 if (mb.m_Started && mb.m_Enabled && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy)
                 {
@@ -570,12 +570,12 @@ namespace UnityEngine.StandIn
             {
                 List<Object> due = new List<Object>();
 
-                for (int i = s_PendingDestroys.Count - 1; i >= 0; i--)
+                for (int i = m_PendingDestroys.Count - 1; i >= 0; i--)
                 {
-                    if (s_PendingDestroys[i].Time <= Time.s_Time + TimeEpsilon)
+                    if (m_PendingDestroys[i].Time <= Time.m_Time + TimeEpsilon)
                     {
-                        due.Insert(0, s_PendingDestroys[i].Target);
-                        s_PendingDestroys.RemoveAt(i);
+                        due.Insert(0, m_PendingDestroys[i].Target);
+                        m_PendingDestroys.RemoveAt(i);
                     }
                 }
 
@@ -606,7 +606,7 @@ namespace UnityEngine.StandIn
                 return;
             }
 
-            s_PendingDestroys.Add(new PendingDestroy { Target = obj, Time = Time.s_Time + Math.Max(0f, delay) });
+            m_PendingDestroys.Add(new PendingDestroy { Target = obj, Time = Time.m_Time + Math.Max(0f, delay) });
         }
 
         internal static void DestroyNow(Object obj, bool allowDestroyingAssets)
@@ -652,7 +652,7 @@ namespace UnityEngine.StandIn
                     }
 
                     so.m_Destroyed = true;
-                    s_ScriptableObjects.Remove(so);
+                    m_ScriptableObjects.Remove(so);
                     break;
                 default:
                     obj.m_Destroyed = true;
@@ -734,7 +734,7 @@ namespace UnityEngine.StandIn
                 }
 
                 g.m_Destroyed = true;
-                s_GameObjects.Remove(g);
+                m_GameObjects.Remove(g);
             }
         }
 
@@ -744,7 +744,7 @@ namespace UnityEngine.StandIn
 
             if (c is MonoBehaviour mb)
             {
-                s_Behaviours.Remove(mb);
+                m_Behaviours.Remove(mb);
                 StopCoroutines(mb, co => true);
             }
         }
@@ -767,21 +767,21 @@ namespace UnityEngine.StandIn
             Coroutine co = new Coroutine();
             co.m_Owner = owner;
             co.m_Stack.Add(routine);
-            s_Coroutines.Add(co);
+            m_Coroutines.Add(co);
             Step(co);
             return co;
         }
 
         internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
         {
-            for (int i = s_Coroutines.Count - 1; i >= 0; i--)
+            for (int i = m_Coroutines.Count - 1; i >= 0; i--)
             {
-                Coroutine co = s_Coroutines[i];
+                Coroutine co = m_Coroutines[i];
 
                 if (ReferenceEquals(co.m_Owner, owner) && match(co))
                 {
                     co.m_Done = true;
-                    s_Coroutines.RemoveAt(i);
+                    m_Coroutines.RemoveAt(i);
                 }
             }
         }
@@ -844,12 +844,12 @@ namespace UnityEngine.StandIn
                         return;
                     case WaitForSeconds seconds:
                         co.m_Wait = WaitKind.ScaledTime;
-                        co.m_WaitUntil = Time.s_Time + seconds.m_Seconds;
+                        co.m_WaitUntil = Time.m_Time + seconds.m_Seconds;
                         return;
                     case WaitForEndOfFrame _:
                         co.m_Wait = WaitKind.EndOfFrame;
 
-                        if (s_Phase == Phase.Idle || s_Phase == Phase.EndOfFrame || s_Phase == Phase.Destroy)
+                        if (m_Phase == Phase.Idle || m_Phase == Phase.EndOfFrame || m_Phase == Phase.Destroy)
                         {
                             co.m_WaitFrame = Time.frameCount + 1;
                         }
@@ -869,7 +869,7 @@ namespace UnityEngine.StandIn
         private static void Kill(Coroutine co)
         {
             co.m_Done = true;
-            s_Coroutines.Remove(co);
+            m_Coroutines.Remove(co);
         }
 
         // Routines that yielded this one go on at once, as in Unity.
@@ -892,7 +892,7 @@ namespace UnityEngine.StandIn
         {
             int frame = Time.frameCount;
 
-            foreach (Coroutine co in s_Coroutines.ToArray())
+            foreach (Coroutine co in m_Coroutines.ToArray())
             {
                 if (co.m_Done || co.m_Owner.m_Destroyed)
                 {
@@ -913,7 +913,7 @@ namespace UnityEngine.StandIn
                             ready = frame > co.m_WaitFrame;
                             break;
                         case WaitKind.ScaledTime:
-                            ready = frame > co.m_WaitFrame && Time.s_Time >= co.m_WaitUntil - TimeEpsilon;
+                            ready = frame > co.m_WaitFrame && Time.m_Time >= co.m_WaitUntil - TimeEpsilon;
                             break;
                         case WaitKind.Operation:
                             ready = ((AsyncOperation)co.m_WaitTarget).isDone;

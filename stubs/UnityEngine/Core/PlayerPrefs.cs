@@ -9,7 +9,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         // Each value is stored as "s:" (a string) followed by its text.
-        private static Dictionary<string, string> s_Values;
+        private static Dictionary<string, string> m_Values;
 
         internal static string FilePath
         {
@@ -18,13 +18,13 @@ namespace UnityEngine
 
         internal static void Load()
         {
-            s_Values = new Dictionary<string, string>();
+            m_Values = new Dictionary<string, string>();
 
             if (File.Exists(FilePath))
             {
                 try
                 {
-                    s_Values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? s_Values;
+                    m_Values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? m_Values;
                 }
                 catch (JsonException e)
                 {
@@ -35,19 +35,19 @@ namespace UnityEngine
 
         internal static void Unload()
         {
-            s_Values = null;
+            m_Values = null;
         }
 
         private static Dictionary<string, string> Values
         {
             get
             {
-                if (s_Values == null)
+                if (m_Values == null)
                 {
                     Load();
                 }
 
-                return s_Values;
+                return m_Values;
             }
         }
 

@@ -46,8 +46,8 @@ namespace UnityEngine.StandIn
 
         internal static GameObject Read(string file, string name)
         {
-            bool previous = Player.s_AssetMode;
-            Player.s_AssetMode = true;
+            bool previous = Player.m_AssetMode;
+            Player.m_AssetMode = true;
 
             try
             {
@@ -108,7 +108,7 @@ namespace UnityEngine.StandIn
             }
             finally
             {
-                Player.s_AssetMode = previous;
+                Player.m_AssetMode = previous;
             }
         }
 

@@ -9,7 +9,7 @@ namespace UnityEngine
     public static class Resources
     {
         // Loaded assets per "kind|path", so repeated loads give the same object as in Unity.
-        private static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Object> m_Cache = new Dictionary<string, Object>();
 
         public static T Load<T>(string path) where T : Object
         {
@@ -94,11 +94,11 @@ namespace UnityEngine
                 return;
             }
 
-            foreach (KeyValuePair<string, Object> entry in new List<KeyValuePair<string, Object>>(s_Cache))
+            foreach (KeyValuePair<string, Object> entry in new List<KeyValuePair<string, Object>>(m_Cache))
             {
                 if (ReferenceEquals(entry.Value, assetToUnload))
                 {
-                    s_Cache.Remove(entry.Key);
+                    m_Cache.Remove(entry.Key);
                 }
             }
         }
@@ -110,17 +110,17 @@ namespace UnityEngine
 
         internal static void Clear()
         {
-            s_Cache.Clear();
+            m_Cache.Clear();
         }
 
         private static Object Cached(string key, Func<Object> create)
         {
             Object asset;
 
-            if (!s_Cache.TryGetValue(key, out asset) || asset == null)
+            if (!m_Cache.TryGetValue(key, out asset) || asset == null)
             {
                 asset = create();
-                s_Cache[key] = asset;
+                m_Cache[key] = asset;
             }
 
             return asset;

@@ -15,15 +15,15 @@ namespace UnityEngine.StandIn
     {
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         internal static readonly Assembly Engine = typeof(Object).Assembly;
-        private static readonly Dictionary<Type, FieldInfo[]> s_Serialized = new Dictionary<Type, FieldInfo[]>();
-        private static readonly Dictionary<Type, FieldInfo[]> s_All = new Dictionary<Type, FieldInfo[]>();
+        private static readonly Dictionary<Type, FieldInfo[]> m_Serialized = new Dictionary<Type, FieldInfo[]>();
+        private static readonly Dictionary<Type, FieldInfo[]> m_All = new Dictionary<Type, FieldInfo[]>();
 
         // Serialized fields declared by script (non-engine) classes of the type.
         internal static FieldInfo[] Of(Type type)
         {
             FieldInfo[] fields;
 
-            if (!s_Serialized.TryGetValue(type, out fields))
+            if (!m_Serialized.TryGetValue(type, out fields))
             {
                 List<FieldInfo> list = new List<FieldInfo>();
 
@@ -44,7 +44,7 @@ namespace UnityEngine.StandIn
                 }
 
                 fields = list.ToArray();
-                s_Serialized[type] = fields;
+                m_Serialized[type] = fields;
             }
 
             return fields;
@@ -55,7 +55,7 @@ namespace UnityEngine.StandIn
         {
             FieldInfo[] fields;
 
-            if (!s_All.TryGetValue(type, out fields))
+            if (!m_All.TryGetValue(type, out fields))
             {
                 List<FieldInfo> list = new List<FieldInfo>();
 
@@ -65,7 +65,7 @@ namespace UnityEngine.StandIn
                 }
 
                 fields = list.ToArray();
-                s_All[type] = fields;
+                m_All[type] = fields;
             }
 
             return fields;
@@ -161,8 +161,8 @@ namespace UnityEngine.StandIn
 
         internal static GameObject CreatePrefab(string name)
         {
-            bool previous = Player.s_AssetMode;
-            Player.s_AssetMode = true;
+            bool previous = Player.m_AssetMode;
+            Player.m_AssetMode = true;
 
             try
             {
@@ -170,7 +170,7 @@ namespace UnityEngine.StandIn
             }
             finally
             {
-                Player.s_AssetMode = previous;
+                Player.m_AssetMode = previous;
             }
         }
 
@@ -181,8 +181,8 @@ namespace UnityEngine.StandIn
                 return null;
             }
 
-            bool previous = Player.s_AssetMode;
-            Player.s_AssetMode = true;
+            bool previous = Player.m_AssetMode;
+            Player.m_AssetMode = true;
 
             try
             {
@@ -192,7 +192,7 @@ namespace UnityEngine.StandIn
             }
             finally
             {
-                Player.s_AssetMode = previous;
+                Player.m_AssetMode = previous;
             }
         }
 
@@ -320,7 +320,7 @@ namespace UnityEngine.StandIn
     internal static class Cloner
     {
         private const int MaxPlainDepth = 10;
-        private static readonly Func<object, object> s_MemberwiseClone =
+        private static readonly Func<object, object> m_MemberwiseClone =
             (Func<object, object>)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).CreateDelegate(typeof(Func<object, object>));
 
         internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
@@ -584,7 +584,7 @@ namespace UnityEngine.StandIn
             if (type.Assembly == SerializedFields.Engine)
             {
                 // Engine data types (Vector3, Gradient...): a copy of their own fields.
-                object copy = type.IsValueType ? value : s_MemberwiseClone(value);
+                object copy = type.IsValueType ? value : m_MemberwiseClone(value);
 
                 if (!type.IsValueType)
                 {

@@ -4,43 +4,43 @@ namespace UnityEngine
     public static class Time
     {
         // Kept in double so that long runs do not drift; Unity exposes floats.
-        internal static double s_Time;
-        internal static double s_UnscaledTime;
-        internal static float s_DeltaTime;
-        internal static float s_UnscaledDeltaTime;
-        internal static int s_FrameCount;
-        private static float s_TimeScale = 1f;
+        internal static double m_Time;
+        internal static double m_UnscaledTime;
+        internal static float m_DeltaTime;
+        internal static float m_UnscaledDeltaTime;
+        internal static int m_FrameCount;
+        private static float m_TimeScale = 1f;
 
         public static float time
         {
-            get { return (float)s_Time; }
+            get { return (float)m_Time; }
         }
 
         public static float deltaTime
         {
-            get { return s_DeltaTime; }
+            get { return m_DeltaTime; }
         }
 
         public static float unscaledTime
         {
-            get { return (float)s_UnscaledTime; }
+            get { return (float)m_UnscaledTime; }
         }
 
         public static float unscaledDeltaTime
         {
-            get { return s_UnscaledDeltaTime; }
+            get { return m_UnscaledDeltaTime; }
         }
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static int frameCount
         {
-            get { return s_FrameCount; }
+            get { return m_FrameCount; }
         }
 
         public static float timeScale
         {
-            get { return s_TimeScale; }
+            get { return m_TimeScale; }
             set
             {
                 if (value < 0f)
@@ -49,27 +49,27 @@ namespace UnityEngine
                     return;
                 }
 
-                s_TimeScale = value;
+                m_TimeScale = value;
             }
         }
 
         internal static void Advance(float dt)
         {
-            s_UnscaledDeltaTime = dt;
-            s_DeltaTime = dt * s_TimeScale;
-            s_UnscaledTime += dt;
-            s_Time += s_DeltaTime;
-            s_FrameCount++;
+            m_UnscaledDeltaTime = dt;
+            m_DeltaTime = dt * m_TimeScale;
+            m_UnscaledTime += dt;
+            m_Time += m_DeltaTime;
+            m_FrameCount++;
         }
 
         internal static void Reset()
         {
-            s_Time = 0;
-            s_UnscaledTime = 0;
-            s_DeltaTime = 0f;
-            s_UnscaledDeltaTime = 0f;
-            s_FrameCount = 0;
-            s_TimeScale = 1f;
+            m_Time = 0;
+            m_UnscaledTime = 0;
+            m_DeltaTime = 0f;
+            m_UnscaledDeltaTime = 0f;
+            m_FrameCount = 0;
+            m_TimeScale = 1f;
             fixedDeltaTime = 0.02f;
         }
     }

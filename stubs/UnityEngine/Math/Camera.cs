@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
 
@@ -36,7 +34,7 @@ namespace UnityEngine
         public int pixelWidth { get { return m_TargetTexture != null ? m_TargetTexture.width : Screen.width; } }
         public int pixelHeight { get { return m_TargetTexture != null ? m_TargetTexture.height : Screen.height; } }
 
-        // Width over height of the target unless set explicitly (until ResetAspect).
+        // Width over height of the target unless set explicitly.
         public float aspect
         {
             get
@@ -47,8 +45,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; m_AspectSet = true; }
         }
-
-        public void ResetAspect() { m_AspectSet = false; }
 
         public void Render() { }
 

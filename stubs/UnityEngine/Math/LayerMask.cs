@@ -6,19 +6,19 @@ namespace UnityEngine
     {
         // Unity's built-in layers; the project's own layers (TagManager) are not written here, so an
         // unknown name gets the next free user layer (8..31) the first time it is asked for.
-        static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+        static readonly string[] m_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
             null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
             null, null, null, null, null, null, null, null };
 
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
-            lock (s_Names)
+            lock (m_Names)
             {
-                for (int i = 0; i < s_Names.Length; i++) if (s_Names[i] == layerName) return i;
-                for (int i = 8; i < s_Names.Length; i++)
+                for (int i = 0; i < m_Names.Length; i++) if (m_Names[i] == layerName) return i;
+                for (int i = 8; i < m_Names.Length; i++)
                 {
-                    if (s_Names[i] == null) { s_Names[i] = layerName; return i; }
+                    if (m_Names[i] == null) { m_Names[i] = layerName; return i; }
                 }
             }
             return -1;
@@ -26,8 +26,8 @@ namespace UnityEngine
 
         public static string LayerToName(int layer)
         {
-            if (layer < 0 || layer >= s_Names.Length) return "";
-            lock (s_Names) return s_Names[layer] ?? "";
+            if (layer < 0 || layer >= m_Names.Length) return "";
+            lock (m_Names) return m_Names[layer] ?? "";
         }
 
         public static int GetMask(params string[] layerNames)

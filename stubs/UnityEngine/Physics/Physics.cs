@@ -9,7 +9,7 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
-        static HashSet<Pair> s_Touching = new HashSet<Pair>();
+        static HashSet<Pair> m_Touching = new HashSet<Pair>();
 
         // Every enabled collider on an active object whose bounds the ray enters within maxDistance, nearest first.
         // As with Unity's convex colliders, a ray starting inside a collider does not hit it.
@@ -57,10 +57,10 @@ namespace UnityEngine
                     if (!boxes[i].Intersects(boxes[j])) continue;
                     Pair p = new Pair(a, b);
                     touching.Add(p);
-                    if (!s_Touching.Contains(p)) entered.Add(p);
+                    if (!m_Touching.Contains(p)) entered.Add(p);
                 }
             }
-            s_Touching = touching;
+            m_Touching = touching;
             foreach (Pair p in entered)
             {
                 if (Live(p.A) && Live(p.B)) Enter(p.A, p.B);

@@ -67,42 +67,42 @@ namespace UnityEngine.StandIn
     // one by its label (line breaks read as spaces): the press is heard during the next frame only.
     public static class GuiButtons
     {
-        private static readonly System.Collections.Generic.List<string> s_Drawn = new System.Collections.Generic.List<string>();
-        private static readonly System.Collections.Generic.List<string> s_Drawing = new System.Collections.Generic.List<string>();
-        private static string s_Pressed;
-        private static int s_Frame = -1;
+        private static readonly System.Collections.Generic.List<string> m_Drawn = new System.Collections.Generic.List<string>();
+        private static readonly System.Collections.Generic.List<string> m_Drawing = new System.Collections.Generic.List<string>();
+        private static string m_Pressed;
+        private static int m_Frame = -1;
 
         // The labels of the buttons drawn in the last frame.
         public static System.Collections.Generic.IReadOnlyList<string> Drawn
         {
-            get { return s_Drawn; }
+            get { return m_Drawn; }
         }
 
         public static void Press(string label)
         {
-            s_Pressed = label;
-            s_Frame = Time.frameCount + 1;
+            m_Pressed = label;
+            m_Frame = Time.frameCount + 1;
         }
 
         internal static void BeginPass()
         {
-            s_Drawing.Clear();
+            m_Drawing.Clear();
         }
 
         internal static void EndPass()
         {
-            s_Drawn.Clear();
-            s_Drawn.AddRange(s_Drawing);
+            m_Drawn.Clear();
+            m_Drawn.AddRange(m_Drawing);
         }
 
         internal static bool Draw(string text)
         {
             string label = (text ?? string.Empty).Replace('\n', ' ');
-            s_Drawing.Add(label);
+            m_Drawing.Add(label);
 
-            if (s_Pressed == label && Time.frameCount == s_Frame)
+            if (m_Pressed == label && Time.frameCount == m_Frame)
             {
-                s_Pressed = null;
+                m_Pressed = null;
                 return true;
             }
 
@@ -111,10 +111,10 @@ namespace UnityEngine.StandIn
 
         internal static void Reset()
         {
-            s_Drawn.Clear();
-            s_Drawing.Clear();
-            s_Pressed = null;
-            s_Frame = -1;
+            m_Drawn.Clear();
+            m_Drawing.Clear();
+            m_Pressed = null;
+            m_Frame = -1;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Material : Object
     {
         // Every shader the game uses has these two; any other property exists once it has been set.
-        private static readonly string[] s_DefaultProperties = { "_Color", "_MainTex" };
+        private static readonly string[] m_DefaultProperties = { "_Color", "_MainTex" };
 
         // Immutable, so a MemberwiseClone made by Instantiate never shares later writes.
         private ImmutableDictionary<string, object> m_Properties = ImmutableDictionary<string, object>.Empty;
@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public bool HasProperty(string name)
         {
-            return m_Properties.ContainsKey(name) || System.Array.IndexOf(s_DefaultProperties, name) >= 0;
+            return m_Properties.ContainsKey(name) || System.Array.IndexOf(m_DefaultProperties, name) >= 0;
         }
 
         public void SetFloat(string name, float value) { m_Properties = m_Properties.SetItem(name, value); }
@@ -81,7 +81,7 @@ namespace UnityEngine
 
     public sealed class Shader : Object
     {
-        private static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
+        private static readonly Dictionary<string, Shader> m_Shaders = new Dictionary<string, Shader>();
 
         private Shader()
         {
@@ -93,11 +93,11 @@ namespace UnityEngine
         public static Shader Find(string name)
         {
             Shader shader;
-            if (!s_Shaders.TryGetValue(name ?? "", out shader) || shader == null)
+            if (!m_Shaders.TryGetValue(name ?? "", out shader) || shader == null)
             {
                 shader = new Shader();
                 shader.name = name;
-                s_Shaders[name ?? ""] = shader;
+                m_Shaders[name ?? ""] = shader;
             }
             return shader;
         }

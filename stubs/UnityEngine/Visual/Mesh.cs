@@ -176,7 +176,7 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         // The copy that `mesh` made for a filter, keyed by the filter so an Instantiate clone does not inherit it.
-        private static readonly ConditionalWeakTable<MeshFilter, Mesh> s_OwnMeshes = new ConditionalWeakTable<MeshFilter, Mesh>();
+        private static readonly ConditionalWeakTable<MeshFilter, Mesh> m_OwnMeshes = new ConditionalWeakTable<MeshFilter, Mesh>();
 
         public Mesh sharedMesh { get; set; }
 
@@ -186,19 +186,19 @@ namespace UnityEngine
             get
             {
                 Mesh own;
-                if (sharedMesh != null && s_OwnMeshes.TryGetValue(this, out own) && ReferenceEquals(own, sharedMesh))
+                if (sharedMesh != null && m_OwnMeshes.TryGetValue(this, out own) && ReferenceEquals(own, sharedMesh))
                 {
                     return own;
                 }
                 Mesh copy = sharedMesh != null ? sharedMesh.Duplicate() : new Mesh();
                 sharedMesh = copy;
-                s_OwnMeshes.AddOrUpdate(this, copy);
+                m_OwnMeshes.AddOrUpdate(this, copy);
                 return copy;
             }
             set
             {
                 sharedMesh = value;
-                s_OwnMeshes.AddOrUpdate(this, value);
+                m_OwnMeshes.AddOrUpdate(this, value);
             }
         }
     }

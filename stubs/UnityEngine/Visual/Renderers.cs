@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         // The instance that `material` made for a renderer, keyed by the renderer itself so that a
         // MemberwiseClone made by Instantiate does not inherit it.
-        private static readonly ConditionalWeakTable<Renderer, Material[]> s_OwnMaterials = new ConditionalWeakTable<Renderer, Material[]>();
+        private static readonly ConditionalWeakTable<Renderer, Material[]> m_OwnMaterials = new ConditionalWeakTable<Renderer, Material[]>();
 
         private Material[] m_Materials;
         private bool m_Enabled = true;
@@ -52,11 +52,11 @@ namespace UnityEngine
             {
                 sharedMaterial = value;
                 Material[] own;
-                s_OwnMaterials.TryGetValue(this, out own);
+                m_OwnMaterials.TryGetValue(this, out own);
                 Material[] owned = new Material[m_Materials.Length];
                 for (int i = 1; own != null && i < own.Length && i < owned.Length; i++) owned[i] = own[i];
                 owned[0] = value;
-                s_OwnMaterials.AddOrUpdate(this, owned);
+                m_OwnMaterials.AddOrUpdate(this, owned);
             }
         }
 
@@ -64,7 +64,7 @@ namespace UnityEngine
         private Material[] OwnSlots(int count)
         {
             Material[] own;
-            s_OwnMaterials.TryGetValue(this, out own);
+            m_OwnMaterials.TryGetValue(this, out own);
             Material[] slots = (Material[])Slots.Clone();
             Material[] owned = new Material[slots.Length];
             for (int i = 0; i < slots.Length; i++)
@@ -81,7 +81,7 @@ namespace UnityEngine
                 owned[i] = mine ? slots[i] : null;
             }
             m_Materials = slots;
-            s_OwnMaterials.AddOrUpdate(this, owned);
+            m_OwnMaterials.AddOrUpdate(this, owned);
             return slots;
         }
 
