@@ -16,20 +16,10 @@ public class ItemManager : SubjectObserver
         set { m_ScrollData = value; }
     }
 
-    public List<ScrollDataItem> ComponentList
-    {
-        get { return m_ScrollData != null ? m_ScrollData.ComponentList : new List<ScrollDataItem>(); }
-    }
-
     protected override void Awake()
     {
         base.Awake();
         RegisterSubjectsList();
-    }
-
-    public ScrollDataItem GetScrollDataItemItemByItemId(string itemId)
-    {
-        return m_ScrollData != null ? m_ScrollData.GetScrollDataItemItemByItemId(itemId) : null;
     }
 
     public override void OnNotify(ISubject aSubject, object aArgs)

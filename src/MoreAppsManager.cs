@@ -10,15 +10,6 @@ public class MoreAppsManager : SingletonComponent<MoreAppsManager>
 
     private GameObject m_Button;
     private string m_ButtonPrefabPath;
-    private string m_Location;
-
-    /// <summary>
-    /// The location the button was last shown at ("MainMenu", "InGame").
-    /// </summary>
-    public string Location
-    {
-        get { return m_Location; }
-    }
 
     public bool IsButtonVisible
     {
@@ -45,7 +36,6 @@ public class MoreAppsManager : SingletonComponent<MoreAppsManager>
             m_ButtonPrefabPath = buttonPrefabPath;
         }
 
-        m_Location = location;
         m_Button.SetActive(true);
     }
 

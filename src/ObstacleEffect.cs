@@ -9,16 +9,10 @@ public class ObstacleEffect : MonoBehaviour
     [SerializeField] private bool m_IsFragile = true;
     [SerializeField] private ParticleSystem m_HitParticles;
 
-    private LethalObstacle m_Obstacle;
-
     public bool IsFragile { get { return m_IsFragile; } }
-
-    public LethalObstacle Obstacle { get { return m_Obstacle; } }
 
     public void Initialize(LethalObstacle obstacle, Transform anchor)
     {
-        m_Obstacle = obstacle;
-
         transform.SetParent(anchor, false);
         transform.localPosition = Vector3.zero;
         gameObject.SetActive(true);
@@ -37,8 +31,6 @@ public class ObstacleEffect : MonoBehaviour
     /// </summary>
     public void ReleaseEffect()
     {
-        m_Obstacle = null;
-
         if (m_HitParticles != null)
         {
             m_HitParticles.Stop();

@@ -27,11 +27,6 @@ public class ScrollData : MonoBehaviour
         }
     }
 
-    public int Count
-    {
-        get { return ComponentList.Count; }
-    }
-
     protected virtual void Awake()
     {
     }

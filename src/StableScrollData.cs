@@ -22,10 +22,6 @@ public class StableScrollData : ScrollData
     #endregion
 
     #region Properties
-    public ActivityScrollableObject.eActivity Activity
-    {
-        get { return m_Activity; }
-    }
 
     /// <summary>
     /// The character whose items the tray shows; set before Initialization.

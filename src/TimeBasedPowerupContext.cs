@@ -56,7 +56,6 @@ public class TimeBasedPowerupContext : Context, ITieredOptimization
     #region Properties/Accessors
     public PlayerContext PlayerContext { get { return m_PlayerContext; } }
     public PetalGenerator PetalGenerator { get { return m_PetalGenerator; } }
-    public EmberGenerator EmberGenerator { get { return m_EmberGenerator; } }
     public ObstacleGenerator ObstacleGenerator { get { return m_ObstacleGenerator; } }
 
     /// <summary>

@@ -36,19 +36,9 @@ public class TreetopController : MonoBehaviour
 
     #region Member Variables
     private int m_ProgressionState;
-    private bool m_IsPaused;
     #endregion
 
     #region Properties
-    public int ProgressionState
-    {
-        get { return m_ProgressionState; }
-    }
-
-    public bool IsPaused
-    {
-        get { return m_IsPaused; }
-    }
     #endregion
 
     #region Public Functions
@@ -72,7 +62,6 @@ public class TreetopController : MonoBehaviour
     /// </summary>
     public void Pause(bool isPaused)
     {
-        m_IsPaused = isPaused;
         SetAnimationSpeed(isPaused ? 0f : 1f);
 
         foreach (ParticleSystem particles in m_AmbientParticles)

@@ -9,6 +9,5 @@ public class eExtraGuardianStateId : TypeSafeEnum
     public static readonly eExtraGuardianStateId MATCHING_STATE = new eExtraGuardianStateId();
     public static readonly eExtraGuardianStateId TAKEOFF_STATE = new eExtraGuardianStateId();
 
-    public static implicit operator eExtraGuardianStateId(string value) { return CastedImplicitOperator<eExtraGuardianStateId>(value); }
     public static implicit operator string(eExtraGuardianStateId typeSafeEnum) { return typeSafeEnum == null ? null : typeSafeEnum.Value; }
 }

@@ -11,6 +11,5 @@ public class eFairyGuideStateId : TypeSafeEnum
     public static readonly eFairyGuideStateId LOOK_AT_STATE = new eFairyGuideStateId();
     public static readonly eFairyGuideStateId BRUSH_STATE = new eFairyGuideStateId();
 
-    public static implicit operator eFairyGuideStateId(string value) { return CastedImplicitOperator<eFairyGuideStateId>(value); }
     public static implicit operator string(eFairyGuideStateId typeSafeEnum) { return typeSafeEnum.Value; }
 }

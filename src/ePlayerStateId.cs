@@ -10,6 +10,5 @@ public class ePlayerStateId : TypeSafeEnum
     public static readonly ePlayerStateId GAME_OVER_STATE = new ePlayerStateId();
     public static readonly ePlayerStateId SUCCESSFULRUN_STATE = new ePlayerStateId();
 
-    public static implicit operator ePlayerStateId(string value) { return CastedImplicitOperator<ePlayerStateId>(value); }
     public static implicit operator string(ePlayerStateId typeSafeEnum) { return typeSafeEnum.Value; }
 }

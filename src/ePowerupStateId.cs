@@ -7,6 +7,5 @@ public class ePowerupStateId : TypeSafeEnum
     public static readonly ePowerupStateId LOOP_STATE = new ePowerupStateId();
     public static readonly ePowerupStateId END_STATE = new ePowerupStateId();
 
-    public static implicit operator ePowerupStateId(string value) { return CastedImplicitOperator<ePowerupStateId>(value); }
     public static implicit operator string(ePowerupStateId typeSafeEnum) { return typeSafeEnum.Value; }
 }

@@ -6,6 +6,5 @@ public class eRideIntroStateId : TypeSafeEnum
     public static readonly eRideIntroStateId SHOW_BLACK_BARS = new eRideIntroStateId();
     public static readonly eRideIntroStateId HIDE_BLACK_BARS = new eRideIntroStateId();
 
-    public static implicit operator eRideIntroStateId(string value) { return CastedImplicitOperator<eRideIntroStateId>(value); }
     public static implicit operator string(eRideIntroStateId typeSafeEnum) { return typeSafeEnum == null ? null : typeSafeEnum.Value; }
 }

@@ -4,11 +4,6 @@
 /// </summary>
 public class eStableFtuxStateId : TypeSafeEnum
 {
-    public static implicit operator eStableFtuxStateId(string value)
-    {
-        return CastedImplicitOperator<eStableFtuxStateId>(value);
-    }
-
     public static implicit operator string(eStableFtuxStateId typeSafeEnum)
     {
         return typeSafeEnum.Value;

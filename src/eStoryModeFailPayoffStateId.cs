@@ -8,6 +8,5 @@ public class eStoryModeFailPayoffStateId : TypeSafeEnum
     public static readonly eStoryModeFailPayoffStateId RESET_STATE = new eStoryModeFailPayoffStateId();
     public static readonly eStoryModeFailPayoffStateId END_STATE = new eStoryModeFailPayoffStateId();
 
-    public static implicit operator eStoryModeFailPayoffStateId(string value) { return CastedImplicitOperator<eStoryModeFailPayoffStateId>(value); }
     public static implicit operator string(eStoryModeFailPayoffStateId typeSafeEnum) { return typeSafeEnum.Value; }
 }

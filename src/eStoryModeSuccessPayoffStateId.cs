@@ -18,6 +18,5 @@ public class eStoryModeSuccessPayoffStateId : TypeSafeEnum
     public static readonly eStoryModeSuccessPayoffStateId DAILY_BONUS_STATE = new eStoryModeSuccessPayoffStateId();
     public static readonly eStoryModeSuccessPayoffStateId END_STATE = new eStoryModeSuccessPayoffStateId();
 
-    public static implicit operator eStoryModeSuccessPayoffStateId(string value) { return CastedImplicitOperator<eStoryModeSuccessPayoffStateId>(value); }
     public static implicit operator string(eStoryModeSuccessPayoffStateId typeSafeEnum) { return typeSafeEnum.Value; }
 }
