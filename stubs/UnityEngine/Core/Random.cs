@@ -43,13 +43,12 @@ namespace UnityEngine
 
         public static int Range(int minInclusive, int maxExclusive)
         {
-            // A range of one value needs no draw.
-            if (minInclusive + 1 < maxExclusive)
+            if (minInclusive < maxExclusive)
             {
                 return (int)(minInclusive + Next() % (uint)((long)maxExclusive - minInclusive));
             }
 
-            if (minInclusive > maxExclusive + 1)
+            if (minInclusive > maxExclusive)
             {
                 return (int)(minInclusive - Next() % (uint)((long)minInclusive - maxExclusive));
             }
