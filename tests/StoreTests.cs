@@ -68,13 +68,7 @@ public class StoreTests
     {
         using (GameSession game = AtTheMainMenuWith(200))
         {
-            game.Tap("m_EmberStoreButton");
-            game.Wait(0.5f);
-            game.Tap("SmallBuyButton");
-            game.Wait(0.2f);
-            game.AnswerAgeGate(true);
-            game.Wait(0.2f);
-            Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);
+            BuyTheSmallPackPastTheAgeGate(game);
 
             AppStore.MarkBought("EMBER_PACK_SMALL");
             game.Tap("m_ConfirmButton");
@@ -91,15 +85,7 @@ public class StoreTests
     {
         using (GameSession game = AtTheMainMenuWith(200))
         {
-            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            game.Tap("m_EmberStoreButton");
-            game.Wait(0.5f);
-            game.Tap("SmallBuyButton");
-            game.Wait(0.2f);
-            game.AnswerAgeGate(true);
-            game.Wait(0.2f);
-
-            Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);
+            BuyTheSmallPackPastTheAgeGate(game);
             Assert.Contains("m_MessageText: Your purchase is taking longer than expected.", game.Screen());
 
             game.Tap("m_ConfirmButton");
@@ -168,6 +154,22 @@ public class StoreTests
             Assert.Equal(25, EmberManager.Instance.CurrentEmbers);
             Assert.Contains("m_CounterText: 25", game.Screen());
         }
+    }
+
+    /// <summary>
+    /// Online, the player asks the ember store for its small pack and answers the age gate: the
+    /// purchase is left to the app store, which shows its pending dialog.
+    /// </summary>
+    private static void BuyTheSmallPackPastTheAgeGate(GameSession game)
+    {
+        Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        game.Tap("m_EmberStoreButton");
+        game.Wait(0.5f);
+        game.Tap("SmallBuyButton");
+        game.Wait(0.2f);
+        game.AnswerAgeGate(true);
+        game.Wait(0.2f);
+        Assert.Equal("DIALOG_PROMPT", game.CurrentViewKey);
     }
 
     /// <summary>
