@@ -45,6 +45,7 @@ public class StoreTests
     {
         using (GameSession game = AtTheMainMenuWith(0))
         {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             OpenTheStore(game, eCharacterId.CRIMSON);
             game.Tap("BuyButton");
             game.Wait(0.2f);
