@@ -53,16 +53,16 @@ public static class Program
                 return true;
             case "quit":
                 return false;
-            case "wait":
+            case "wait" when words.Length > 1:
                 Player.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture), FRAME);
                 return true;
             case "show":
                 Show(output);
                 return true;
-            case "tap":
+            case "tap" when words.Length > 1:
                 output.WriteLine(Touches.Tap(words[1]));
                 return true;
-            case "swipe":
+            case "swipe" when words.Length > 1:
                 output.WriteLine(Touches.Swipe(words[1]));
                 return true;
             case "press":
@@ -73,7 +73,7 @@ public static class Program
                 Player.Frame(FRAME);
                 output.WriteLine("pressed back");
                 return true;
-            case "drag":
+            case "drag" when words.Length > 3:
                 output.WriteLine(Touches.Drag(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[3], System.Globalization.CultureInfo.InvariantCulture)));
                 return true;
             default:

@@ -24,6 +24,21 @@ public class StartTests
     }
 
     [Fact]
+    public void HostAnswersACommandWithoutItsArgumentAsUnknownAndGoesOn()
+    {
+        using (GameSession game = new GameSession())
+        {
+            System.IO.StringWriter output = new System.IO.StringWriter();
+
+            Assert.True(Program.Command("swipe", output));
+            Assert.True(Program.Command("wait 0.1", output));
+
+            Assert.StartsWith("unknown command: swipe", output.ToString());
+            Assert.Equal("SPLASH", game.CurrentViewKey);
+        }
+    }
+
+    [Fact]
     public void J01_StoredTierSkipsTheBenchmarkOnTheNextSession()
     {
         string dataPath;
