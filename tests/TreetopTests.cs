@@ -88,6 +88,26 @@ public class TreetopTests
     }
 
     [Fact]
+    public void J12_TheFirstDailyBonusAndTrophyMenuVisitPlayTheirVoiceovers()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Player.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            SaveManager.Instance.HasCompletedNewFtux = true;
+            game.Wait(5f);
+            game.Tap("m_RewardButton");
+            game.Wait(4f);
+            game.Tap("m_MainMenuButton");
+            game.Wait(3f);
+            game.Tap("TrophyButton");
+            game.Wait(4f);
+
+            Assert.Contains("Log: Voiceover: DAILY_BONUS_1", game.Log);
+            Assert.Contains("Log: Voiceover: ACHIEVEMENTS_SCREEN", game.Log);
+        }
+    }
+
+    [Fact]
     public void J21_CollectingAnEarnedTrophyGivesItsEmbers()
     {
         using (GameSession game = GameSession.ReturningPlayerAtTheMainMenu())
