@@ -43,6 +43,24 @@ public class StableTests
     }
 
     [Fact]
+    public void J12_AFirstVisitPlaysTheWheelHintAfterItsLineAndTheDecorLineSavesTheRoomAsViewed()
+    {
+        using (GameSession game = AtTheStable())
+        {
+            List<string> told = game.Log.Where(line => line.Contains("Voiceover:")).ToList();
+            Assert.Equal(new[] { "Log: Voiceover: FTUX_03_WHEEL", "Log: Voiceover: WHEEL_HINT" }, told.Skip(told.Count - 2));
+
+            foreach (string activity in new[] { "Food", "Decor", "Food", "Decor" })
+            {
+                Choose(game, activity);
+            }
+
+            Assert.True(SaveManager.Instance.HasViewedRoom);
+            Assert.Single(game.Log, line => line.Contains("Voiceover: FTUX_11_ROOM_DECOR"));
+        }
+    }
+
+    [Fact]
     public void J23_ThreeStrokesOfTheBrushFromTheTrayCleanTheDirtyParts()
     {
         using (GameSession game = AtTheStable(() =>
