@@ -122,6 +122,24 @@ public class RideTests
     }
 
     [Fact]
+    public void J12_ARidePlaysItsCharactersBioAndItsFailedRunTheCharactersFailedLine()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            GameSceneView ride = OpenRide(game, RideDefinition.CreateRide(eCharacterId.STAR_FLOWER, new CharacterData(eCharacterId.STAR_FLOWER), null));
+            game.Wait(5f);
+            Assert.Contains("Log: Voiceover: STARFLOWER_BIO", game.Log);
+
+            ride.PlayerContext.SetCurrentState(ePlayerStateId.FAILEDRUN_STATE);
+            for (int i = 0; i < 100 && game.CurrentViewKey != "FAILED_RUN_MENU"; i++)
+            {
+                game.Wait(0.1f);
+            }
+            Assert.Contains("Log: Voiceover: NORMAL_MODE_FAILED_STARFLOWER", game.Log);
+        }
+    }
+
+    [Fact]
     public void J38_CompanionsCatchUpOnASideScrollingStretchAndTakeOffAtItsEnd()
     {
         using (GameSession game = ReturningPlayer())
