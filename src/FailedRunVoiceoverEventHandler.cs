@@ -33,8 +33,7 @@ public class FailedRunVoiceoverEventHandler : VoiceoverEventHandler
     }
 
     /// <summary>
-    /// The new item line alternates with its other take from one retry to the next; the other
-    /// notifications (multiple fails, equip armour) have no clip.
+    /// The other notifications (multiple fails, equip armour) have no clip.
     /// </summary>
     private static string GetNotificationKey(FailedRunNotification.eNotificationState state)
     {
@@ -43,7 +42,7 @@ public class FailedRunVoiceoverEventHandler : VoiceoverEventHandler
             case FailedRunNotification.eNotificationState.NO_ENERGY:
                 return VoiceoverResourcesData.FAILED_RUN_NO_ENERGY;
             case FailedRunNotification.eNotificationState.NEW_ITEM:
-                return PayoffController.RetryCounter % 2 == 0 ? VoiceoverResourcesData.FAILED_RUN_NEW_ITEMS : VoiceoverResourcesData.FAILED_RUN_NEW_ITEMS_ALT;
+                return VoiceoverResourcesData.FAILED_RUN_NEW_ITEMS;
             default:
                 return null;
         }

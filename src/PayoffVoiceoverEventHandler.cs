@@ -18,7 +18,7 @@ public class PayoffVoiceoverEventHandler : VoiceoverEventHandler
                 voiceoverKey = VoiceoverResourcesData.FTUX_02_NEW_BRANCHES;
                 break;
             case StoryModeSuccessPayoffGameCompleteState.EVENT_GAME_COMPLETE:
-                voiceoverKey = PayoffController.IsInPayoff ? string.Format(CHARACTER_ENDING_FORMAT, PayoffController.PayoffCharacter) : null;
+                voiceoverKey = PayoffController.IsInPayoff ? string.Format(CHARACTER_ENDING_FORMAT, PayoffController.PayoffCharacter.Value.Replace("_", string.Empty)) : null;
                 break;
         }
 
