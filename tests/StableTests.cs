@@ -270,6 +270,30 @@ public class StableTests
     }
 
     [Fact]
+    public void J29_APopupClosedUnboughtPointsAtTheTrayAgainAndTheLegendEndsTheArmourTutorial()
+    {
+        using (GameSession game = AtTheStable(() => EmberManager.Instance.GiveEmbers("Test", 100)))
+        {
+            Choose(game, "Food");
+            game.Tap("Slot4");
+            game.Wait(0.5f);
+            game.Tap("CloseButton");
+            game.Wait(1f);
+            Assert.Equal("ITEM_IN_TRAY", GameObject.Find("FoodFtux").GetComponent<ActivityFtuxContext>().CurrentState.StateId);
+
+            Choose(game, "Armor");
+            game.Tap("Slot2");
+            game.Wait(0.5f);
+            game.Tap("BuyButton");
+            game.Wait(1f);
+            game.Tap("Legend");
+
+            Assert.False(GameObject.Find("ArmorFtux").GetComponent<ActivityFtuxContext>().isActive);
+            Assert.Single(game.Log, line => line.Contains("Telemetry: STABLE_FTUX.COMPLETED {activity=ArmorFtux}"));
+        }
+    }
+
+    [Fact]
     public void J29_AfterAFeedAnIdleHungryCharacterThinksOfFood()
     {
         using (GameSession game = AtTheStable(() =>
