@@ -8,7 +8,8 @@ using UnityEngine;
 public class ExtraGuardianContext : MonoBehaviour
 {
     [Header("Catch Up")]
-    [SerializeField] private float m_CatchUpSpeedMultiplier = 1.5f;
+    [Tooltip("Distance the player covers while a companion closes the gap it starts with.")]
+    [SerializeField] private float m_CatchUpDistance = 24f;
 
     [Header("Matching")]
     [Tooltip("Extra speed per unit of distance to the player, to stay level with the player.")]
@@ -20,6 +21,7 @@ public class ExtraGuardianContext : MonoBehaviour
 
     private string m_StateId = eExtraGuardianStateId.HIDDEN_STATE;
     private float m_Speed;
+    private float m_CatchUpSpeedMultiplier;
     private float m_TakeOffTime;
     private Action m_OnHide;
 
@@ -54,7 +56,13 @@ public class ExtraGuardianContext : MonoBehaviour
         m_StateId = stateId;
         m_TakeOffTime = 0f;
 
-        if (m_StateId == (string)eExtraGuardianStateId.HIDDEN_STATE)
+        // The companion starts at the path's first point, however far behind the player that is,
+        // and comes alongside once the player has covered m_CatchUpDistance.
+        if (m_StateId == (string)eExtraGuardianStateId.CATCHUP_STATE)
+        {
+            m_CatchUpSpeedMultiplier = 1f + (FrameUpdateVariables.CenteredPosition.z - transform.position.z) / m_CatchUpDistance;
+        }
+        else if (m_StateId == (string)eExtraGuardianStateId.HIDDEN_STATE)
         {
             m_Speed = 0f;
 

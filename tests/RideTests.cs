@@ -122,33 +122,39 @@ public class RideTests
     }
 
     [Fact]
-    public void J38_CompanionsCatchUpOnASideScrollingStretchAndTakeOffAtItsEnd()
+    public void J38_CompanionsComeAlongsideOnASideScrollingStretchAndTakeOffAtItsEnd()
     {
         using (GameSession game = ReturningPlayer())
         {
-            // A ride with no obstacles, so nothing slows the rider while the companions catch up.
-            RideDefinition quiet = RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null);
-            quiet.LoopingSegments = new List<Segment> { SegmentManager.Instance.GetSegment("START_02") };
-            GameSceneView ride = OpenRide(game, quiet);
+            RideDefinition side = RideDefinition.CreateRide(eCharacterId.LILY, new CharacterData(eCharacterId.LILY), null);
+            side.LoopingSegments = new List<Segment> { SegmentManager.Instance.GetSegment("SIDE_SCROLL_01") };
+            OpenRide(game, side);
             ExtraGuardianController[] companions = UnityEngine.Object.FindObjectsOfType<ExtraGuardianController>();
             Assert.Equal(2, companions.Length);
             Assert.All(companions, companion => Assert.False(IsShown(companion)));
 
-            game.Wait(4f);
-
-            // The side camera's part: the stretch starts.
-            FrameUpdateVariables.IsSideScrolling = true;
-            game.Wait(6f);
+            // The stretch's side camera starts them far behind; they come alongside (MATCHING,
+            // which plays the neigh) before its end.
+            for (int frame = 0; frame < 150 && !FrameUpdateVariables.IsSideScrolling; frame++)
+            {
+                game.Wait(Program.FRAME);
+            }
+            Assert.All(companions, companion => Assert.True(FrameUpdateVariables.CenteredPosition.z - companion.transform.position.z > 100f));
+            float alongside = 0f;
+            for (int frame = 0; frame < 150 && FrameUpdateVariables.IsSideScrolling; frame++)
+            {
+                game.Wait(Program.FRAME);
+                bool level = companions.All(companion => IsShown(companion) && companion.IsInMatchingState && Mathf.Abs(companion.transform.position.z - FrameUpdateVariables.CenteredPosition.z) < 3f);
+                alongside += level ? Program.FRAME : 0f;
+            }
+            Assert.False(FrameUpdateVariables.IsSideScrolling);
+            Assert.True(alongside > 0.5f, "alongside for " + alongside + " s of the stretch");
 
             string[] riders = companions.Select(companion => companion.GetComponentInChildren<InGameCharacterBehaviour>().name).ToArray();
-            Assert.All(companions, companion => Assert.True(IsShown(companion)));
-            Assert.All(companions, companion => Assert.True(companion.IsInMatchingState));
-            Assert.All(companions, companion => Assert.True(Mathf.Abs(companion.transform.position.z - FrameUpdateVariables.CenteredPosition.z) < 3f));
             Assert.Equal(2, riders.Distinct().Count());
             Assert.DoesNotContain("LilyInGame", riders);
             Assert.All(riders, name => Assert.True(IsLocked(name), name + " is unlocked, while locked characters are left"));
 
-            FrameUpdateVariables.IsSideScrolling = false;
             game.Wait(3f);
             Assert.All(companions, companion => Assert.False(IsShown(companion)));
             Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception") || line.StartsWith("Error"));

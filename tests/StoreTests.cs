@@ -99,7 +99,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void J18_TheHudShowsTheBalanceAndItsPlusOpensTheEmberStore()
+    public void J18_TheHudShowsTheBalanceItsPlusOpensTheEmberStoreAndTheRideCountsFromZero()
     {
         using (GameSession game = AtTheMainMenuWith(1234))
         {
@@ -110,6 +110,16 @@ public class StoreTests
 
             Assert.Equal("EMBER_STORE_POPUP", game.CurrentViewKey);
             Assert.Contains("SmallEmbers: x 500", game.Screen());
+
+            // The ride's counter counts the ride's embers, from 0.
+            game.Tap("CloseButton");
+            game.Wait(1f);
+            game.Tap("m_StartGameButton");
+            game.Wait(3f);
+            game.Tap("PlayButton");
+            game.Wait(0.1f);
+            Assert.Equal("GAME_SCENE", game.CurrentViewKey);
+            Assert.Contains("m_CounterText: 0", game.Screen());
         }
     }
 
