@@ -61,6 +61,7 @@ public class ActivityRotationScroller : DraggedRotationScroller
     {
         Vector3 touchPosition = m_ReferenceCamera.ScreenToWorldPoint(evt.position);
         m_CurrentDragOffset += Vector2.Distance(m_LastTouchPosition, touchPosition);
+        m_LastTouchPosition = touchPosition;
         // A drag beyond the minimum distance cancels all pending button presses once per touch, so
         // a swipe never also fires a tap.
         if (!m_CanceledActivityButtons && m_CurrentDragOffset > m_MinimumDragOffset)
