@@ -26,8 +26,8 @@ public class ApplyConstantRotation : MonoBehaviour
 			return;
 		}
 
-		// Changes one Euler component and writes it back; the angle is not wrapped here.
-		var eulerAngles = transform.localEulerAngles;
+		// Builds this frame's rotation step on one axis and applies it in local space.
+		var eulerAngles = Vector3.zero;
 		switch(m_RotationAxis)
 		{
 			case eAxis.x:
@@ -42,7 +42,7 @@ public class ApplyConstantRotation : MonoBehaviour
 				eulerAngles.z += Time.deltaTime * m_Speed;
 				break;
 		}
-		transform.localEulerAngles = eulerAngles;
+		transform.Rotate(eulerAngles, Space.Self);
 	}
 	#endregion
 }
