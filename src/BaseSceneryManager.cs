@@ -59,6 +59,7 @@ public abstract class BaseSceneryManager <T, U> : MonoBehaviour, ITieredOptimiza
 		for(int i = 0; i < m_BatchControllers.Count; i++)
 			m_BatchControllers[i].Destroy();
 		m_BatchControllers.Clear();
+		m_SortedBatchControllers.Clear();
 
 		if (m_BaseMaterialsManager != null)
 			m_BaseMaterialsManager.ClearMaterials();
