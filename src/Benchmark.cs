@@ -43,9 +43,9 @@ public class Benchmark : View
         m_Quad.transform.position = Vector3.zero;
         m_Quad.GetComponent<MeshRenderer>().material = m_Material;
 
-        // A stored tier above zero skips the test. LOW is stored as zero, so low-tier devices run
-        // the benchmark again on each launch.
-        if (UserPreferences.Load<int>("ANDROID_QUALITY", 0) > 0)
+        // A stored tier above zero, or a benchmark already run this session, skips the test. LOW
+        // is stored as zero, so low-tier devices run the benchmark again on each launch.
+        if (m_IsDone || UserPreferences.Load<int>("ANDROID_QUALITY", 0) > 0)
         {
             m_IsDone = true;
             Score = 0;
