@@ -57,6 +57,7 @@ public class Biome : MonoBehaviour
     private bool m_IsTunnelMonumentActive;
     private int m_SideMonumentCounter;
     private bool m_IsSideMonumentActive;
+    private int m_EncounterCount;
 
     /// <summary>
     /// Static, so each biome type's horizon probability carries over from one biome instance to the
@@ -189,19 +190,9 @@ public class Biome : MonoBehaviour
             m_IsTunnelMonumentActive = false;
         }
 
-        if (m_LeftMonuments.MonumentCount > 0 || m_RightMonuments.MonumentCount > 0)
-        { 
-            if (encounterCount >= m_Data.SideMonument.FirstEncounter && ((encounterCount - m_Data.SideMonument.FirstEncounter) % m_Data.SideMonument.EncounterFreq) == 0)
-            {
-                m_SideMonumentTimer.m_OnDone = OnSideMonumentDone;
-                // Rolls the first side-monument event at once instead of waiting for a timer.
-                OnSideMonumentDone();
-            }
-        }
-        else
-        {
-            m_IsSideMonumentActive = false;
-        }
+        // The side-monument timer is set up in InitializeComponents, once the monument counts and
+        // spawn anchors are known.
+        m_EncounterCount = encounterCount;
 
         // The sculptor is assigned here, so Initialize must run before InitializeComponents and
         // before PathMesh is read.
@@ -245,6 +236,20 @@ public class Biome : MonoBehaviour
 
         m_LeftMonuments.Initialize(terrain.LeftSpawnPoint);
         m_RightMonuments.Initialize(terrain.RightSpawnPoint);
+
+        if (m_LeftMonuments.MonumentCount > 0 || m_RightMonuments.MonumentCount > 0)
+        { 
+            if (m_EncounterCount >= m_Data.SideMonument.FirstEncounter && ((m_EncounterCount - m_Data.SideMonument.FirstEncounter) % m_Data.SideMonument.EncounterFreq) == 0)
+            {
+                m_SideMonumentTimer.m_OnDone = OnSideMonumentDone;
+                // Rolls the first side-monument event at once instead of waiting for a timer.
+                OnSideMonumentDone();
+            }
+        }
+        else
+        {
+            m_IsSideMonumentActive = false;
+        }
     }
     
     public void UpdateComponents ()
