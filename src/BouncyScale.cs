@@ -141,9 +141,10 @@ public class BouncyScale : MonoBehaviour
 
         if(m_OnBounceDone != null)
         {
-            // Cleared after the call so one StartBounce gives at most one callback.
-            m_OnBounceDone();
+            // Cleared before the call so one StartBounce gives at most one callback.
+            System.Action onBounceDone = m_OnBounceDone;
             m_OnBounceDone = null;
+            onBounceDone();
         }
     }
 
