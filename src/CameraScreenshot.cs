@@ -115,6 +115,7 @@ public class CameraScreenshot : MonoBehaviour, ITieredOptimization
         // tier's texture size.
         temp.Apply(false, true);
         Graphics.Blit(temp, m_RenderTexture);
+        Destroy(temp);
 
         OnScreenshotTaken();
     }
