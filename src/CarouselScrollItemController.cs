@@ -133,9 +133,10 @@ public class CarouselScrollItemController : ScrollItemController
                 EnableHorsesAroundIndex(CurrentDataItemIndex);
                 if (m_OnScrollCompleted != null)
                 {
-                    m_OnScrollCompleted();
-                    // Cleared after running so the callback fires only once.
+                    Action onScrollCompleted = m_OnScrollCompleted;
+                    // Cleared before running so the callback fires only once.
                     m_OnScrollCompleted = null;
+                    onScrollCompleted();
                 }
 
                 AudioManager.Instance.PlaySFX(m_ScrollSFX);
