@@ -99,15 +99,20 @@ public class CarouselZoomController : MonoBehaviour {
   }
 
   /// <summary>
-  /// A snapped reverse zoom never calls ResetCharacterAnchors, so the characters stay under the
-  /// zoom anchor's parent with FollowAnchor off.
+  /// A snapped reverse zoom also calls ResetCharacterAnchors, so the characters return to their
+  /// old parents with FollowAnchor on.
   /// </summary>
   private void SnapToZoom (bool isForwardZoom) {
     m_ZoomAnchor.SnapToZoomValues(isForwardZoom);
     m_FairyGuide.SnapToZoomValues(isForwardZoom);
     m_CharacterCamera.SnapToZoomValues(isForwardZoom);
 
-    OnZoomDone();
+    if (isForwardZoom) {
+      OnZoomDone();
+    }
+    else {
+      ResetCharacterAnchors();
+    }
   }
 
   private void StartZooming (bool isForwardZoom, Action onDone) {
@@ -132,8 +137,8 @@ public class CarouselZoomController : MonoBehaviour {
   }
 
   /// <summary>
-  /// The callback is read before it is cleared, so a callback that starts another Zoom may still be
-  /// overwritten by the null.
+  /// The callback is cleared before it runs, so a callback that starts another Zoom keeps its own
+  /// callback.
   /// </summary>
   private void OnZoomDone () {
     // NOTE: Flips the state.
@@ -145,8 +150,9 @@ public class CarouselZoomController : MonoBehaviour {
     }
 
     if (m_OnZoomDone != null) {
-      m_OnZoomDone();
+      Action onDone = m_OnZoomDone;
       m_OnZoomDone = null;
+      onDone();
     }
   }
 
