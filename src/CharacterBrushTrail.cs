@@ -80,15 +80,16 @@ public class CharacterBrushTrail : CharacterComponent
     {
         base.OnDataUpdated();
 
+        float previousVisibilityRatio = m_VisibilityRatio;
         UpdateVisibilityValues();
 
-        // A trail is reloaded when it is missing or the brush changed. An existing trail for the
-        // same brush is destroyed once cleanliness drops below 1.
-        if (m_BrushTrail == null || m_CharacterData.BrushId != m_CurrentBrush)
+        // A trail is reloaded when it is missing, the brush changed or its visibility ratio changed.
+        // An existing trail for the same brush is destroyed once cleanliness drops below the lowest tier threshold.
+        if (m_BrushTrail == null || m_CharacterData.BrushId != m_CurrentBrush || m_VisibilityRatio != previousVisibilityRatio)
         {
             LoadBrushTrail();
         }
-        else if (m_CharacterData.Cleanliness < 1f)
+        else if (m_CharacterData.Cleanliness < m_MinCleanlinessForLoading)
         {
             DestroyPreviousTrail();
         }
