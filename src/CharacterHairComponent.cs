@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 using JalriZa.Extensions;
 
@@ -33,8 +34,9 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
     public const string ARRAYLIST_ID_SPHERE_COLLIDER_PAIRS = "SphereColliderPairs";
 
     /// <summary>
-    /// One capsule collider entry from the hair data. Numbers are written as strings and read back
-    /// through ToString and Parse, so both JSON strings and JSON numbers are accepted.
+    /// One capsule collider entry from the hair data. Numbers are written as invariant-culture
+    /// strings and read back through Convert with the invariant culture, so both JSON strings and
+    /// JSON numbers are accepted whatever the machine's culture.
     /// </summary>
     [Serializable]
     public struct sCapsuleColliderValues
@@ -72,24 +74,24 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
             {
                 // The center must be a list with at least three entries, in x, y, z order.
                 ArrayList center = hash[HASH_KEY_COLLIDER_CENTER] as ArrayList;
-                m_ColliderCenter.x = float.Parse(center[0].ToString());
-                m_ColliderCenter.y = float.Parse(center[1].ToString());
-                m_ColliderCenter.z = float.Parse(center[2].ToString());
+                m_ColliderCenter.x = Convert.ToSingle(center[0], CultureInfo.InvariantCulture);
+                m_ColliderCenter.y = Convert.ToSingle(center[1], CultureInfo.InvariantCulture);
+                m_ColliderCenter.z = Convert.ToSingle(center[2], CultureInfo.InvariantCulture);
             }
 
             if (hash.ContainsKey(HASH_KEY_COLLIDER_RADIUS))
             {
-                m_ColliderRadius = float.Parse(hash[HASH_KEY_COLLIDER_RADIUS].ToString());
+                m_ColliderRadius = Convert.ToSingle(hash[HASH_KEY_COLLIDER_RADIUS], CultureInfo.InvariantCulture);
             }
 
             if (hash.ContainsKey(HASH_KEY_COLLIDER_HEIGHT))
             {
-                m_ColliderHeight = float.Parse(hash[HASH_KEY_COLLIDER_HEIGHT].ToString());
+                m_ColliderHeight = Convert.ToSingle(hash[HASH_KEY_COLLIDER_HEIGHT], CultureInfo.InvariantCulture);
             }
 
             if (hash.ContainsKey(HASH_KEY_COLLIDER_DIRECTION))
             {
-                m_Direction = int.Parse(hash[HASH_KEY_COLLIDER_DIRECTION].ToString());
+                m_Direction = Convert.ToInt32(hash[HASH_KEY_COLLIDER_DIRECTION], CultureInfo.InvariantCulture);
             }
         }
 
@@ -102,10 +104,10 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
                     {
                         {HASH_KEY_BONE, m_Bone},
                         {HASH_KEY_COLLIDER_CENTER, new ArrayList
-                        { m_ColliderCenter.x.ToString(), m_ColliderCenter.y.ToString(), m_ColliderCenter.z.ToString() }},
-                        {HASH_KEY_COLLIDER_RADIUS, m_ColliderRadius.ToString()},
-                        {HASH_KEY_COLLIDER_HEIGHT, m_ColliderHeight.ToString()},
-                        {HASH_KEY_COLLIDER_DIRECTION, m_Direction.ToString()}
+                        { m_ColliderCenter.x.ToString(CultureInfo.InvariantCulture), m_ColliderCenter.y.ToString(CultureInfo.InvariantCulture), m_ColliderCenter.z.ToString(CultureInfo.InvariantCulture) }},
+                        {HASH_KEY_COLLIDER_RADIUS, m_ColliderRadius.ToString(CultureInfo.InvariantCulture)},
+                        {HASH_KEY_COLLIDER_HEIGHT, m_ColliderHeight.ToString(CultureInfo.InvariantCulture)},
+                        {HASH_KEY_COLLIDER_DIRECTION, m_Direction.ToString(CultureInfo.InvariantCulture)}
                     };
         }
 
@@ -178,14 +180,14 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
             if (hash.ContainsKey(HASH_KEY_COLLIDER_CENTER_01))
             {
                 ArrayList center = hash[HASH_KEY_COLLIDER_CENTER_01] as ArrayList;
-                m_ColliderCenter01.x = float.Parse(center[0].ToString());
-                m_ColliderCenter01.y = float.Parse(center[1].ToString());
-                m_ColliderCenter01.z = float.Parse(center[2].ToString());
+                m_ColliderCenter01.x = Convert.ToSingle(center[0], CultureInfo.InvariantCulture);
+                m_ColliderCenter01.y = Convert.ToSingle(center[1], CultureInfo.InvariantCulture);
+                m_ColliderCenter01.z = Convert.ToSingle(center[2], CultureInfo.InvariantCulture);
             }
 
             if (hash.ContainsKey(HASH_KEY_COLLIDER_RADIUS_01))
             {
-                m_ColliderRadius01 = float.Parse(hash[HASH_KEY_COLLIDER_RADIUS_01].ToString());
+                m_ColliderRadius01 = Convert.ToSingle(hash[HASH_KEY_COLLIDER_RADIUS_01], CultureInfo.InvariantCulture);
             }
 
             if (hash.ContainsKey(HASH_KEY_BONE_02))
@@ -196,14 +198,14 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
             if (hash.ContainsKey(HASH_KEY_COLLIDER_CENTER_02))
             {
                 ArrayList center = hash[HASH_KEY_COLLIDER_CENTER_02] as ArrayList;
-                m_ColliderCenter02.x = float.Parse(center[0].ToString());
-                m_ColliderCenter02.y = float.Parse(center[1].ToString());
-                m_ColliderCenter02.z = float.Parse(center[2].ToString());
+                m_ColliderCenter02.x = Convert.ToSingle(center[0], CultureInfo.InvariantCulture);
+                m_ColliderCenter02.y = Convert.ToSingle(center[1], CultureInfo.InvariantCulture);
+                m_ColliderCenter02.z = Convert.ToSingle(center[2], CultureInfo.InvariantCulture);
             }
 
             if (hash.ContainsKey(HASH_KEY_COLLIDER_RADIUS_02))
             {
-                m_ColliderRadius02 = float.Parse(hash[HASH_KEY_COLLIDER_RADIUS_02].ToString());
+                m_ColliderRadius02 = Convert.ToSingle(hash[HASH_KEY_COLLIDER_RADIUS_02], CultureInfo.InvariantCulture);
             }
         }
 
@@ -213,12 +215,12 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
                     {
                         {HASH_KEY_BONE_01, m_Bone01},
                         {HASH_KEY_COLLIDER_CENTER_01, new ArrayList
-                        { m_ColliderCenter01.x.ToString(), m_ColliderCenter01.y.ToString(), m_ColliderCenter01.z.ToString() }},
-                        {HASH_KEY_COLLIDER_RADIUS_01, m_ColliderRadius01.ToString()},
+                        { m_ColliderCenter01.x.ToString(CultureInfo.InvariantCulture), m_ColliderCenter01.y.ToString(CultureInfo.InvariantCulture), m_ColliderCenter01.z.ToString(CultureInfo.InvariantCulture) }},
+                        {HASH_KEY_COLLIDER_RADIUS_01, m_ColliderRadius01.ToString(CultureInfo.InvariantCulture)},
                         {HASH_KEY_BONE_02, m_Bone02},
                         {HASH_KEY_COLLIDER_CENTER_02, new ArrayList
-                        { m_ColliderCenter02.x.ToString(), m_ColliderCenter02.y.ToString(), m_ColliderCenter02.z.ToString() }},
-                        {HASH_KEY_COLLIDER_RADIUS_02, m_ColliderRadius02.ToString()}
+                        { m_ColliderCenter02.x.ToString(CultureInfo.InvariantCulture), m_ColliderCenter02.y.ToString(CultureInfo.InvariantCulture), m_ColliderCenter02.z.ToString(CultureInfo.InvariantCulture) }},
+                        {HASH_KEY_COLLIDER_RADIUS_02, m_ColliderRadius02.ToString(CultureInfo.InvariantCulture)}
                     };
         }
 
@@ -452,7 +454,7 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
         // modifier to 0, which makes every maxDistance below 0.
         if(hairData.ContainsKey(MAX_DISTANCE_MODIFIER))
         {
-            float.TryParse(hairData[MAX_DISTANCE_MODIFIER].ToString(), out m_MaxDistanceModifier);
+            float.TryParse(Convert.ToString(hairData[MAX_DISTANCE_MODIFIER], CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out m_MaxDistanceModifier);
         }
 
         if (hairData.ContainsKey(ARRAYLIST_ID_COEFFICIENTS) && (hairData[ARRAYLIST_ID_COEFFICIENTS] is ArrayList))
@@ -471,40 +473,46 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
                     if (coefSet.Count >= 2)
                     {
                         coef = new ClothSkinningCoefficient();
-                        coef.collisionSphereDistance = float.Parse(coefSet[0].ToString());
-                        coef.maxDistance = float.Parse(coefSet[1].ToString()) * (applyModifier ? m_MaxDistanceModifier : 1);
+                        coef.collisionSphereDistance = Convert.ToSingle(coefSet[0], CultureInfo.InvariantCulture);
+                        coef.maxDistance = Convert.ToSingle(coefSet[1], CultureInfo.InvariantCulture) * (applyModifier ? m_MaxDistanceModifier : 1);
                         coeffList.Add(coef);
                     }
                 }
             }
 
-            // Replaces the whole coefficient array. Vertices beyond the parsed entries get none.
+            // Replaces the whole coefficient array. Vertices beyond the parsed entries keep their
+            // current coefficients.
+            ClothSkinningCoefficient[] currentCoefficients = this.Cloth.coefficients;
+            for (int i = coeffList.Count; i < currentCoefficients.Length; i++)
+            {
+                coeffList.Add(currentCoefficients[i]);
+            }
             this.Cloth.coefficients = coeffList.ToArray();
         }
 
         if (hairData.ContainsKey(HASH_KEY_STRETCHING))
         {
-            this.Cloth.stretchingStiffness = float.Parse(hairData[HASH_KEY_STRETCHING].ToString());
+            this.Cloth.stretchingStiffness = Convert.ToSingle(hairData[HASH_KEY_STRETCHING], CultureInfo.InvariantCulture);
         }
 
         if (hairData.ContainsKey(HASH_KEY_BENDING))
         {
-            this.Cloth.bendingStiffness = float.Parse(hairData[HASH_KEY_BENDING].ToString());
+            this.Cloth.bendingStiffness = Convert.ToSingle(hairData[HASH_KEY_BENDING], CultureInfo.InvariantCulture);
         }
 
         if (hairData.ContainsKey(HASH_KEY_DAMPING))
         {
-            this.Cloth.damping = float.Parse(hairData[HASH_KEY_DAMPING].ToString());
+            this.Cloth.damping = Convert.ToSingle(hairData[HASH_KEY_DAMPING], CultureInfo.InvariantCulture);
         }
 
         if (hairData.ContainsKey(HASH_KEY_WORLD_VELOCITY_SCALE))
         {
-            this.Cloth.worldVelocityScale = float.Parse(hairData[HASH_KEY_WORLD_VELOCITY_SCALE].ToString());
+            this.Cloth.worldVelocityScale = Convert.ToSingle(hairData[HASH_KEY_WORLD_VELOCITY_SCALE], CultureInfo.InvariantCulture);
         }
 
         if (hairData.ContainsKey(HASH_KEY_WORLD_ACCELERATION_SCALE))
         {
-            this.Cloth.worldAccelerationScale = float.Parse(hairData[HASH_KEY_WORLD_ACCELERATION_SCALE].ToString());
+            this.Cloth.worldAccelerationScale = Convert.ToSingle(hairData[HASH_KEY_WORLD_ACCELERATION_SCALE], CultureInfo.InvariantCulture);
         }
 
         if (hairData.ContainsKey(HASH_KEY_USE_GRAVITY))
@@ -516,12 +524,12 @@ public class CharacterHairComponent : MonoBehaviour, IPausable
 
         if (hairData.ContainsKey(HASH_KEY_FRICTION))
         {
-            this.Cloth.friction = float.Parse(hairData[HASH_KEY_FRICTION].ToString());
+            this.Cloth.friction = Convert.ToSingle(hairData[HASH_KEY_FRICTION], CultureInfo.InvariantCulture);
         }
 
         if (hairData.ContainsKey(HASH_KEY_COLLISION_MASS_SCALE))
         {
-            this.Cloth.collisionMassScale = float.Parse(hairData[HASH_KEY_COLLISION_MASS_SCALE].ToString());
+            this.Cloth.collisionMassScale = Convert.ToSingle(hairData[HASH_KEY_COLLISION_MASS_SCALE], CultureInfo.InvariantCulture);
         }
 
         // The arrays hold only entries whose bones were found, in data order.
