@@ -165,12 +165,12 @@ public class CharacterHairGroomingEffect : MonoBehaviour
         p = bone.transform.position;
         float dotProduct = (n.x * p.x) + (n.y * p.y) + (n.z * p.z);
         
-        // Leaves n.z*p.z, so dividing by n.z gives p.z: the follow point takes the bone's depth
-        // and keeps the touch's x and y.
-        float d = dotProduct - (n.x * p.x) - (n.y * p.y);
+        // Solves the plane equation for z at the touch's x and y: the follow point lies on the
+        // bone's plane and keeps the touch's x and y.
+        float d = dotProduct - (n.x * target.x) - (n.y * target.y);
 
-        // Divide by the z value of the normal
-        d /= n.z;
+        // Divide by the z value of the normal; a plane parallel to z keeps the bone's depth
+        d = Mathf.Approximately( n.z, 0f ) ? p.z : d / n.z;
         
         // set the final position
         m_FollowPosition = target;
