@@ -67,6 +67,7 @@ public class CharacterRotationController : Subject, ITouchable
             // Both the rest pose and the working angle come from the anchor's starting local
             // rotation, so the snap-back target is whatever pose it began in.
             m_OriginalRotation = m_CurrentRotation = m_RotationAnchor.transform.localEulerAngles;
+            m_RotatingTo = m_RotatingForBrush ? m_BrushRotation : m_OriginalRotation;
         }
     }
 
