@@ -105,7 +105,9 @@ public class ClipWidth : MonoBehaviour
         }
         for (int i=0; i < m_Renderers.Count; i++) {
             // Each renderer gets its own material instance with the mask shader.
-            m_Renderers[i].material.shader = Shader.Find( m_MaskShaderName );
+            if (m_Renderers[i] != null) {
+                m_Renderers[i].material.shader = Shader.Find( m_MaskShaderName );
+            }
         }
     }
 }
