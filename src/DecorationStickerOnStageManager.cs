@@ -295,9 +295,11 @@ public class DecorationStickerOnStageManager : StickerOnStageManager {
 
         // The clamp returns an offset that is added to the position, pulling the sticker back
         // inside the scene bounds.
-        decorController.transform.position += GenericFunctions.ClampObjectPosition(decorController.gameObject, m_DecorationSceneBounds);
+        if(decorController != null) {
+            decorController.transform.position += GenericFunctions.ClampObjectPosition(decorController.gameObject, m_DecorationSceneBounds);
 
-        NotifyObservers(eStableFtuxStateId.TEACH_ACTIVITY, decorController.gameObject);
+            NotifyObservers(eStableFtuxStateId.TEACH_ACTIVITY, decorController.gameObject);
+        }
 
         return newSticker;
     }
