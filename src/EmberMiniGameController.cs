@@ -331,7 +331,7 @@ public class EmberMiniGameController : MonoBehaviour {
     /// </summary>
     private void OnTimerEnd() {
         // Collects every untapped ember so the game cannot hang when the player stops tapping.
-        CleanGame();
+        CleanGame(m_OnComplete);
     }
 
     private EmberUIController m_EmberController;
@@ -380,6 +380,8 @@ public class EmberMiniGameController : MonoBehaviour {
         ember.gameObject.transform.localPosition = Vector3.zero;
     }
 
+    private bool m_BottomOffsetApplied = false;
+
     /// <summary>
     /// Check the size of the iPhone , assume iPad if not available
     /// </summary>
@@ -388,9 +390,11 @@ public class EmberMiniGameController : MonoBehaviour {
         // Screens under this size get the larger ember scale and a raised bottom edge.
         if(iPhoneValue < 5.56f) {
             m_EmberAnchor.localScale = m_IPhoneEmberScale;
-            // The bottom box is moved itself, so each StartMiniGame call on such a device raises
-            // it by another 50 units.
-            m_BottomPosBox.position = new Vector3(m_BottomPosBox.position.x, (m_BottomPosBox.position.y + BOTTOM_POSITION_OFFSET), m_BottomPosBox.position.z); 
+            // The bottom box is moved itself, so it is raised only once on such a device.
+            if(!m_BottomOffsetApplied) {
+                m_BottomPosBox.position = new Vector3(m_BottomPosBox.position.x, (m_BottomPosBox.position.y + BOTTOM_POSITION_OFFSET), m_BottomPosBox.position.z); 
+                m_BottomOffsetApplied = true;
+            }
         }
     }
 
