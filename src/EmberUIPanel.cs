@@ -347,6 +347,16 @@ public class EmberUIPanel : MonoBehaviour
 		if (timeToFill > 0)
 		{
 			float totalCountDifference = emberTotal - m_CurrentCount;
+			if (totalCountDifference == 0)
+			{
+				StopEmberSfx();
+				EndPulse();
+				if (m_OnTallyingDone != null)
+				{
+					m_OnTallyingDone();
+				}
+				return;
+			}
 			// The speed is signed, so a lower total gives a negative speed for counting down.
 			// Example: from 10 to 30 over 0.5 s gives 40 per second.
 			m_TallySpeed = totalCountDifference / timeToFill;
