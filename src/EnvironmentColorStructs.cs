@@ -18,9 +18,14 @@ public class EnvironmentColorDataDictionary : Utilities.EditableSerializableDict
 			}
 			else
 			{
-				// A duplicate key is shifted by its list index so the entry survives. The result
+				// A duplicate key is shifted by its list index, or further if that is taken, so the entry survives. The result
 				// can be an unnamed eTimeOfDay value.
-				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + i), m_KeyValuePairList [i].Value);
+				int shiftedKey = (int)m_KeyValuePairList [i].Key + i;
+				while (ContainsKey ((DayCycleController.eTimeOfDay)shiftedKey))
+				{
+					++shiftedKey;
+				}
+				Add ((DayCycleController.eTimeOfDay)shiftedKey, m_KeyValuePairList [i].Value);
 			}
 		}
 	}
