@@ -80,11 +80,11 @@ public class ExtendedBezierPath : BezierPath {
         // Extension needs a full first curve; with fewer than four points the call does nothing.
         if (m_Points.Count >= 4) {
             // We do a simple check here, because it can be called many times (by random chance)
+            point -= transform.position;
             if ((point - m_Points[m_Points.Count - 1]).sqrMagnitude < EPSILON) {
                 return;
             }
 
-            point -= transform.position;
             // Extend path
             //          1                                                    3
             // Current -> Control1 ------------------------------------- Control2 -> Control3
@@ -195,7 +195,7 @@ public class ExtendedBezierPath : BezierPath {
             float pathLengthReached = 0;
             float currentSegmentLength = 0f;
             //Using path points to be able to generate without any Bezier calculations (and smaller space between generations)
-            for (int pathPoint = 0; pathPoint < m_PathPoints.Count - 2; pathPoint++) {
+            for (int pathPoint = 0; pathPoint < m_PathPoints.Count - 1; pathPoint++) {
                 prevPoint = m_PathPoints[pathPoint];
                 nextPoint = m_PathPoints[pathPoint + 1];
                 currentSegmentLength = Vector3.Distance (prevPoint, nextPoint);
@@ -248,9 +248,8 @@ public class ExtendedBezierPath : BezierPath {
             
         //If the depth is before the path, return 0, or slightly below 0 using the path length and path depth
         if (m_PathPoints [0].z >= targetZDepth) {
-            // Before the path start the result is negative, measured from the path's last point,
-            // not its first.
-            return - (targetZDepth - m_PathPoints [m_PathPoints.Count - 1].z) / (Length);
+            // Before the path start the result is negative, measured from the path's first point.
+            return (targetZDepth - m_PathPoints [0].z) / (Length);
         }
 
         //If the depth is beyong the path, return 1, or slightly above 1
@@ -264,7 +263,7 @@ public class ExtendedBezierPath : BezierPath {
         float currentSegmentLength = 0f;
         float segmentZLength = 0f;
         //Find in which segment the point is on
-        for (int i = 1; i < m_PathPoints.Count - 1; i++) {
+        for (int i = 1; i < m_PathPoints.Count; i++) {
             prevPoint = m_PathPoints [i - 1];
             currPoint = m_PathPoints [i];
                 
