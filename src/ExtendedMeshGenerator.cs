@@ -45,9 +45,9 @@ public class ExtendedMeshGenerator : MeshGenerator
         // Spawn positions step one unit at a time from the upper-left vertex up to, not including,
         // the next vertex in x and in z, so a 3-unit cell yields 3x3 positions. y keeps the
         // upper-left vertex's height.
-        for (float y = m_Vertices[nUlIndex].z; y < m_Vertices[nUlIndex + NbCols].z; y++)
+        for (float y = m_Vertices[nUlIndex].z; nUlIndex + NbCols < m_Vertices.Length && y < m_Vertices[nUlIndex + NbCols].z; y++)
         {
-            for (float x = m_Vertices[nUlIndex].x; x < m_Vertices[nUlIndex + 1].x; x++)
+            for (float x = m_Vertices[nUlIndex].x; nUlIndex + 1 < m_Vertices.Length && x < m_Vertices[nUlIndex + 1].x; x++)
             {
                 vert.x = x;
                 vert.z = y;
