@@ -104,6 +104,13 @@ public class ExtendedScrollableView : ScrollableView
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        foreach (KeyValuePair<Material, Material> pair in m_OriginalMaterials)
+        {
+            if (pair.Key != pair.Value)
+            {
+                Destroy(pair.Value);
+            }
+        }
         m_OriginalMaterials.Clear();
     }
 
@@ -181,10 +188,13 @@ public class ExtendedScrollableView : ScrollableView
                     m.SetFloat(SHADER_PROPERTY_TOP, clipPosTopOrLeft);
                     m.SetFloat(SHADER_PROPERTY_BOTTOM, clipPosBottomOrRight);
                     m_OriginalMaterials.Add(rend.sharedMaterial, m);
+                    m_OriginalMaterials.Add(m, m);
                 }
-                // Reassigns via the map; a material that is already a clipping copy is not a key
-                // and gets copied again.
+                // Reassigns via the map; a clipping copy is also keyed to itself, so it is reused
+                // and given the current clip values.
                 rend.sharedMaterial = m_OriginalMaterials[rend.sharedMaterial];
+                rend.sharedMaterial.SetFloat(SHADER_PROPERTY_TOP, clipPosTopOrLeft);
+                rend.sharedMaterial.SetFloat(SHADER_PROPERTY_BOTTOM, clipPosBottomOrRight);
             }
         }
 
