@@ -139,7 +139,7 @@ public class FineWeatherEffect : WeatherEffect
     protected override void FadeOutUpdate(float ratio)
     {
         base.FadeOutUpdate(ratio);
-        if (m_LensFlare != null && m_LensFlareBrightness.ContainsKey(m_CurrentTimeOfDay) && m_LensFlare.brightness > m_LensFlareBrightness[m_CurrentTimeOfDay])
+        if (m_LensFlare != null && m_LensFlareBrightness.ContainsKey(m_CurrentTimeOfDay) && m_LensFlare.brightness <= m_LensFlareBrightness[m_CurrentTimeOfDay])
         { 
             m_LensFlare.brightness = Mathf.Lerp(m_LensFlareBrightness[m_CurrentTimeOfDay], 0.0f, ratio);
         }
