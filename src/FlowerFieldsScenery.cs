@@ -110,9 +110,9 @@ public class FlowerFieldsScenery : PropSceneryManager
         {
             currentVertex.x = leftRange;
 
-            // A patch is tried when the calculator forces it or the random roll exceeds the
+            // A patch is tried when the calculator forces it or the random roll falls below the
             // current probability; any other roll advances the cycle.
-            if (m_FlowerPatchFrequency.IsForced || m_FlowerPatchFrequency.CurrentProbability < Random.value)
+            if (m_FlowerPatchFrequency.IsForced || Random.value < m_FlowerPatchFrequency.CurrentProbability)
             {
                 bool canSpawn = true;
 
