@@ -559,7 +559,7 @@ public static class FrameUpdateVariables {
 				{
 					if (fPreviousDistance > 0)
 					{
-						fRatio = (lookBehind + fDifference) / (fPreviousDistance + fDifference);
+						fRatio = (lookBehind - fDifference) / (fPreviousDistance + fDifference);
 					}
 
 					lookBehind = 0f;
