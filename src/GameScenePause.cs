@@ -181,7 +181,8 @@ public class GameScenePause : MonoBehaviour
 
     private void OnPauseButtonFired()
     {
-        if (m_GameSceneView.PlayerContext.PreviousStateId == "FAILEDRUN_STATE"
+        if (m_GameSceneView.PlayerContext.CurrentState.StateId == "FAILEDRUN_STATE"
+        || m_GameSceneView.PlayerContext.CurrentState.StateId == "GAME_OVER_STATE"
         || m_GameSceneView.PlayerContext.CurrentState.StateId == "SUCCESSFULRUN_STATE")
         {
             return; // Don't pause when game is over
@@ -280,6 +281,7 @@ public class GameScenePause : MonoBehaviour
 
         PauseManager.Instance.Resume();
 
+        FlowManager.Instance.OnBackButtonPressed -= OnPauseButtonFired;
         FlowManager.Instance.OnBackButtonPressed += OnPauseButtonFired;
 
         // After a successful INSERT_COINS action, running starts again and the HUD is shown,
