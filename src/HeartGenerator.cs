@@ -134,14 +134,14 @@ public class HeartGenerator : PathItemGenerator
     }
 
     /// <summary>
-    /// The defaults apply only when the Health root and the key exist but the value is not a table.
-    /// Otherwise the map stays empty and every probability is 0. The jsonFile is destroyed
-    /// afterwards, so the caller must not reuse it.
+    /// The defaults apply when the Health root or the key is missing, or the value is not a table.
+    /// The jsonFile is destroyed afterwards, so the caller must not reuse it.
     /// </summary>
     private void Load(JSONFile jsonFile)
     {
         SpawningProbabilitiesPerLifeCount.Clear();
         List<string> keys = jsonFile.GetAllKeys();
+        Hashtable heartSpawningHashtable = null;
 
         if (keys.Contains(HEALTH_ROOT))
         {
@@ -149,26 +149,26 @@ public class HeartGenerator : PathItemGenerator
 
             if(health != null && health.ContainsKey(CONFIG_LIFE_SPAWNING_PROBABILITIES))
             {
-                Hashtable heartSpawningHashtable = health[CONFIG_LIFE_SPAWNING_PROBABILITIES] as Hashtable;
+                heartSpawningHashtable = health[CONFIG_LIFE_SPAWNING_PROBABILITIES] as Hashtable;
+            }
+        }
 
-                if(heartSpawningHashtable == null)
-                {
-                    heartSpawningHashtable = DEFAULT_SPAWNING_PROBABILITY;
-                }
+        if(heartSpawningHashtable == null)
+        {
+            heartSpawningHashtable = DEFAULT_SPAWNING_PROBABILITY;
+        }
 
-                foreach (object key in heartSpawningHashtable.Keys)
+        foreach (object key in heartSpawningHashtable.Keys)
+        {
+            int respawnLimit = 0;
+            if (int.TryParse(key.ToString(), out respawnLimit))
+            {
+                float price = 0;
+                if (float.TryParse(heartSpawningHashtable[key].ToString(), out price))
                 {
-                    int respawnLimit = 0;
-                    if (int.TryParse(key.ToString(), out respawnLimit))
-                    {
-                        float price = 0;
-                        if (float.TryParse(heartSpawningHashtable[key].ToString(), out price))
-                        {
-                            // Add throws on a duplicate key, such as "1" and "01" both parsing to
-                            // 1.
-                            SpawningProbabilitiesPerLifeCount.Add(respawnLimit, price);
-                        }
-                    }
+                    // Add throws on a duplicate key, such as "1" and "01" both parsing to
+                    // 1.
+                    SpawningProbabilitiesPerLifeCount.Add(respawnLimit, price);
                 }
             }
         }
