@@ -47,7 +47,7 @@ public class JalnoVo : MonoBehaviour
          m_FallingPetals.Play();
       }
 
-      SetupTextBlur(showIntro);
+      SetupTextBlur(!showIntro);
 
       if (showIntro)
       {
