@@ -453,6 +453,7 @@ public class JalriZaLoadingScreen : LoadingScreen
             // the OnHidden branch instead of the tree branch.
             m_LoadingScreenType = eLoadingScreenType.WHITE;
             DisplayWhiteLoadingScreen();
+            yield break;
         }
 
         // Add delay
