@@ -115,7 +115,7 @@ public class MainMenuCharacterBehaviour : CharacterBehaviour {
         if (!m_IsForward) {
             m_IsForward = true;
             if (immediate) {
-                m_CharacterAnchor.position = m_ForwardPosition;
+                m_CharacterAnchor.localPosition = m_ForwardPosition;
             } else {
                 if (m_Animator != null && m_AnimatorData != null) {
                     // The walk speed is set here and reset to 0 in OnMoveDone; moving backward
@@ -132,7 +132,7 @@ public class MainMenuCharacterBehaviour : CharacterBehaviour {
         if (m_IsForward) {
             m_IsForward = false;
             if (immediate) {
-                m_CharacterAnchor.position = m_StartPosition;
+                m_CharacterAnchor.localPosition = m_StartPosition;
             } else {
                 if (m_Animator != null && m_AnimatorData != null) {
                     m_Animator.SetFloat(m_AnimatorData.SpeedHash, -m_AnimatorData.NeutralWalk);
@@ -172,9 +172,9 @@ public class MainMenuCharacterBehaviour : CharacterBehaviour {
             // The tween time scales with the distance still left to cover, so a reversal partway
             // through stays at the same pace. For example, if the anchor is 40% of the way
             // forward, moving forward takes 0.6 × 0.5 = 0.3 s and moving back takes 0.2 s.
-            timeDelay = (1f - (Vector3.Distance(m_CharacterAnchor.position, m_StartPosition) / Vector3.Distance(m_StartPosition, m_ForwardPosition))) * TIME_FOR_FULL_MOVE;
+            timeDelay = (1f - (Vector3.Distance(m_CharacterAnchor.localPosition, m_StartPosition) / Vector3.Distance(m_StartPosition, m_ForwardPosition))) * TIME_FOR_FULL_MOVE;
         } else {
-            timeDelay = (Vector3.Distance(m_CharacterAnchor.position, m_StartPosition) / Vector3.Distance(m_StartPosition, m_ForwardPosition)) * TIME_FOR_FULL_MOVE;
+            timeDelay = (Vector3.Distance(m_CharacterAnchor.localPosition, m_StartPosition) / Vector3.Distance(m_StartPosition, m_ForwardPosition)) * TIME_FOR_FULL_MOVE;
         }
 
         Hashtable table = new Hashtable();
