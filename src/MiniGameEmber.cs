@@ -98,9 +98,8 @@ public class MiniGameEmber : MonoBehaviour
         }
 
         RemovePulseHint();
-        // Stops every iTween in the scene, not only this ember's; Collect stops just this object's
-        // tweens.
-        iTween.Stop();
+        // Stops only this ember's tweens, as Collect does, so other embers keep animating.
+        iTween.Stop(gameObject);
         StopAllCoroutines();
 
         m_OnCollectedCallBack = null;
