@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Stores obstacle data including available actions lanes and biomes where it can be used.
@@ -142,9 +143,13 @@ public class ObstacleData
 	public ObstacleData(ObstacleData obsData)
 	{
 		m_ObstacleId = obsData.ObstacleId;
-		m_LaneActions = obsData.LaneActions;
-		m_BiomeIds = obsData.BiomeIds;
-		m_WeatherIds = obsData.WeatherIds;
+		m_IsEventTrigger = obsData.IsEventTrigger;
+		foreach (List<sLaneAction> laneRow in obsData.LaneActions)
+		{
+			m_LaneActions.Add(new List<sLaneAction>(laneRow));
+		}
+		m_BiomeIds = new List<string>(obsData.BiomeIds);
+		m_WeatherIds = new List<string>(obsData.WeatherIds);
 		m_Type = obsData.ObstacleType;
 		m_ValidationInfo = obsData.ValidationInfo;
 	}
@@ -406,7 +411,7 @@ public class ObstacleData
 								}
 								if (parsedType.Length > 1)
 								{
-									if (!float.TryParse(parsedType[1], out offset))
+									if (!float.TryParse(parsedType[1], NumberStyles.Float, CultureInfo.InvariantCulture, out offset))
 									{
 										m_ValidationInfo.AddWarning("No height offset is defined for obstacle action '" + str + "' for obstacle '" + m_ObstacleId + "'.");
 									}
