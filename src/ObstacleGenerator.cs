@@ -63,18 +63,18 @@ public class ObstacleGenerator : PathItemGenerator
 
             if (obstacle != null)
             {
-                // An even row count shifts this and every later obstacle in the row by 1.5 on z,
-                // because position is reused inside the loop.
+                // An even row count shifts this obstacle by 1.5 on z.
+                Vector3 obstaclePosition = position;
                 if (obstacle.Data.NbRows % 2 == 0)
                 {
-                    position.z += 1.5f;
+                    obstaclePosition.z += 1.5f;
                 }
 
                 offset.x = GetLaneOffset(obstacleAnchor.LaneIndex);
                 offset.y = obstacleAnchor.HeightOffset;
                 offset.y += obstacleAnchor.LaneIndexFloored < laneHeightOffsets.Length ? laneHeightOffsets[obstacleAnchor.LaneIndexFloored] : 0f;
 
-                obstacle.Reposition(position, lookAt, offset);
+                obstacle.Reposition(obstaclePosition, lookAt, offset);
 
                 if (obstacle is RespawnObstacle)
                 {
