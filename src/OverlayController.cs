@@ -51,9 +51,11 @@ public class OverlayController : MonoBehaviour
             if (changeLayer)
                 m_Item.ChangeLayersRecursively(overlay.layer);
 
-            // Adds the overlay's Z plus OFFSET_FROM_OVERLAY to the current Z, rather than
-            // assigning it. ResetValues restores the stored depth.
-            m_Item.transform.position += new Vector3(0, 0, overlay.transform.position.z + OFFSET_FROM_OVERLAY);
+            // Assigns the overlay's Z plus OFFSET_FROM_OVERLAY as the item's Z. ResetValues
+            // restores the stored depth.
+            Vector3 itemPosition = m_Item.transform.position;
+            itemPosition.z = overlay.transform.position.z + OFFSET_FROM_OVERLAY;
+            m_Item.transform.position = itemPosition;
 
         }
 
@@ -283,9 +285,10 @@ public class OverlayController : MonoBehaviour
         if (m_FadeTime <= 0.0f)
         {
             SetAlpha(1.0f);
-            // A zero fade time shows the overlay at once. The timer stays at zero, so Update never
-            // calls OnFadeCompleted, and onFadedIn does not run here.
+            // A zero fade time shows the overlay at once. The timer becomes Epsilon, so the next
+            // unpaused Update calls OnFadeCompleted, and onFadedIn does not run here.
             m_FadeTime = Mathf.Epsilon; // If below zero, OutQuad badly underflows
+            m_Timer = m_FadeTime;
         }
         else
         {
@@ -307,6 +310,7 @@ public class OverlayController : MonoBehaviour
         if (m_State == null)
         {
             m_State = eState.FADING_OUT;
+            m_OnFadeCompleted = onFadedOut;
             OnFadeCompleted();
             return;
         }
@@ -339,12 +343,8 @@ public class OverlayController : MonoBehaviour
 
     private void OnFadeCompleted()
     {
-        if (m_OnFadeCompleted != null)
-        {
-            // The callback is cleared after it runs, so it fires at most once per fade.
-            m_OnFadeCompleted();
-            m_OnFadeCompleted = null;
-        }
+        OnStateCompleted onFadeCompleted = m_OnFadeCompleted;
+        m_OnFadeCompleted = null;
 
         m_Timer = 0.0f;
 
@@ -371,6 +371,12 @@ public class OverlayController : MonoBehaviour
                     Destroy(gameObject);
                 }
                 break;
+        }
+
+        if (onFadeCompleted != null)
+        {
+            // The callback is cleared before it runs, so it fires at most once per fade.
+            onFadeCompleted();
         }
     }
 }
