@@ -65,6 +65,7 @@ public class Petal : PathItem
     [SerializeField]
     private List<GameObject> m_PetalLeaves = new List<GameObject>();
     private List<PetalLeaf> m_PetalLeaveItems = new List<PetalLeaf>();
+    private Dictionary<GameObject, Vector3> m_PetalLeavesOriginalPositions = new Dictionary<GameObject, Vector3>();
 
 	/// <summary>
 	/// Initialize the specified petalType.
@@ -221,14 +222,21 @@ public class Petal : PathItem
     }
 
     /// <summary>
-    /// Each container gets a random offset of up to ±0.3 on x and y and none on z; because this is
-    /// added, it stacks on earlier offsets.
+    /// Each container gets a random offset of up to ±0.3 on x and y and none on z, applied to its
+    /// original local position.
     /// </summary>
     private void RandomizePetalLeavesPosition() 
     {
         foreach (GameObject petalLeafObj in m_PetalLeaves)
         {
-            petalLeafObj.transform.localPosition += new Vector3(Random.Range(-RAMDOM_POSITION_LIMIT.x, RAMDOM_POSITION_LIMIT.x),
+            Vector3 originalPosition;
+            if (!m_PetalLeavesOriginalPositions.TryGetValue(petalLeafObj, out originalPosition))
+            {
+                originalPosition = petalLeafObj.transform.localPosition;
+                m_PetalLeavesOriginalPositions.Add(petalLeafObj, originalPosition);
+            }
+
+            petalLeafObj.transform.localPosition = originalPosition + new Vector3(Random.Range(-RAMDOM_POSITION_LIMIT.x, RAMDOM_POSITION_LIMIT.x),
                                                                 Random.Range(-RAMDOM_POSITION_LIMIT.y, RAMDOM_POSITION_LIMIT.y),
                                                                 Random.Range(-RAMDOM_POSITION_LIMIT.z, RAMDOM_POSITION_LIMIT.z));
         }
