@@ -8,7 +8,6 @@ using TMPro;
 public class PetalMeter : MonoBehaviour   
 {
 	private const string CUTOFF_PROPERTY = "_Cutoff";
-	private const int MAX_NUMBER_DIGITS = 4;
 	private const string NUMBER_FORMAT = "{0}k";
 	private const float MAX_NUMBER = 10000f;
 	
@@ -134,20 +133,9 @@ public class PetalMeter : MonoBehaviour
 		}
 		else
 		{
-			float petalCountFloat = petalCount;
-			int numDigitsExtra = 1;
-			// Counts digits plus one: 12345 divides 12345 → 1.2345 → 0.12345, so the loop ends at
-			// 6.
-			while (petalCountFloat > 1.0f)
-			{
-				petalCountFloat /= 10.0f;
-				numDigitsExtra++;
-			}
-			
-			// 6 - 4 = 2, so 12345 / 10^3 = 12.345 and the text reads "12.35k" (rounded by the
+			// Shown in thousands, so 12345 reads "12.35k" and 123456 reads "123.46k" (rounded by the
 			// "0.00" format).
-			numDigitsExtra -= MAX_NUMBER_DIGITS;
-			petalCountFloat = petalCount / Mathf.Pow(10.0f, numDigitsExtra + 1);
+			float petalCountFloat = petalCount / 1000.0f;
 			return string.Format(NUMBER_FORMAT,petalCountFloat.ToString("0.00"));
 		}
 	}
