@@ -36,6 +36,7 @@ public class PetalUIController : MonoBehaviour
     private bool m_RequestRewardAdCache;
     private int m_PetalCount;
     private float m_PetalMultiplier = 1f;
+    private float m_PetalFraction = 0f;
 
     #region Serialised Data Members
     [Header("HUD")]
@@ -115,6 +116,7 @@ public class PetalUIController : MonoBehaviour
         m_PayoffPetalPickupEffect.transform.parent = effectAnchor;
         // Reset first so a missing config list, or an FTUX ride, leaves the multiplier at 1.
         m_PetalMultiplier = 1f;
+        m_PetalFraction = 0f;
         ArrayList petalMultipliers = GenericFunctions.GetConfigurationArrayList(CONFIG_KEY_ENHANCEMENT_MULTIPLIERS);
         if(petalMultipliers!= null && !playerContext.RideDefinition.IsFTUX)
         {
@@ -143,9 +145,11 @@ public class PetalUIController : MonoBehaviour
             petalValue = PetalValues[petalItem.Petal_Type];
         }
 
-        // The multiplier is cut to an int, so 1.5 counts as 1 and anything under 1 gives zero
-        // petals.
-        petalValue *= (int)m_PetalMultiplier;
+        // The multiplier scales the value; the part below a whole petal is carried to the next
+        // pickup, so 1.5 gives 1, 2, 1, 2... and the ride's total follows the multiplier.
+        float scaledValue = petalValue * m_PetalMultiplier + m_PetalFraction;
+        petalValue = Mathf.FloorToInt(scaledValue);
+        m_PetalFraction = scaledValue - petalValue;
         m_PetalCount += petalValue;
 
         GameEvents.Fire(GameEvent.OnItemCollected, this, TrophySystem.eCollectibleId.PETALS_TOTAL, RideDefinition.CharacterId,petalValue);
