@@ -348,8 +348,8 @@ public class PlayerHealthUIElement : MonoBehaviour
 	private void UpdateHeartLosingSequence()
 	{
 		m_FillingSprite.transform.localScale = Vector3.Lerp(m_OriginalScale, m_MaxScale, m_SequenceTimer.Ratio);
-		// The alpha rises with Ratio here as well, while the sprite grows toward m_MaxScale.
-		m_FillingSprite.Alpha = m_SequenceTimer.Ratio;
+		// The alpha falls as Ratio rises, while the sprite grows toward m_MaxScale.
+		m_FillingSprite.Alpha = 1.0f - m_SequenceTimer.Ratio;
 	}
 
 	private void OnHeartLost()
