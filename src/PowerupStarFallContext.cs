@@ -105,24 +105,24 @@ public class PowerupStarFallContext : PowerupProjectileContext {
 	public override void HighEndOptimization() {
 		base.HighEndOptimization();
 
-		// Each tier pushes its chosen system as the template. A null result is pushed as well, and
-		// PopulatePool would then clone null.
-		m_TrailPool.Push(GetOptimizedParticleSystem(m_OptimizedTrails, TieredOptimizationHelper.eDeviceClass.HIGH_END));
-        m_ExplosionPool.Push(GetOptimizedParticleSystem(m_OptimizedExplosions, TieredOptimizationHelper.eDeviceClass.HIGH_END));
+		// Each tier pushes its chosen system as the template. A null result is not pushed, so
+		// PopulatePool never clones null.
+		PushTemplate(GetOptimizedParticleSystem(m_OptimizedTrails, TieredOptimizationHelper.eDeviceClass.HIGH_END), m_TrailPool);
+        PushTemplate(GetOptimizedParticleSystem(m_OptimizedExplosions, TieredOptimizationHelper.eDeviceClass.HIGH_END), m_ExplosionPool);
 	}
 
 	public override void MidEndOptimization() {
 		base.MidEndOptimization();
 
-        m_TrailPool.Push(GetOptimizedParticleSystem(m_OptimizedTrails, TieredOptimizationHelper.eDeviceClass.MID_END));
-        m_ExplosionPool.Push(GetOptimizedParticleSystem(m_OptimizedExplosions, TieredOptimizationHelper.eDeviceClass.MID_END));
+        PushTemplate(GetOptimizedParticleSystem(m_OptimizedTrails, TieredOptimizationHelper.eDeviceClass.MID_END), m_TrailPool);
+        PushTemplate(GetOptimizedParticleSystem(m_OptimizedExplosions, TieredOptimizationHelper.eDeviceClass.MID_END), m_ExplosionPool);
 	}
 
 	public override void LowEndOptimization() {
 		base.LowEndOptimization();
 
-        m_TrailPool.Push(GetOptimizedParticleSystem(m_OptimizedTrails, TieredOptimizationHelper.eDeviceClass.LOW_END));
-        m_ExplosionPool.Push(GetOptimizedParticleSystem(m_OptimizedExplosions, TieredOptimizationHelper.eDeviceClass.LOW_END));
+        PushTemplate(GetOptimizedParticleSystem(m_OptimizedTrails, TieredOptimizationHelper.eDeviceClass.LOW_END), m_TrailPool);
+        PushTemplate(GetOptimizedParticleSystem(m_OptimizedExplosions, TieredOptimizationHelper.eDeviceClass.LOW_END), m_ExplosionPool);
 	}
 
     protected ParticleSystem GetOptimizedParticleSystem(TieredOptimizationDictionaries.OptimizedParticleSystems dictionary, TieredOptimizationHelper.eDeviceClass deviceClass) {
@@ -130,6 +130,12 @@ public class PowerupStarFallContext : PowerupProjectileContext {
             return dictionary.GetParticleSystem(deviceClass);
         }
         return null;
+    }
+
+    private void PushTemplate(ParticleSystem system, Stack<ParticleSystem> pool) {
+        if (system != null) {
+            pool.Push(system);
+        }
     }
 #endregion
 }
