@@ -203,10 +203,10 @@ public class ProgressionVineRenderer : MonoBehaviour
                 m_BaseMaterial = Instantiate(m_BaseMaterial);
                 m_BaseMaterial.mainTexture = m_Texture;
                 m_Camera.targetTexture = m_Texture;
-                // The ortho size is four times the viewport height so the camera spans four bands,
-                // one per state, stacked vertically; the aspect is set to match.
-                m_Camera.orthographicSize = VIEWPORT_SIZE.y * 4;
-                m_Camera.aspect = VIEWPORT_SIZE.x / m_Camera.orthographicSize;
+                // The ortho size is twice the viewport height (half of four heights) so the camera
+                // spans four bands, one per state, stacked vertically; the aspect is set to match.
+                m_Camera.orthographicSize = VIEWPORT_SIZE.y * 2;
+                m_Camera.aspect = VIEWPORT_SIZE.x / (m_Camera.orthographicSize * 2);
             }
 
             m_BlossomAnim = m_Blossom.GetComponentInChildren<LandanoAnimator>();
