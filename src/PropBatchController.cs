@@ -187,8 +187,9 @@ public class PropBatchController : MeshedBatchController<Prop>
         for (j = 0; j < prop.MeshTransforms.Length; ++j)
         {
           combine.transform = prop.MeshTransforms[j];
-          // Sets the UVs on the shared source mesh just before copying it in, so each instance
-          // keeps its own UVs; CombineMeshes reads them at that point.
+          // Copies the source mesh for each instance and sets its UVs there, so each instance
+          // keeps its own UVs until CombineMeshes reads them.
+          combine.mesh = Instantiate(prop.SourceMesh);
           combine.mesh.uv = prop.MeshUVs[j];
           m_CombineInstances[k] = combine;
           ++k;
@@ -197,6 +198,12 @@ public class PropBatchController : MeshedBatchController<Prop>
 
       //Create the _CombinationMesh.
       CombinationMesh.CombineMeshes(m_CombineInstances, true);
+
+      //Release the per-instance mesh copies.
+      for (k = 0; k < m_CombineInstances.Length; ++k)
+      {
+        Destroy(m_CombineInstances[k].mesh);
+      }
 
       //Reset.
       m_BatchModified = false;
