@@ -90,7 +90,7 @@ public class Pulse : MonoBehaviour {
     /// </summary>
     public void CountedPulse(float cycles, Action onComplete = null ) {
         m_NumCycles = cycles;
-        m_CyclesStartTime = m_Timer;
+        m_CyclesStartTime = 0f;
         m_OnCyclesComplete = onComplete;
         m_IsCycling = true;
         IsEnabled = true;
