@@ -155,7 +155,10 @@ public class RevealPuffController : MonoBehaviour, IPausable
     {
         for( int i = 0; i < ParticleSystems.Count; i++ )
         {
-            ParticleSystems[ i ].Pause();
+            if( ParticleSystems[ i ].isPlaying )
+            {
+                ParticleSystems[ i ].Pause();
+            }
         }
     }
 
@@ -163,7 +166,10 @@ public class RevealPuffController : MonoBehaviour, IPausable
     {
         for( int i = 0; i < ParticleSystems.Count; i++ )
         {
-            ParticleSystems[ i ].Play();
+            if( ParticleSystems[ i ].isPaused )
+            {
+                ParticleSystems[ i ].Play();
+            }
         }
     }
 

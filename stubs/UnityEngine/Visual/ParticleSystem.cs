@@ -55,6 +55,8 @@ namespace UnityEngine
 
         public bool isPlaying { get { Refresh(); return m_Playing && !m_Paused; } }
 
+        public bool isPaused { get { return m_Paused; } }
+
         public void Play(bool withChildren = true)
         {
             foreach (ParticleSystem system in Targets(withChildren))
