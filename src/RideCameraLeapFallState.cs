@@ -12,6 +12,12 @@ public class RideCameraLeapFallState : RideCameraState
     /// </summary>
     private bool m_HasPassedEndHeight = false;
 
+    public override void OnBegin()
+    {
+        base.OnBegin();
+        m_HasPassedEndHeight = false;
+    }
+
     public override void UpdateState()
     {
         base.UpdateState();
