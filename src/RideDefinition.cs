@@ -186,9 +186,9 @@ public class RideDefinition : ScriptableObject {
         }
 
         if ( !AchievementManager.Instance.AreAllAchievementsEarned( CharacterId ) ) {
-            // Here m_PetalGoal still holds its previous value; it is replaced only at the end of
-            // Initialize.
-            m_StartHighScore = m_PetalGoal;
+            // m_PetalGoal is replaced only at the end of Initialize, so this ride's goal is
+            // computed here directly.
+            m_StartHighScore = GetNextPetalGoal();
         } else {
             m_StartHighScore = AchievementManager.Instance.GetHighScore( CharacterId );
         }
