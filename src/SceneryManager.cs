@@ -22,9 +22,9 @@ public class SceneryManager : BaseSceneryManager<BatchingAnchor, PropBatchContro
 	public bool IsAppearing
 	{
 		get { return m_FadeSpeed > 0f; }
-		// Fade out negates m_FadeOutSpeed; with its default of -1 the result is positive, so
-		// IsAppearing stays true.
-		set { m_FadeSpeed = value ? m_FadeInSpeed : -m_FadeOutSpeed; }
+		// Fade out always uses a negative speed, whatever the sign of m_FadeOutSpeed, so
+		// IsAppearing becomes false.
+		set { m_FadeSpeed = value ? m_FadeInSpeed : -Mathf.Abs(m_FadeOutSpeed); }
 	}
 	#endregion
 	
