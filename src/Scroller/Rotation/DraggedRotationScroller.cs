@@ -241,7 +241,7 @@ namespace Scroller.Rotation
 			float currentRotation = Mathf.Rad2Deg * Mathf.Atan2(originalMousePosationWorld.y - m_CenterPoint.position.y, originalMousePosationWorld.x - m_CenterPoint.position.x);
 
 			// The Delta angle by which the object has been dragged
-			float deltaRotation = originalRotation - currentRotation;
+			float deltaRotation = Mathf.DeltaAngle(currentRotation, originalRotation);
 
 			// Update scrolling momentum.  Limit momentum to maximun allowable
 			m_Momentum = Mathf.Sign(deltaRotation) * Mathf.Clamp(Mathf.Abs(deltaRotation), 0, m_MaxAbsMomentum);
