@@ -195,6 +195,7 @@ public class SegmentSelectionView : View
         m_AvailableSegments.Sort(SortAlphabetically);
 
         // Convert list of available segments to available segment ids.
+        m_AvailableSegmentIds.Clear();
         m_AvailableSegments.ForEach(x => m_AvailableSegmentIds.Add(x.SegmentId));
 
         // Create a dropdown for the segment panel.
