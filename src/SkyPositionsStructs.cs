@@ -20,7 +20,12 @@ public class SkyPositionsDictionary : Utilities.EditableSerializableDictionary<D
 			}
 			else
 			{
-				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + i), m_KeyValuePairList [i].Value);
+				int offset = i;
+				while (ContainsKey ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset)))
+				{
+					++offset;
+				}
+				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset), m_KeyValuePairList [i].Value);
 			}
 		}
 	}
