@@ -652,6 +652,9 @@ public class StableDataManager
             case ActivityScrollableObject.eActivity.BRUSH:
                 m_BrushData.Select(itemId, characterId);
                 break;
+            case ActivityScrollableObject.eActivity.FOOD:
+                m_FoodData.Select(itemId, characterId);
+                break;
             case ActivityScrollableObject.eActivity.ARMOR:
                 m_ArmorData.Select(itemId, characterId);
                 break;
