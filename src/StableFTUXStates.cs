@@ -62,9 +62,9 @@ public class ActivityFtuxState : State
 	{
 		if (!string.IsNullOrEmpty(m_VoString))
 		{
-			if (m_WaitForVoToEndFtux)
+			if (m_WaitForVoToEndFtux && (!m_PlayVOOnce || !m_HasHeardVO))
 			{
-				// The flag is raised even if the line is skipped as already heard; it is cleared
+				// The flag is raised only when the line will play; it is cleared
 				// only in OnVoDone.
 				WaitForVoToEndFtux();
 			}
