@@ -36,6 +36,7 @@ public class StableFairyGuideBehaviour : HintFairyGuideBehaviour
 	private Vector3 m_DraggOffset = new Vector3(70, 0, -50);
 	private bool m_isPlaying = false;
 	private Action m_OnFadeOutDone = null;
+	private Action m_OnRoutineDone = null;
 	#endregion
 
 	#region Properties
@@ -93,6 +94,7 @@ public class StableFairyGuideBehaviour : HintFairyGuideBehaviour
 	{
 		m_isPlaying = true;
 		m_BehaviourTimer.Stop();
+		m_OnRoutineDone = onDone;
 		// The wheel gesture and its 2 second timer start only after the fade-in completes, in
 		// OnFairyGuideFadeInWheel.
 		FadeInIdle(m_ScrollWheelAnchor.position, snapToPosition, OnFairyGuideFadeInWheel);
@@ -109,6 +111,7 @@ public class StableFairyGuideBehaviour : HintFairyGuideBehaviour
 	{
 		m_BehaviourTimer.Stop();
 		m_isPlaying = true;
+		m_OnRoutineDone = null;
 		FadeInIdle(position, snapToPosition, OnFairyGuideFadeInBrush);
 	}
 
@@ -235,7 +238,9 @@ public class StableFairyGuideBehaviour : HintFairyGuideBehaviour
 
 	private void OnBehaviourTimerDone()
 	{
-		FairyGuideFadeOut();
+		Action onDone = m_OnRoutineDone;
+		m_OnRoutineDone = null;
+		FairyGuideFadeOut(onDone);
 	}
 	#endregion
 }
