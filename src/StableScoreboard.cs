@@ -71,11 +71,11 @@ public class StableScoreboard : MonoBehaviour
 
     public void UpdateScore()
     {
-        if(m_CurrentHighScore < m_TargetHighScore && !m_ScoreHasUpdated)
+        if(m_CurrentHighScore <= m_TargetHighScore && !m_ScoreHasUpdated)
         {
             // The step is sized so the full gap is covered in SCORE_UPDATE_TIME seconds. For
-            // example, going from 100 to 400 at 60 fps adds 5 per frame. If the target is not
-            // above the current value, nothing moves and the callback never fires.
+            // example, going from 100 to 400 at 60 fps adds 5 per frame. If the target equals
+            // the current value, the count-up finishes on the first frame.
             m_CurrentHighScore += (m_TargetHighScore - m_StartScore) * (Time.deltaTime / SCORE_UPDATE_TIME);
             if (m_CurrentHighScore >= m_TargetHighScore)
             {
