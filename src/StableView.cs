@@ -351,6 +351,7 @@ public class StableView : View
 
         if (m_MiniGameController != null)
         {
+            this.m_MinigameDone = false;
             m_MiniGameController.CleanGame(this.MiniGameComplete);
         }
 
