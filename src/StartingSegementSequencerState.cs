@@ -14,6 +14,7 @@ public class StartingSegementSequencerState : PathItemGeneratorSequencerState
     {
         base.OnBegin();
         m_StartingSegments.Clear();
+        m_SegmentIndex = 0;
         Segment segment = null;
         // Ids that resolve to null are skipped, so the index counts resolved segments only.
         for (int i = 0; i < m_StartSegmentIds.Count; i++)
