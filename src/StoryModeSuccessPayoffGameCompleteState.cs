@@ -27,8 +27,8 @@ public class StoryModeSuccessPayoffGameCompleteState : StoryModeSuccessPayoffSta
             (FlowManager.Instance.CurrentView as TreetopView).StartFinalPayoff();
         }
             
-        // The completion callback casts CurrentView to TreetopView without checking, so that view
-        // must still be current when the VO ends.
+        // The completion callback drives TreetopView only if that view is still current
+        // when the VO ends.
         NotifyObservers(VoiceoverEventHandler.BuildParameters(EVENT_GAME_COMPLETE, null, null, resource => OnPayoffVOComplete()));
         
         // Touches stay off until the VO callback turns them back on.
@@ -64,8 +64,12 @@ public class StoryModeSuccessPayoffGameCompleteState : StoryModeSuccessPayoffSta
     {
         TouchManager.Instance.IsHandlingTouches = true;
         
-        ((TreetopView)FlowManager.Instance.CurrentView).StartBranchCompletePayoff();
-        ((TreetopView)FlowManager.Instance.CurrentView).MoveFairyBackOnScreen();
+        TreetopView treetopView = FlowManager.Instance.CurrentView as TreetopView;
+        if (treetopView != null)
+        {
+            treetopView.StartBranchCompletePayoff();
+            treetopView.MoveFairyBackOnScreen();
+        }
         
         AudioManager.Instance.PlayMainMenuMusic();
     }
