@@ -736,7 +736,7 @@ public class TrophyMenuView : TransitionView
             }
 
             // If there's no more trophy to collect, the divider space is closed too.
-            if ((m_ToCollectBanners.Count - 1) == 0)
+            if ((m_ToCollectBanners.Count - m_BannersToRemove.Count) == 0)
             {
                 offset += BANNER_SPACING + DIVIDER_SPACING;
             }
