@@ -131,11 +131,11 @@ public class TrophyTransitionController : BaseTransitionController
     {
         // Move camera to start position
         UpdateCameraPosition(m_StartTransform.position.y);
-        // The camera move interpolates from the first camera's actual height, which already has
-        // that camera's scale and offset applied.
+        // The camera move interpolates from the raw start height; each camera's scale and offset
+        // are applied when positioning.
         if(m_Cameras.Count > 0)
         {
-            m_CameraStartHeight = m_Cameras[0].Camera.transform.position.y;
+            m_CameraStartHeight = m_StartTransform.position.y;
         }
 
         // Set initial animation timer to 0 and update delegate
@@ -195,8 +195,7 @@ public class TrophyTransitionController : BaseTransitionController
             m_Speed = TIME_SPEED_UP;
             m_OnUpdate -= MoveCameraToTarget;
         }
-        // Hands a camera-space height to a method that applies scale and offset again, so the lerp
-        // result is treated as a raw height.
+        // Hands a raw height to a method that applies each camera's scale and offset.
         UpdateCameraPosition(Mathf.LerpUnclamped(m_CameraStartHeight, m_TargetTransform.position.y, animAmount));
     }
 
