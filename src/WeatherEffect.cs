@@ -186,16 +186,17 @@ public class WeatherEffect : MonoBehaviour
     }
     public virtual void OnFadeDone()
     {
-        foreach(Action method in m_OnFadeDone)
+        List<Action> callbacks = new List<Action>(m_OnFadeDone);
+        // Cleared before the callbacks run, so each callback fires once per fade.
+        m_OnFadeDone.Clear();
+        m_OnFadeUpdate = null;
+        foreach(Action method in callbacks)
         {
             if (method != null)
             {
                 method();
             }
         }
-        // Cleared after all callbacks run, so each callback fires once per fade.
-        m_OnFadeDone.Clear();
-        m_OnFadeUpdate = null;
     }
     #endregion
 
