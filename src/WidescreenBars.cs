@@ -57,6 +57,7 @@ public class WidescreenBars : MonoBehaviour
         // entered horizontally.
         MoveBar(m_TopBar.gameObject, new Vector3(0f, m_TopBar.transform.position.y + m_TopBar.transform.localScale.y, m_TopBar.transform.position.z), time);
         MoveBar(m_BottomBar.gameObject, new Vector3(0f, m_BottomBar.transform.position.y - m_BottomBar.transform.localScale.y, m_BottomBar.transform.position.z), time);
+        m_IsMovedIn = false;
     }
 
     public void ShowUI()
