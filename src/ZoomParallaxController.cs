@@ -95,9 +95,8 @@ public class ZoomParallaxController : MonoBehaviour
     /// </summary>
     public void StartSequence (List<ZoomParallaxInfo> zoomParallaxInfos, System.Action onSequenceEnded = null)
     {
-        // An empty list starts even while running, reaching neither the else branch nor any
-        // completion.
-        if (!m_IsRunning || zoomParallaxInfos.Count == 0)
+        // An empty list completes at once when nothing is running.
+        if (!m_IsRunning && zoomParallaxInfos.Count > 0)
         {
             m_IsRunning = true;
             // Overwrites any callback already waiting.
@@ -109,8 +108,9 @@ public class ZoomParallaxController : MonoBehaviour
                 zoomInfo.StartSequence (OnInfoSequenceEnded);
             }
         }
-        else if (zoomParallaxInfos.Count == 0)
+        else if (!m_IsRunning)
         {
+            m_OnSequenceEnded = onSequenceEnded;
             OnInfoSequenceEnded ();
         }
     }
@@ -129,7 +129,7 @@ public class ZoomParallaxController : MonoBehaviour
             m_IsRunning = false;
             if (m_OnSequenceEnded != null)
             {
-                m_OnSequenceEnded ();
+                System.Action onSequenceEnded = m_OnSequenceEnded;
                 
                 // With m_LoopCallbacks set, the same callback fires at the end of every later
                 // sequence.
@@ -137,6 +137,8 @@ public class ZoomParallaxController : MonoBehaviour
                 {
                     m_OnSequenceEnded = null;
                 }
+
+                onSequenceEnded ();
             }
         }
     }
