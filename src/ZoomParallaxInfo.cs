@@ -10,7 +10,8 @@ using UnityEngine;
 public class ZoomParallaxInfo : MonoBehaviour
 {
     /// <summary>
-    /// Cleared after it fires, so each start reports only once.
+    /// Cleared just before it fires, so each start reports only once and the callback may start
+    /// this info again with a new one.
     /// </summary>
     System.Action m_OnSequenceEnded;
 
@@ -162,8 +163,9 @@ public class ZoomParallaxInfo : MonoBehaviour
     {
         if (m_OnSequenceEnded != null)
         {
-            m_OnSequenceEnded ();
+            System.Action onSequenceEnded = m_OnSequenceEnded;
             m_OnSequenceEnded = null;
+            onSequenceEnded ();
         }
     }
 
