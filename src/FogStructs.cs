@@ -20,7 +20,12 @@ public class FogDataDictionary : Utilities.EditableSerializableDictionary<DayCyc
 			{
 				// The first occurrence keeps its key and later ones move to key plus index, so
 				// index 1 repeating key 0 lands on 1.
-				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + i), m_KeyValuePairList [i].Value);
+				int offset = i;
+				while (ContainsKey ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset)))
+				{
+					++offset;
+				}
+				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset), m_KeyValuePairList [i].Value);
 			}
 		}
 	}
