@@ -20,7 +20,12 @@ public class ColorDataDictionary : Utilities.EditableSerializableDictionary<DayC
 			{
 				// A repeated key is stored under its value plus the list index rather than
 				// dropped, so key 2 repeated at index 3 becomes 5.
-				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + i), m_KeyValuePairList [i].Value);
+				int offset = i;
+				while (ContainsKey ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset)))
+				{
+					++offset;
+				}
+				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset), m_KeyValuePairList [i].Value);
 			}
 		}
 	}
