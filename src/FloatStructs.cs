@@ -20,7 +20,12 @@ public class FloatDataDictionary : Utilities.EditableSerializableDictionary<DayC
 			{
 				// Duplicates are re-keyed by adding i rather than skipped, so repeated list
 				// entries still load.
-				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + i), m_KeyValuePairList [i].Value);
+				int offset = i;
+				while (ContainsKey ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset)))
+				{
+					++offset;
+				}
+				Add ((DayCycleController.eTimeOfDay)((int)m_KeyValuePairList [i].Key + offset), m_KeyValuePairList [i].Value);
 			}
 		}
 	}
