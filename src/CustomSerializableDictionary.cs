@@ -19,12 +19,16 @@ public class CustomSerializableDictionary : MonoBehaviour {
 			// key. A later duplicate at index i is stored under key + i; for example, a second
 			// "Jump" at index 3 becomes "Jump3".
 			for(int i = 0; i < m_KeyValuePairList.Count; i++) {
-				// The suffixed key is not checked, so it can still collide with an existing key
-				// and make Add throw. A null key from the list would also throw.
+				// A suffixed key that is already taken moves further up, to key + (i + 1) and so
+				// on. A null key from the list would throw.
 				if(!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
-				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				else {
+					int offset = i;
+					while(ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
@@ -38,8 +42,12 @@ public class CustomSerializableDictionary : MonoBehaviour {
 			for(int i = 0; i < m_KeyValuePairList.Count; i++) {
 				if(!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
-				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				else {
+					int offset = i;
+					while(ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
@@ -53,8 +61,12 @@ public class CustomSerializableDictionary : MonoBehaviour {
 			for(int i = 0; i < m_KeyValuePairList.Count; i++) {
 				if(!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
-				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				else {
+					int offset = i;
+					while(ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
@@ -68,8 +80,12 @@ public class CustomSerializableDictionary : MonoBehaviour {
 			for(int i = 0; i < m_KeyValuePairList.Count; i++) {
 				if(!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
-				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				else {
+					int offset = i;
+					while(ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
@@ -83,8 +99,12 @@ public class CustomSerializableDictionary : MonoBehaviour {
 			for(int i = 0; i < m_KeyValuePairList.Count; i++) {
 				if(!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
-				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				else {
+					int offset = i;
+					while(ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
@@ -98,8 +118,12 @@ public class CustomSerializableDictionary : MonoBehaviour {
 			for(int i = 0; i < m_KeyValuePairList.Count; i++) {
 				if(!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
-				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				else {
+					int offset = i;
+					while(ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
@@ -113,8 +137,12 @@ public class CustomSerializableDictionary : MonoBehaviour {
 			for(int i = 0; i < m_KeyValuePairList.Count; i++) {
 				if(!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
-				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				else {
+					int offset = i;
+					while(ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
