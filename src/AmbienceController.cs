@@ -29,7 +29,12 @@ public class AmbienceController : MonoBehaviour, ITieredOptimization
 				if (!ContainsKey(m_KeyValuePairList[i].Key))
 					Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
 				else
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+				{
+					int offset = i;
+					while (ContainsKey(m_KeyValuePairList[i].Key + offset))
+						++offset;
+					Add(m_KeyValuePairList[i].Key + offset, m_KeyValuePairList[i].Value);
+				}
 			}
 		}
 	}
