@@ -68,10 +68,14 @@ public class ApplyProgressionShader : MonoBehaviour
 				sprite = transform.GetComponentInChildren<LandanoSprite>();
 				if(sprite != null)
 				{
-					// Copies are made from the renderer's current material; on a second call that
-					// is already the copy, so a copy of the copy gets made.
+					// Copies are made from the renderer's current material; a copy is also keyed to
+					// itself, so on a second call the copy is reused.
 					if(!m_DuplicateMaterials.Keys.Contains(sprite.MeshRenderer.sharedMaterial))
-						m_DuplicateMaterials.Add(sprite.MeshRenderer.sharedMaterial, Instantiate(sprite.MeshRenderer.sharedMaterial));
+					{
+						Material copy = Instantiate(sprite.MeshRenderer.sharedMaterial);
+						m_DuplicateMaterials.Add(sprite.MeshRenderer.sharedMaterial, copy);
+						m_DuplicateMaterials.Add(copy, copy);
+					}
 					
 					sprite.MeshRenderer.sharedMaterial = m_DuplicateMaterials[sprite.MeshRenderer.sharedMaterial];
 
@@ -88,7 +92,11 @@ public class ApplyProgressionShader : MonoBehaviour
 				if(renderer != null)
 				{
 					if(!m_DuplicateMaterials.Keys.Contains(renderer.sharedMaterial))
-						m_DuplicateMaterials.Add(renderer.sharedMaterial, Instantiate(renderer.sharedMaterial));
+					{
+						Material copy = Instantiate(renderer.sharedMaterial);
+						m_DuplicateMaterials.Add(renderer.sharedMaterial, copy);
+						m_DuplicateMaterials.Add(copy, copy);
+					}
 					
 					renderer.sharedMaterial = m_DuplicateMaterials[renderer.sharedMaterial];
 				}
