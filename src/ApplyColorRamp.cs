@@ -56,9 +56,14 @@ public class ApplyColorRamp : MonoBehaviour
 		{
 			var renderer = transform.GetComponentInChildren<Renderer>();
 			// Each source material is copied only once, so renderers that share it keep sharing
-			// the copy, and the original asset stays unchanged.
+			// the copy, and the original asset stays unchanged. A copy is also keyed to itself,
+			// so a later call reuses it.
 			if(!m_DuplicateMaterials.Keys.Contains(renderer.sharedMaterial))
-				m_DuplicateMaterials.Add(renderer.sharedMaterial, Instantiate(renderer.sharedMaterial));
+			{
+				Material copy = Instantiate(renderer.sharedMaterial);
+				m_DuplicateMaterials.Add(renderer.sharedMaterial, copy);
+				m_DuplicateMaterials.Add(copy, copy);
+			}
 			
 			renderer.sharedMaterial = m_DuplicateMaterials[renderer.sharedMaterial];
 		}
