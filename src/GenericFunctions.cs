@@ -122,7 +122,7 @@ public class GenericFunctions {
                 {
                     float floatVal = 0f;
 
-                    if (float.TryParse(val, out floatVal))
+                    if (float.TryParse(val, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatVal))
                         returnValues.Add(floatVal);
                     else
                     {
