@@ -86,7 +86,7 @@ public class RideEndTrophyController : MonoBehaviour
     {
         if (m_TrophyBannerBase == null)
         {
-            Debudge.LogError("Could not load trophy banner base. Trophy sequence will be skipped.");
+            Debug.LogError("Could not load trophy banner base. Trophy sequence will be skipped.");
             return;
         }
 
