@@ -760,10 +760,10 @@ public class TrophyMenuView : TransitionView
             m_ScrollBar.SetActive(false);
         }
 
-        JalnoVo trophy = Resources.Load<JalnoVo>(RESOURCE_PATH_TROPHY);
+        TrophyAchievement trophy = Resources.Load<TrophyAchievement>(RESOURCE_PATH_TROPHY);
         if (trophy != null)
         {
-            JalnoVo trophyGO = Object.Instantiate<JalnoVo>(trophy);
+            TrophyAchievement trophyGO = Object.Instantiate<TrophyAchievement>(trophy);
             trophyGO.transform.parent = base.transform;
             trophyGO.transform.localPosition = Vector3.zero;
             trophyGO.Initialize(showIntro);

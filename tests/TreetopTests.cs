@@ -216,7 +216,7 @@ public class TreetopTests
 
             Assert.Equal("TROPHY_MENU", game.CurrentViewKey);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<MenuTrophyBanner>());
-            Assert.Single(UnityEngine.Object.FindObjectsOfType<JalnoVo>());
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<TrophyAchievement>());
         }
     }
 

@@ -11,7 +11,7 @@ using UnityEngine;
 /// Trophy celebration. With an intro, the trophy bounces, then glow and god rays fade in; without
 /// one, petals are prewarmed and the glow starts at once.
 /// </summary>
-public class JalnoVo : MonoBehaviour
+public class TrophyAchievement : MonoBehaviour
 {
    private const float GOD_RAY_FADE_TIME           = 1.2f;
    /// <summary>
