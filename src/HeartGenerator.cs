@@ -160,15 +160,15 @@ public class HeartGenerator : PathItemGenerator
 
         foreach (object key in heartSpawningHashtable.Keys)
         {
-            int respawnLimit = 0;
-            if (int.TryParse(key.ToString(), out respawnLimit))
+            int lifeCount = 0;
+            if (int.TryParse(key.ToString(), out lifeCount))
             {
-                float price = 0;
-                if (float.TryParse(heartSpawningHashtable[key].ToString(), out price))
+                float probability = 0;
+                if (float.TryParse(heartSpawningHashtable[key].ToString(), out probability))
                 {
                     // Add throws on a duplicate key, such as "1" and "01" both parsing to
                     // 1.
-                    SpawningProbabilitiesPerLifeCount.Add(respawnLimit, price);
+                    SpawningProbabilitiesPerLifeCount.Add(lifeCount, probability);
                 }
             }
         }
