@@ -172,7 +172,7 @@ public struct Coord2
 		if (TRUNCATE_TO_INT) {
 			return (int)f;
 		}
-		return (int)Mathf.RoundToInt(f);
+		return Mathf.RoundToInt(f);
 	}
 
 	/// <summary>

@@ -544,14 +544,14 @@ public class WeatherController : DayCycleController
 
 		// The sky path pairs the weather with the time of day, for example the folder of the
 		// current weather and a prefab named after the time of day.
-		string skyLoadingKey = string.Format(SKY_LOADING_KEY_FORMAT, ((string)m_CurrentWeatherId).EnumToAssetName(), ((string)m_TimeOfDay.ToString()).EnumToAssetName());
+		string skyLoadingKey = string.Format(SKY_LOADING_KEY_FORMAT, ((string)m_CurrentWeatherId).EnumToAssetName(), m_TimeOfDay.ToString().EnumToAssetName());
 		ResourceRequest request = Resources.LoadAsync<GameObject>(skyLoadingKey);
 
 		yield return request;
 
 		if (request.asset != null)
 		{
-			m_CurrentSky = (Instantiate(request.asset as GameObject) as GameObject).GetComponent<Sky>();
+			m_CurrentSky = Instantiate(request.asset as GameObject).GetComponent<Sky>();
 			m_CurrentSky.transform.SetParent(m_WeatherAnchor != null ? m_WeatherAnchor.transform : transform, false);
 			m_SkyboxController.BeginFade(m_CurrentSky);
 		}
