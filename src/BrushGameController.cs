@@ -527,7 +527,7 @@ public class BrushGameController : StableTouchableGameController
 	{
         float _deviceSize = HardwareManager.Instance.GetDeviceScreenSize();
 		// Screens under 5.56 get the enlarged spawn scale.
-		if ( _deviceSize < 5.56f )
+		if ( _deviceSize < GameConstants.IPHONE_SCREEN_SIZE )
 		{
 			transform.localScale = m_IPhoneSpawnScale;
 		}

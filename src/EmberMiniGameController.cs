@@ -388,7 +388,7 @@ public class EmberMiniGameController : MonoBehaviour {
     private void ScaleEmbers() {
         float iPhoneValue = HardwareManager.Instance.GetDeviceScreenSize();
         // Screens under this size get the larger ember scale and a raised bottom edge.
-        if(iPhoneValue < 5.56f) {
+        if(iPhoneValue < GameConstants.IPHONE_SCREEN_SIZE) {
             m_EmberAnchor.localScale = m_IPhoneEmberScale;
             // The bottom box is moved itself, so it is raised only once on such a device.
             if(!m_BottomOffsetApplied) {

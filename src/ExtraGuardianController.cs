@@ -142,7 +142,7 @@ public class ExtraGuardianController : MonoBehaviour
 
         // The fall threshold scales with this frame's forward movement, so a steep vertical step
         // counts as a fall at any speed.
-        m_MaxDepthChange = 0.96f * FrameUpdateVariables.DeltaMovement.z;
+        m_MaxDepthChange = WorldElevationCache.MAX_TAN_INCLINE * FrameUpdateVariables.DeltaMovement.z;
         m_DepthChange = m_PreviousWorldDepth - FrameUpdateVariables.CenteredWorldElevation;
         m_PreviousWorldDepth = FrameUpdateVariables.CenteredWorldElevation;
 

@@ -74,10 +74,10 @@ public class FailedRunEmberBonus : MonoBehaviour
         m_OnEmbersRewarded = onEmbersRewarded;
         m_OnComplete = onComplete;
 
-        StartCoroutine(m_EmberSprite.FadeLandanoSprite(0.5f, 1f, null));
+        StartCoroutine(m_EmberSprite.FadeLandanoSprite(FADE_TIME, 1f, null));
         ScaleInEmber();
-        StartCoroutine(m_PlusText.FadeTextMesh(PLUS_DELAY, 1f, 0.5f));
-        StartCoroutine(m_NumberText.FadeTextMesh(0.5f, 1f, 0.5f));
+        StartCoroutine(m_PlusText.FadeTextMesh(PLUS_DELAY, 1f, FADE_TIME));
+        StartCoroutine(m_NumberText.FadeTextMesh(NUMBER_DELAY, 1f, FADE_TIME));
 
         // With no embers there is nothing to reward or drain, so the bonus just fades after a
         // fixed wait and the rewarded callback never fires.
@@ -116,9 +116,9 @@ public class FailedRunEmberBonus : MonoBehaviour
 
     private void FadeOutBonus()
     {
-        StartCoroutine(m_EmberSprite.FadeLandanoSprite(0.5f, 0f, null));
-        StartCoroutine(m_PlusText.FadeTextMesh(0f, 0f, 0.5f));
-        StartCoroutine(m_NumberText.FadeTextMesh(0f, 0f, 0.5f));
+        StartCoroutine(m_EmberSprite.FadeLandanoSprite(FADE_TIME, 0f, null));
+        StartCoroutine(m_PlusText.FadeTextMesh(0f, 0f, FADE_TIME));
+        StartCoroutine(m_NumberText.FadeTextMesh(0f, 0f, FADE_TIME));
 
         if (m_OnComplete != null)
         {

@@ -454,7 +454,7 @@ public class FoodGameController : StableTouchableGameController
     private void ResizeNewItem()
     {
         float deviceScreenSize = HardwareManager.Instance.GetDeviceScreenSize();
-        if (deviceScreenSize < 5.56f)
+        if (deviceScreenSize < GameConstants.IPHONE_SCREEN_SIZE)
         {
             transform.localScale = m_IPhoneSpawnScale;
         }

@@ -45,7 +45,7 @@ public static class FrameUpdateVariables {
 	public static System.Action<Vector3>	m_OnMovementUpdated = null;
 
 	// Distance between the centres of two lanes (the 2.6 of the projectiles and the camera).
-	public const float LaneWidth = 2.6f;
+	public const float LaneWidth = PathMeshGenerator.LANE_TO_LANE_DISTANCE;
 	
 	private static float		m_MaxSpeed					= 0f;
 	private static float		m_StartSpeed				= 0f;

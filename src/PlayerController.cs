@@ -335,7 +335,7 @@ public class PlayerController : Observer
 		// The slope limit per frame is 0.96 of the forward movement. With 0.5 m travelled this
 		// frame, a drop under 0.48 counts as a slide and a bigger vertical change counts as a
 		// fall.
-		m_MaxDepthChange = 0.96f * FrameUpdateVariables.DeltaMovement.z;
+		m_MaxDepthChange = WorldElevationCache.MAX_TAN_INCLINE * FrameUpdateVariables.DeltaMovement.z;
 		// This is positive when the centred elevation went down since last frame.
 		m_DepthChange = m_PreviousWorldDepth - FrameUpdateVariables.CenteredWorldElevation;
 		m_PreviousWorldDepth = FrameUpdateVariables.CenteredWorldElevation;

@@ -152,8 +152,8 @@ public class PlayerHealthDisplay : UIPanel
 			for (int i = 0; i < m_HeartUIElements.Count; i++)
 			{
 				// Armor shows with a stagger: the leftmost heart waits the longest, and the
-				// template heart waits 0.5 s.
-				m_HeartUIElements[i].ShowArmor((m_HeartUIElements.Count - i)* 0.5f);				
+				// template heart waits SHOW_DELAY.
+				m_HeartUIElements[i].ShowArmor((m_HeartUIElements.Count - i)* SHOW_DELAY);				
 			}
 		}
 	}

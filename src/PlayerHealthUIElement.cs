@@ -286,9 +286,9 @@ public class PlayerHealthUIElement : MonoBehaviour
 		m_HeartArmor.gameObject.SetActive(true);
 
 		StartCoroutine(m_ShineSprite.FadeRenderer(1.0f, SHINE_FADE_TIME));
-		// The armor fades only to 0.75 alpha, over 1 s. The shine reaches full alpha in
+		// The armor fades to full alpha over ARMOR_FADE_TIME. The shine reaches full alpha in
 		// SHINE_FADE_TIME.
-		StartCoroutine(m_HeartArmor.FadeLandanoSprite(0.75f, 1.0f));
+		StartCoroutine(m_HeartArmor.FadeLandanoSprite(ARMOR_FADE_TIME, 1.0f));
 
 		// Chains the shine fade-out to run SHINE_SHOW_TIME after it is shown.
 		m_RideIntroTimer.m_OnDone = HideShine;

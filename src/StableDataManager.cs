@@ -713,10 +713,10 @@ public class StableDataManager
     /// </summary>
     public void PostRun(eCharacterId characterId)
     {
-        float appetite = ConfigurationManager.Instance.GetFloatValue(POST_RUN_APPETITE_DECREASE_KEY, 0);
+        float appetite = ConfigurationManager.Instance.GetFloatValue(POST_RUN_APPETITE_DECREASE_KEY, POST_RUN_APPETITE_DECREASE_DEFAULT);
         DecreaseAppetite(characterId, appetite);
 
-        float cleanlinessss = ConfigurationManager.Instance.GetFloatValue(POST_RUN_CLEANLINESSS_DECREASE_KEY, 0);
+        float cleanlinessss = ConfigurationManager.Instance.GetFloatValue(POST_RUN_CLEANLINESSS_DECREASE_KEY, POST_RUN_CLEANLINESS_DECREASE_DEFAULT);
         DecreaseCleanliness(characterId, eBodyPartId.HEAD, cleanlinessss);
         DecreaseCleanliness(characterId, eBodyPartId.BODY, cleanlinessss);
         DecreaseCleanliness(characterId, eBodyPartId.LEGS, cleanlinessss);

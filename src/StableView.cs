@@ -241,7 +241,7 @@ public class StableView : View
         // At 0.111 points or below, the low-happiness line plays on every visit after the first.
         // The first visit instead plays the intro, then chains the wheel hint once that voiceover
         // finishes.
-        if (SaveManager.Instance.HasViewedStable && points <= 0.111f)
+        if (SaveManager.Instance.HasViewedStable && points <= HappinessMeterController.LOW_ENERGY_THRESHOLD)
         {
             // Playing the Stable happiness dialogue each time the player comes to the Stable with low happiness
             NotifyObservers(VoiceoverEventHandler.BuildParameters(HAPPINESS_VO_EVENT, points));
