@@ -81,6 +81,23 @@ public class RideControlTests
     }
 
     [Fact]
+    public void APetalArmourPieceMakesEachSinglePetalCountOneAndAHalf()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            StableDataManager.Instance.SelectItem("LILY_PETAL_HEAD", ActivityScrollableObject.eActivity.ARMOR, eCharacterId.LILY);
+            GameSceneView ride = OpenRide(game, Ride("START_02"));
+
+            // The middle lane: six single petals.
+            game.Wait(5f);
+
+            Assert.Equal(6, AudioManager.Instance.PlayLog.Count(sound => sound == "SFX PetalCollect"));
+            Assert.Equal(9, PetalUI(ride).PetalsCollected);
+            Assert.Contains("m_PetalText: 9", game.Screen());
+        }
+    }
+
+    [Fact]
     public void J34_AHitCostsAHeartAndAJumpOverCounts()
     {
         using (GameSession game = ReturningPlayer())
@@ -233,6 +250,12 @@ public class RideControlTests
             game.Wait(0.5f);
             Assert.True(FrameUpdateVariables.Speed > 0f);
             Assert.False(ride.Player.InputDisabled);
+
+            // One back press in the continued ride pauses it once.
+            PressBack();
+            game.Wait(0.5f);
+            Assert.Equal("PAUSE_MENU", game.CurrentViewKey);
+            Assert.Single(game.Log, line => line.EndsWith("--GO_TO_PAUSE_MENU--> PAUSE_MENU"));
             Assert.DoesNotContain(game.Log, IsFault);
         }
     }
@@ -271,7 +294,7 @@ public class RideControlTests
     }
 
     [Fact]
-    public void LosingAllHeartsAgainAfterAContinueFailsTheRunAtOnce()
+    public void LosingAllHeartsAgainAfterAContinueFailsTheRunAtOnceAndBackOpensNoPauseMenu()
     {
         using (GameSession game = ReturningPlayer())
         {
@@ -284,8 +307,15 @@ public class RideControlTests
             game.Wait(0.1f);
 
             Assert.True(ride.PlayerContext.CurrentState is PlayerFailedRunState);
+            Assert.True(FrameUpdateVariables.Speed > 0f);
+
+            // A back press while the failed run slows down opens no pause menu.
+            PressBack();
             game.Wait(2f);
             Assert.Single(game.Log, line => line.EndsWith("--GO_TO_INSERT_COINS--> INSERT_COINS"));
+            Assert.Equal("FAILED_RUN_MENU", game.CurrentViewKey);
+            Assert.DoesNotContain(game.Log, line => line.Contains("GO_TO_PAUSE_MENU"));
+            Assert.DoesNotContain(game.Log, IsFault);
         }
     }
 
