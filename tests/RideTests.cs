@@ -35,6 +35,23 @@ public class RideTests
     }
 
     [Fact]
+    public void ItemRowsFollowEachOtherAlongThePathWithoutASkippedRow()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            OpenRide(game, null);
+            List<Vector3> rows = new List<Vector3>();
+            UnityEngine.Object.FindObjectOfType<PathGenerator>().OnItemGenerationPointReached += rows.Add;
+
+            game.Wait(20f);
+
+            // One row every PATH_ITEM_SEPARATION; a row at the end of the laid path may come closer.
+            Assert.True(rows.Count > 50, rows.Count + " rows");
+            Assert.All(rows.Zip(rows.Skip(1), Vector3.Distance), gap => Assert.True(gap < 1.5f * PathGenerator.PATH_ITEM_SEPARATION, "a gap of " + gap + " between rows"));
+        }
+    }
+
+    [Fact]
     public void J36_ThePortalAtTheEndOfTheBiomeLeadsIntoTheNextBiome()
     {
         using (GameSession game = ReturningPlayer())
@@ -59,6 +76,31 @@ public class RideTests
             Assert.Equal(eWeatherId.FINE, ride.Weather.CurrentWeatherId);
             Assert.Equal(new[] { "FINE", "MIST", "LIGHT_RAIN" }, ride.Weather.PossibleWeather);
             Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception") || line.StartsWith("Error"));
+        }
+    }
+
+    [Fact]
+    public void AnArmouredRiderMeetsTheStartingSegmentsAgainInTheNextBiome()
+    {
+        using (GameSession game = ReturningPlayer())
+        using (RideEvents events = new RideEvents())
+        {
+            Configure("DistanceToCoverPerBiome_EVERBLOOM_WOODS", 100.0);
+            CharacterData armoured = new CharacterData(eCharacterId.LILY);
+            armoured.SetArmorSet(eCharacterId.LILY, eArmourId.eEnhancement.PETAL);
+            GameSceneView ride = OpenRide(game, RideDefinition.CreateRide(eCharacterId.LILY, armoured, new List<eBiomeId> { eBiomeId.FLOWER_FIELDS }));
+
+            for (int i = 0; i < 200 && ride.Biome.Id != eBiomeId.FLOWER_FIELDS; i++)
+            {
+                game.Wait(0.1f);
+            }
+            Assert.Contains("BIOME_COMPLETED EVERBLOOM_WOODS", events.Biomes);
+            Assert.Equal(eBiomeId.FLOWER_FIELDS, ride.Biome.Id);
+            Assert.Equal(new[] { "START_01", "START_02" }, events.Segments.Take(2));
+            int passed = events.Segments.Count;
+
+            game.Wait(10f);
+            Assert.Equal(new[] { "START_01", "START_02" }, events.Segments.Skip(passed).Take(2));
         }
     }
 
