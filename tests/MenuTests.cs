@@ -31,6 +31,23 @@ public class MenuTests
     }
 
     [Fact]
+    public void BackFromTheStableTheCentredCharacterStandsInLineWithTheCarousel()
+    {
+        using (GameSession game = GameSession.ReturningPlayerAtTheMainMenu())
+        {
+            game.Tap("m_StartGameButton");
+            game.Wait(3f);
+            game.Tap("BackButton");
+            game.Wait(3f);
+
+            // Brought forward at once on the return, it stays in its carousel entry's plane.
+            MainMenuCharacterBehaviour character = ((CarouselScrollDataItem)Centred()).Behaviour;
+            Assert.True(character.IsReady);
+            Assert.Equal(Centred().transform.position.z, character.transform.position.z);
+        }
+    }
+
+    [Fact]
     public void J14_PlayOnACharacterJustBoughtWithEmbersOpensItsStable()
     {
         using (GameSession game = GameSession.ReturningPlayerAtTheTreetop(4f))

@@ -61,6 +61,21 @@ public class StableTests
     }
 
     [Fact]
+    public void ATapOnAnActivityThatSlipsAFewPixelsStillTurnsTheWheelToIt()
+    {
+        using (GameSession game = AtTheStable())
+        {
+            ActivityRotationScroller wheel = (ActivityRotationScroller)UnityEngine.Object.FindObjectOfType(typeof(ActivityRotationScroller));
+
+            // The finger slides two pixels along the rim over the touch's frames before it lifts.
+            Drag("Food", 1f, 2f);
+            game.Wait(1.5f);
+
+            Assert.Equal(FOOD, ((ActivityScrollableObject)wheel.GetClosestElement()).ActivityName);
+        }
+    }
+
+    [Fact]
     public void J23_ThreeStrokesOfTheBrushFromTheTrayCleanTheDirtyParts()
     {
         using (GameSession game = AtTheStable(() =>
