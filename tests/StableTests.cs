@@ -76,6 +76,19 @@ public class StableTests
     }
 
     [Fact]
+    public void ATapOnTheArmourActivityStraightAwayTurnsTheWheelBackwardsToIt()
+    {
+        using (GameSession game = AtTheStable())
+        {
+            ActivityRotationScroller wheel = (ActivityRotationScroller)UnityEngine.Object.FindObjectOfType(typeof(ActivityRotationScroller));
+
+            Choose(game, "Armor");
+
+            Assert.Equal(ARMOR, ((ActivityScrollableObject)wheel.GetClosestElement()).ActivityName);
+        }
+    }
+
+    [Fact]
     public void J23_ThreeStrokesOfTheBrushFromTheTrayCleanTheDirtyParts()
     {
         using (GameSession game = AtTheStable(() =>

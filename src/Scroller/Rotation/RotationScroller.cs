@@ -330,6 +330,15 @@ namespace Scroller.Rotation
             }
         }
 
+        protected void OnEnable()
+        {
+            // A turn stopped by OnDisable goes on from where it was.
+            if (m_IsTurningTo)
+            {
+                UpdateRunner.UpdateCallback += TurnUpdate;
+            }
+        }
+
         protected void OnDisable()
         {
             // This unsubscribes the turn update so that a disabled scroller is not driven by the
@@ -754,17 +763,16 @@ namespace Scroller.Rotation
 
         protected virtual void CalculateAngleBetweenElements()
         {
-            // Spacing spreads the visible arc over at most one fewer than the item count, so 90
-            // degrees with 5 visible and 10 items gives 18 degrees. With forced spacing the
-            // designer angle is used unchanged.
-            m_AngleBetweenElements = m_ForceAngleBetweenElements ? m_ForcedAngle : (m_VisibleAngleRange / Mathf.Min(m_VisibleItemsCount, m_ScrollableItems.Count - 1));
+            // Spacing spreads the visible arc over at most one fewer than the item count, and over
+            // at least one gap, so 90 degrees with 5 visible and 10 items gives 18 degrees. With
+            // forced spacing the designer angle is used unchanged.
+            m_AngleBetweenElements = m_ForceAngleBetweenElements ? m_ForcedAngle : (m_VisibleAngleRange / Mathf.Max(1, Mathf.Min(m_VisibleItemsCount, m_ScrollableItems.Count - 1)));
             // The anchor count is rounded up so the whole circle is covered. With 18 degrees that
             // gives 20 anchors, and with 25 degrees it gives 15, not 14.4.
             m_AnchorCount = Mathf.CeilToInt((360 / m_AngleBetweenElements));
-            // This recomputes the spacing so that the anchors divide 360 exactly. Because the
-            // division is integer, 15 anchors give 24 degrees, but 7 anchors give 51, so seven
-            // gaps then cover 357 rather than 360.
-            m_AngleBetweenElements = 360 / m_AnchorCount;
+            // This recomputes the spacing so that the anchors divide 360 exactly: 15 anchors give
+            // 24 degrees, and 7 anchors give about 51.43.
+            m_AngleBetweenElements = 360f / m_AnchorCount;
         }
 
         /// <summary>
@@ -892,9 +900,9 @@ namespace Scroller.Rotation
             bool changedElement = false;
             for (int i = 0; i < m_Anchors.Count; i++)
             {
-                // Anchor z is shifted by 90 to match the BaseAngle convention. The distance is a
-                // plain difference with no wraparound, so 359 versus 1 counts as 358 apart.
-                float dist = Mathf.Abs(((m_Anchors[i].transform.eulerAngles.z + 90) % 360) - BaseAngle);
+                // Anchor z is shifted by 90 to match the BaseAngle convention. The distance wraps
+                // around, so 359 versus 1 counts as 2 apart.
+                float dist = Mathf.Abs(Mathf.DeltaAngle((m_Anchors[i].transform.eulerAngles.z + 90) % 360, BaseAngle));
 
                 // Whenever a new closest anchor is found, the previous best drops to second place,
                 // so the Next indexes always hold the runner-up.
@@ -1046,6 +1054,10 @@ namespace Scroller.Rotation
             else if (remainder > m_AngleBetweenElements / 2)
             {
                 remainder -= m_AngleBetweenElements;
+            }
+            else if (remainder < -m_AngleBetweenElements / 2)
+            {
+                remainder += m_AngleBetweenElements;
             }
 
             targetAngle -= remainder;
