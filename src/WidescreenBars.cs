@@ -28,12 +28,18 @@ public class WidescreenBars : MonoBehaviour
     private bool m_IsMovedIn = false;
     public bool IsMovedIn { get { return m_IsMovedIn; } }    
 
+    // The bars' heights on screen, to which moving in brings them back after MoveBarsOut.
+    private float m_TopBarY;
+    private float m_BottomBarY;
+
     private void Start()
     {
         // Parks each bar one scale-width off screen on opposite sides, so moving in slides them
         // toward x = 0 from left and right.
         m_TopBar.transform.position = new Vector3(-m_TopBar.transform.localScale.x, m_TopBar.transform.position.y, m_TopBar.transform.position.z);
         m_BottomBar.transform.position = new Vector3(m_BottomBar.transform.localScale.x, m_BottomBar.transform.position.y, m_BottomBar.transform.position.z);
+        m_TopBarY = m_TopBar.transform.position.y;
+        m_BottomBarY = m_BottomBar.transform.position.y;
     }
 
     public void Initialize(bool isFtux)
@@ -43,10 +49,10 @@ public class WidescreenBars : MonoBehaviour
 
     public void MoveBarsIn(Action onComplete = null, GameObject onCompleteTarget = null)
     {
-        MoveBar(m_TopBar.gameObject, new Vector3(0f, m_TopBar.transform.position.y, m_TopBar.transform.position.z), BAR_MOVE_TIME);
+        MoveBar(m_TopBar.gameObject, new Vector3(0f, m_TopBarY, m_TopBar.transform.position.z), BAR_MOVE_TIME);
         // Only the bottom bar carries the completion callback; both tweens share the same time and
         // linear ease, so they finish together.
-        MoveBar(m_BottomBar.gameObject, new Vector3(0f, m_BottomBar.transform.position.y, m_BottomBar.transform.position.z), BAR_MOVE_TIME, onComplete, onCompleteTarget);
+        MoveBar(m_BottomBar.gameObject, new Vector3(0f, m_BottomBarY, m_BottomBar.transform.position.z), BAR_MOVE_TIME, onComplete, onCompleteTarget);
         // Set as soon as the tweens start, not when they finish.
         m_IsMovedIn = true;
     }

@@ -134,6 +134,37 @@ public class RideTests
     }
 
     [Fact]
+    public void J37_WithLowEnergyTheBarsComeBackIntoViewAfterTheArmourIntro()
+    {
+        using (GameSession game = ReturningPlayer())
+        {
+            SaveManager.Instance.Save("LILY_Appetite", 0.05f);
+            CharacterData armoured = new CharacterData(eCharacterId.LILY);
+            armoured.SetArmorSet(eCharacterId.LILY, eArmourId.eEnhancement.PETAL);
+            GameSceneView ride = OpenRide(game, RideDefinition.CreateRide(eCharacterId.LILY, armoured, null));
+            WidescreenBars bars = ride.GetComponentInChildren<WidescreenBars>();
+            Transform topBar = bars.transform.Find("m_TopBar");
+            float shownHeight = topBar.position.y;
+            float lowest = float.MaxValue;
+            bool movedOut = false;
+
+            for (int frame = 0; frame < 300; frame++)
+            {
+                game.Wait(1f / 30f);
+                movedOut |= !bars.IsMovedIn;
+                if (movedOut && bars.IsMovedIn)
+                {
+                    lowest = Mathf.Min(lowest, topBar.position.y);
+                }
+            }
+
+            Assert.Contains("Log: Voiceover: ENERGY_LOW_INGAME", game.Log);
+            // Within a frame's step of the height at which the intro showed them.
+            Assert.InRange(lowest, shownHeight, shownHeight + 0.1f);
+        }
+    }
+
+    [Fact]
     public void J37_ASpotlessRiderStartsWithASpeedBurstThenTheCameraFollowsAsBefore()
     {
         using (GameSession game = ReturningPlayer())
