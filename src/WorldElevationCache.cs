@@ -56,12 +56,12 @@ public class WorldElevationCache : SegmentComponentCache {
 
                 float offset = cell.GetElevation();
                 if (offset != 0.0f) {
-                    // An offset of -3 or above, rising offsets included, counts as a dropoff; only
-                    // drops steeper than -3 count as hillslides.
+                    // An offset of -3 or above, rising offsets included, counts as a hillslide; only
+                    // drops steeper than -3 count as dropoffs.
                     if (offset >= -MAX_ELEVATION_PER_CELL) {
-                        m_Segment.HasDropoffs = true;
-                    } else {
                         m_Segment.HasHillslides = true;
+                    } else {
+                        m_Segment.HasDropoffs = true;
                     }
                 }
 

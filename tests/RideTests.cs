@@ -80,6 +80,18 @@ public class RideTests
     }
 
     [Fact]
+    public void AGentleDropIsAHillslideAndNotADropoff()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Segment drop = SegmentManager.Instance.Segments.Single(segment => segment.SegmentId == "MEDIUM_DROP_01");
+
+            Assert.True(drop.HasHillslides);
+            Assert.False(drop.HasDropoffs);
+        }
+    }
+
+    [Fact]
     public void AnArmouredRiderMeetsTheStartingSegmentsAgainInTheNextBiome()
     {
         using (GameSession game = ReturningPlayer())
