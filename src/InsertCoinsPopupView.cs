@@ -374,11 +374,15 @@ public class InsertCoinsPopupView : View
 
     private void OnAdRewardGiven(Advertisement.AdRewards.AdRewardInfo.eRewardResult status, Advertisement.AdRewards.AdRewardInfo rewardInfo)
     {
-        // Only a finished ad continues the run. Skipped or failed results leave the popup waiting.
+        // Only a finished ad continues the run. A skipped ad fails it, as an ad failure does.
         if (status == Advertisement.AdRewards.AdRewardInfo.eRewardResult.FINISHED)
         {
             Telemetry.IncentivizedAdFunnel(TELEMETRY_KEEP_GOING);
             PulseHearts();            
+        }
+        else
+        {
+            OnTimerExpired();
         }
     }
 
