@@ -474,13 +474,12 @@ public class PathItem : Subject
 				continue;
 			}
 
-			// Materials without _Color are skipped entirely, so their renderers are not enabled
-			// here either.
+			// Materials without _Color keep their alpha, but their renderers are enabled too.
+			renderer.enabled = enabled;
 			if (renderer.sharedMaterial.HasProperty("_Color"))
 			{
 				Color color = renderer.sharedMaterial.color;
 				color.a = alpha;
-				renderer.enabled = enabled;
 
 				renderer.sharedMaterial.SetColor("_Color", color);
 			}
