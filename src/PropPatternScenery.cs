@@ -61,28 +61,6 @@ public class PropPatternScenery : PropSceneryManager
 		{
 			currVertex.x = rowIdx;
 
-			// Cells stored by earlier patterns are spawned once their row is reached, then removed
-			// so they spawn only once.
-			if(m_PropDictionary.ContainsKey(currVertex))
-			{
-				lastPropVertex = currVertex;
-
-				//Ensure last vertex is on the current row.  Reset spacing if new row.
-				if(lastPropVertex.y != m_LastGeneratedRow && lastPropVertex.y % m_PropSpacingUnits == 0)
-				{
-					//Reset the spacing if the grid positions are on an inverval spacing of PropSpacingUnits.
-					//This ensures that the first prop of every interval won't spawn at half the distance unless specified.
-					m_LastGeneratedRow = lastPropVertex.y;
-					m_LastGeneratedCol = -m_PropSpacingUnits;
-				}
-
-				//Track the last coord of the last generated prop.  This is used to determine spacing.
-				m_LastGeneratedCol = lastPropVertex.x;
-				AssignPropToPosition(SetPropAssetParamsForRow(m_PropDictionary[currVertex].Value.TempParameters, pathVertex, nextPathVertex), lastPropVertex , m_PropDictionary[currVertex].Key, true);
-				m_PropDictionary.Remove(currVertex);
-				m_HasSpawnedScenery = true;
-			}
-
 			if(CanPlacePropPattern(currVertex))
 			{
 				//Pick a random pattern
@@ -103,6 +81,28 @@ public class PropPatternScenery : PropSceneryManager
 						break;
 					}
 				}
+			}
+
+			// Cells stored by earlier patterns are spawned once their row is reached, then removed
+			// so they spawn only once.
+			if(m_PropDictionary.ContainsKey(currVertex))
+			{
+				lastPropVertex = currVertex;
+
+				//Ensure last vertex is on the current row.  Reset spacing if new row.
+				if(lastPropVertex.y != m_LastGeneratedRow && lastPropVertex.y % m_PropSpacingUnits == 0)
+				{
+					//Reset the spacing if the grid positions are on an inverval spacing of PropSpacingUnits.
+					//This ensures that the first prop of every interval won't spawn at half the distance unless specified.
+					m_LastGeneratedRow = lastPropVertex.y;
+					m_LastGeneratedCol = -m_PropSpacingUnits;
+				}
+
+				//Track the last coord of the last generated prop.  This is used to determine spacing.
+				m_LastGeneratedCol = lastPropVertex.x;
+				AssignPropToPosition(SetPropAssetParamsForRow(m_PropDictionary[currVertex].Value.TempParameters, pathVertex, nextPathVertex), lastPropVertex , m_PropDictionary[currVertex].Key, true);
+				m_PropDictionary.Remove(currVertex);
+				m_HasSpawnedScenery = true;
 			}
 		}
 	}
