@@ -64,9 +64,8 @@ public class OverlayController : MonoBehaviour
         {
             if (m_Item != null)
             {
-                // Only the root object's layer is restored, even though the layer change was
-                // applied recursively.
-                m_Item.layer = m_OriginalLayer;
+                // The layer change was applied recursively, so it is undone recursively too.
+                m_Item.ChangeLayersRecursively(m_OriginalLayer);
 
                 Vector3 itemPosition = m_Item.transform.position;
                 itemPosition.z = m_OriginalDepth;
