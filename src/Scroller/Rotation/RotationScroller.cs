@@ -902,7 +902,7 @@ namespace Scroller.Rotation
             {
                 // Anchor z is shifted by 90 to match the BaseAngle convention. The distance wraps
                 // around, so 359 versus 1 counts as 2 apart.
-                float dist = Mathf.Abs(Mathf.DeltaAngle((m_Anchors[i].transform.eulerAngles.z + 90) % 360, BaseAngle));
+                float dist = Mathf.Abs(Mathf.DeltaAngle(m_Anchors[i].transform.eulerAngles.z + 90, BaseAngle));
 
                 // Whenever a new closest anchor is found, the previous best drops to second place,
                 // so the Next indexes always hold the runner-up.
